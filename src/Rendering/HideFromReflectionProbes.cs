@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Rendering
+{
+	/// <summary>
+	/// Marker component with no members; only its presence on an object matters.
+	/// </summary>
+	public class HideFromReflectionProbes : MonoBehaviour
+	{
+
+	}
+}

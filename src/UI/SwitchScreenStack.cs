@@ -1,0 +1,58 @@
+using System.Linq;
+using UI;
+using Characters.Player;
+using Game.Options;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI
+{
+    public class SwitchScreenStack : MonoBehaviour
+    {
+        public bool SaveOnExit;
+        public GameObject OtherScreen;
+        public Dropdown[] CheckDropDownsBeforeBack;
+
+        public void Update()
+        {
+            if (Game.LRInput.GetButtonDown("Cancel") || Game.LRInput.GetButtonDown("ControllerBack"))
+            {
+                // Only the innermost screen reacts, since any active nested stack below this one
+                // makes the count greater than 1; Back is also ignored while a dropdown list is
+                // open.
+                if (GetComponentsInChildren<SwitchScreenStack>().Length == 1 && HasDropdownOpen() == false)
+                {
+                    CloseScreen();
+                }
+            }
+        }
+
+        private bool HasDropdownOpen()
+        {
+            if (CheckDropDownsBeforeBack == null)
+                return false;
+            
+            // An open Dropdown creates a child named "Dropdown List".
+            bool hasDropdownOpen = CheckDropDownsBeforeBack.Any(p => p.transform.Find("Dropdown List") != null);
+
+            return hasDropdownOpen;
+        }
+
+        public void CloseScreen()
+        {
+            if (OtherScreen != null)
+            {
+                OtherScreen.SetActive(true);
+            }
+
+            gameObject.SetActive(false);
+
+
+            // Options are saved after the screen is hidden.
+            if (SaveOnExit)
+            {
+                OptionsManager.SaveStatic();
+            }
+        }
+    }
+}
