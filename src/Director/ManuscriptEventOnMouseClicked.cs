@@ -4,7 +4,7 @@ namespace Director
 	using Game;
 
 	using Characters.Player;
-	using Characters.Player.PlayerCamera;
+	using static Characters.Player.PlayerCamera;
 	using JetBrains.Annotations;
 	using UnityEngine;
 

@@ -297,7 +297,7 @@ namespace Director
 			{
 				// The trailing ';' leaves a final empty entry, which is skipped.
 				if(f != string.Empty)
-					Flags.Add(f, saveData.GetBool(f));
+					Flags.Add(f, saveData.GetBool(f, false));
 			}
 			EventToRunOnLoad = saveData.GetString("Manuscriptor_EventToRunOnLoad", EventToRunOnLoad);
 

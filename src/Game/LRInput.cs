@@ -44,6 +44,39 @@ namespace Game
             None
         }
 
+        /// <summary>
+        /// A Rewired action named through a constant; Name is the string that GetButton and the
+        /// other queries take, the same one other callers pass as a literal.
+        /// </summary>
+        public struct InputAction
+        {
+            public readonly string Name;
+
+            public InputAction(string name)
+            {
+                Name = name;
+            }
+        }
+
+        /// <summary>
+        /// Actions of the Player map category.
+        /// </summary>
+        public static class Player
+        {
+            public static readonly InputAction Interact = new InputAction("Interact");
+            public static readonly InputAction Crouch = new InputAction("Crouch");
+            public static readonly InputAction Sprint = new InputAction("Sprint");
+            public static readonly InputAction Back = new InputAction("Back");
+        }
+
+        /// <summary>
+        /// Actions of the Menu map category.
+        /// </summary>
+        public static class Menu
+        {
+            public static readonly InputAction Cancel = new InputAction("Cancel");
+        }
+
         // Use this for initialization
         public void OnEnable()
         {

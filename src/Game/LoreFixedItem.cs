@@ -1,11 +1,11 @@
 using UnityEngine;
 using UI;
 using Characters.Player;
-using Characters.Player.PlayerCrosshair;
+using static Characters.Player.PlayerCrosshair;
 using Director;
 using Director.Inventory;
 using Director.Journal;
-using Characters.Player.PlayerCamera;
+using static Characters.Player.PlayerCamera;
 
 namespace Game
 {

@@ -3,9 +3,9 @@ using Director;
 using UnityEngine;
 using UI;
 using Characters.Player;
-using Characters.Player.PlayerCrosshair;
+using static Characters.Player.PlayerCrosshair;
 using Director.Inventory;
-using Characters.Player.PlayerCamera;
+using static Characters.Player.PlayerCamera;
 using Director.Journal;
 
 namespace Game

@@ -1,10 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using Characters.Player;
-using Characters.Player.PlayerCamera;
+using static Characters.Player.PlayerCamera;
 using Director;
 using Director.Inventory;
-using GameSaving;
 using MireVia;
 using Sound;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Characters.Player;
-using Characters.Player.PlayerCamera;
+using static Characters.Player.PlayerCamera;
 using Director;
 using Director.Inventory;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Fabric;
-using FabricUnity.Core.Scripts.Sounds.Equalisation;
 using Sound;
 
 namespace MireVia

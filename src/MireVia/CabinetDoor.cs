@@ -2,7 +2,6 @@ using SaveGame;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using FabricUnity.Core.Scripts.Sounds.Equalisation;
 using Sound;
 
 namespace MireVia

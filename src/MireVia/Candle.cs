@@ -5,7 +5,6 @@ using UnityEngine.Serialization;
 using System.Collections;
 using System.Collections.Generic;
 using Fabric;
-using FabricUnity.Core.Scripts.Sounds.Equalisation;
 using Sound;
 
 namespace MireVia

@@ -1,6 +1,6 @@
 using System.Collections;
 using Characters.Player;
-using Characters.Player.PlayerCrosshair;
+using static Characters.Player.PlayerCrosshair;
 using Director;
 using Director.Inventory;
 using Game;
@@ -252,7 +252,7 @@ namespace MireVia {
         }
 
         public bool CanChangeLight() {
-            return !IsChanging && PlayerCamera.Instance.InLightableArea && PlayerCamera.Instance.CurrentMovementState == Characters.Player.MovementState.PlayerMovementState.MovementState.Normal && !GUIWindowHandler.Instance.HasWindowOpen;
+            return !IsChanging && PlayerCamera.Instance.InLightableArea && PlayerCamera.Instance.CurrentMovementState == Characters.Player.MovementState.PlayerMovementState.MovementState.FPS && !GUIWindowHandler.Instance.HasWindowOpen;
         }
 
         private bool ShouldTurnOffLight() {

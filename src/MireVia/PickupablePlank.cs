@@ -1,6 +1,6 @@
 using System.Collections;
 using Characters.Player;
-using Characters.Player.PlayerCrosshair;
+using static Characters.Player.PlayerCrosshair;
 using Director;
 using Director.Inventory;
 using Fabric;

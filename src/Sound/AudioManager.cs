@@ -51,14 +51,27 @@ namespace Sound
 		/// Every QueueEvent overload does nothing until an instance exists, and the PostEvent
 		/// result is not used.
 		/// </summary>
-		public static void QueueEvent(SoundEvent soundEvent, EventAction soundAction, GameObject attachTo = null, object parameter = null)
+		public static void QueueEvent(SoundEvent soundEvent, EventAction soundAction, GameObject gameObject = null, object parameter = null)
 		{
 		    bool success;
 		    if (Instance != null)
 		    {
-				success = EventManager.Instance.PostEvent(soundEvent.EventName, soundAction, parameter, attachTo);
+				success = EventManager.Instance.PostEvent(soundEvent.EventName, soundAction, parameter, gameObject);
 		    }		
 
+		}
+
+		/// <summary>
+		/// Plays the event on the one game object named, whichever name the caller uses for it.
+		/// </summary>
+		public static void QueueEvent(SoundEvent soundEvent, GameObject gameObject = null, GameObject parent = null, GameObject camera = null, GameObject attachToGameobject = null)
+		{
+			QueueEvent(soundEvent, EventAction.PlaySound, gameObject ?? parent ?? camera ?? attachToGameobject);
+		}
+
+		public static void QueueEvent(string soundEventName, GameObject gameObject = null)
+		{
+			QueueEvent(soundEventName, EventAction.PlaySound, gameObject);
 		}
 
 		public static void QueueEvent(string soundEventName, EventAction soundAction, GameObject attachTo = null, object parameter = null)
@@ -94,7 +107,7 @@ namespace Sound
 				case SoundEffectAction.Pause:
 				return EventAction.PauseSound;
 				case SoundEffectAction.Unpause:
-				return EventAction.ResumeSound;
+				return EventAction.UnpauseSound;
 				case SoundEffectAction.Play:
 				return EventAction.PlaySound;
 				case SoundEffectAction.Stop:

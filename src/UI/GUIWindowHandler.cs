@@ -341,7 +341,7 @@ namespace UI
 
 		public void ShowEnterLockCode(GameObject sender, NewGateLock.CodeLock codeLockType)
 		{
-			if (codeLockType == NewGateLock.CodeLock.Cog)
+			if (codeLockType == NewGateLock.CodeLock.CampfireCodeLock)
 			{
 				EnterLockCodeWindow.gameObject.SetActive(true);
 				_enterLockCodeScreen.GateLock = sender;

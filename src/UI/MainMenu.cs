@@ -1,6 +1,5 @@
 using Game.Options;
 using Sound;
-using Story;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

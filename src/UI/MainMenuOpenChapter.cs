@@ -1,9 +1,7 @@
 using System.Collections;
-using Audio;
 using Director.Manuscript;
 using Director.Story;
 using Game;
-using UI.SceneSelecter;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -36,7 +36,7 @@ namespace UI
             if (_instance)
             {
                 Active = true;
-                _instance._fadeText.ActivateText(visibleFor, subtitle, Vector2.zero, TextAnchor.UpperCenter, Color.white, randomRotate: false);
+                _instance._fadeText.ActivateText(visibleFor, subtitle, Vector2.zero, TextAnchor.UpperCenter, Color.white, letterByLetter: false);
             }
         }
 

@@ -46,7 +46,7 @@ namespace UI
                 // The offset is added to the position captured at Start, so repeated calls do not
                 // add up.
                 _instance.transform.position = _instance._originalPosition + offset;
-                _instance._fadeText.ActivateText(visibleFor, text, offset, anchor, Color.white, randomRotate: false);
+                _instance._fadeText.ActivateText(visibleFor, text, offset, anchor, Color.white, letterByLetter: false);
                 // A non-empty action needs a MultipleControllerHelpButton child, because
                 // _controllerButton is dereferenced without a null check.
                 if (controllerButtonAction.Length > 0)

@@ -44,7 +44,7 @@ namespace UI
                 Active = true;
 
                 Color color = _instance.GetColorFromSpeaker(speaker);
-                _instance._fadeText.ActivateText(visibleFor, subtitle, Vector2.zero, TextAnchor.UpperCenter, color, randomRotate: false);
+                _instance._fadeText.ActivateText(visibleFor, subtitle, Vector2.zero, TextAnchor.UpperCenter, color, letterByLetter: false);
             }
         }
 

@@ -1,4 +1,3 @@
-using Characters.Marie;
 using Characters.Player;
 using Game;
 using SaveGame;

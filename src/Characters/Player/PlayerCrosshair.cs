@@ -251,6 +251,10 @@ namespace Characters.Player
                 case InteractSymbol.RotationLeft:
                     sprite = InteractRotationLeftTexture;
                     break;
+                case InteractSymbol.Magnifier:
+                    // No sprite field of its own: shows the investigate sprite.
+                    sprite = InvestigateTexture;
+                    break;
                 default:
                     // A new InteractSymbol value without a case here throws during Update.
                     throw new System.ArgumentOutOfRangeException(nameof(symbol), symbol, null);
@@ -340,7 +344,8 @@ namespace Characters.Player
             SidewaysArrows,
             Rotation,
             RotationRight,
-            RotationLeft
+            RotationLeft,
+            Magnifier
         }
     }
 }

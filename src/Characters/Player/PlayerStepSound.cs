@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Characters.Player.MovementState.PlayerFPSMovement;
+using static Characters.Player.MovementState.PlayerFPSMovement;
 using Fabric;
 using Game.Options;
 using Sirenix.OdinInspector;

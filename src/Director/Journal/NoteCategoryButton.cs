@@ -3,7 +3,6 @@ namespace Director.Journal
     using UnityEngine.UI;
     using UnityEngine;
     using UI;
-    using Sector;
 
     public class NoteCategoryButton : MonoBehaviour
     {

@@ -7,7 +7,6 @@ namespace Director.Journal
     using Game;
     using Sound;
     using UI;
-    using Director.Characters.Player;
 
     /// <summary>
     /// Tab bar of the notebook: each tab has an active and an inactive button, and the tab being

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Director.Story;
-using Director.UI;
+using UI;
 using Game;
 using Sound;
 using TMPro;
@@ -397,7 +397,7 @@ namespace Director.Journal
                     if (n != null)
                     {
                         // Unlike AddNote, no duplicate check is made here.
-                        _noteEntries[(int)n.Category].Add(n);
+                        _noteEntries[GetListIndex(n.Category)].Add(n);
                         _hasNotes = true;
                         _notesHasChanged = true;
                     }

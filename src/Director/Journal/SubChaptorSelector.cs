@@ -4,7 +4,6 @@ using Build;
 using Director;
 using Director.Manuscript;
 using Director.Manuscript.Events;
-using Director.SaveGame;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using TMPro;

@@ -43,7 +43,7 @@ namespace Game.CampFire
 
         public PlayerCrosshair.InteractSymbol GetInteractSymbol(Vector3 rayStartPosition, Vector3 intersectPosition)
         {
-            return RotateRight ? PlayerCrosshair.InteractSymbol.RotateRight : PlayerCrosshair.InteractSymbol.RotateLeft;
+            return RotateRight ? PlayerCrosshair.InteractSymbol.RotationRight : PlayerCrosshair.InteractSymbol.RotationLeft;
         }
     }
 }

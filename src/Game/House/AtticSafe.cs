@@ -65,7 +65,7 @@ namespace Game.House
 		public bool UseItem(PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, PlayerCrosshair.CrosshairType icon)
 		{
 			if (CanInteract(pickedUpItem)) {
-				PlayerCamera.Instance.SetMovementState(MovementState.PlayerMovementState.MovementState.Safe, this);
+				PlayerCamera.Instance.SetMovementState(Characters.Player.MovementState.PlayerMovementState.MovementState.Safe, this);
 				return true;
 			}
 

@@ -265,7 +265,7 @@ namespace Game.House
 
 			if (pickedUpItem == null)
 			{
-				PlayerCamera.Instance.SetMovementState(MovementState.PlayerMovementState.MovementState.Shoot, null);
+				PlayerCamera.Instance.SetMovementState(Characters.Player.MovementState.PlayerMovementState.MovementState.Shoot, null);
 				InShootMode = true;
 				return true;
 			}

@@ -69,7 +69,7 @@ namespace Game.Lake
 
 		public PlayerCrosshair.InteractSymbol GetInteractSymbol(Vector3 rayStartPosition, Vector3 intersectPosition)
 		{
-			return _isRotating ? PlayerCrosshair.InteractSymbol.Rotate : PlayerCrosshair.InteractSymbol.Default;
+			return _isRotating ? PlayerCrosshair.InteractSymbol.Rotation : PlayerCrosshair.InteractSymbol.Hand;
 		}
 
 		#endregion

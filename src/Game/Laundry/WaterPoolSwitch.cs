@@ -4,9 +4,9 @@ using Sound;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Characters.Player.PlayerCrosshair;
+using static Characters.Player.PlayerCrosshair;
 using Director.Inventory;
-using Characters.Player.PlayerCamera;
+using static Characters.Player.PlayerCamera;
 using SaveGame;
 using Characters.Player;
 

@@ -1,6 +1,6 @@
 using Characters.Player;
-using Characters.Player.PlayerCamera;
-using Characters.Player.PlayerCrosshair;
+using static Characters.Player.PlayerCamera;
+using static Characters.Player.PlayerCrosshair;
 using Director.Inventory;
 using Director.Journal;
 using UI;

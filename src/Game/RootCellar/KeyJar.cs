@@ -29,7 +29,9 @@ namespace Game.RootCellar
             var director = GameObject.Find("/Director");
             if (director)
             {
-                director.SendMessage("PickupItem", this.KeyName);
+                // PickupItem takes the ItemData asset, so the key is looked up by its name.
+                var key = System.Array.Find(director.GetComponent<Director.Inventory.Inventory>().AllItems, p => p != null && p.name == this.KeyName);
+                if (key) director.SendMessage("PickupItem", key);
             }
 
             Destroy(this.gameObject);

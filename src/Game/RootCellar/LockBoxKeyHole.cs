@@ -97,7 +97,7 @@ namespace Game.RootCellar
         {
             _isAnimating = true;
             // Turns the key a quarter turn; Open becomes true only after this finishes.
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 90f), 180f, useCoroutine: true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 90f), 180f, true);
             _isAnimating = false;
         }
 
@@ -105,14 +105,14 @@ namespace Game.RootCellar
         {
             _isAnimating = true;
             // The jiggle ends back at 0 degrees so the key rests as it went in.
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, useCoroutine: true);
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 40f), 180f, useCoroutine: true);
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, useCoroutine: true);
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 50f), 180f, useCoroutine: true);
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, useCoroutine: true);
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 50f), 180f, useCoroutine: true);
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, useCoroutine: true);
-            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 0f), 180f, useCoroutine: true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 40f), 180f, true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 50f), 180f, true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 50f), 180f, true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 60f), 180f, true);
+            yield return new WaitForRotation(_keyRenderer.transform, Quaternion.Euler(0f, 0f, 0f), 180f, true);
 
             _isAnimating = false;
         }

@@ -37,7 +37,7 @@ namespace Game.RootCellar
 
         private IEnumerator OpenLid()
         {
-            yield return new WaitForRotation(transform, Quaternion.Euler(-130f, 0f, 0f), 180f, useCoroutine: true);
+            yield return new WaitForRotation(transform, Quaternion.Euler(-130f, 0f, 0f), 180f, true);
         }
     }
 }

@@ -4,8 +4,8 @@ namespace Game.TheEnd
   using System.Linq;
   using Characters.Player;
   using Characters.Player.MovementState;
-  using Characters.Player.PlayerCamera;
-  using Characters.Player.PlayerCrosshair;
+  using static Characters.Player.PlayerCamera;
+  using static Characters.Player.PlayerCrosshair;
   using Director;
   using Director.Inventory;
   using SaveGame;

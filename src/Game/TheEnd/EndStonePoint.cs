@@ -1,6 +1,6 @@
 namespace Game.TheEnd
 {
-  using Characters.Player.PlayerCrosshair;
+  using static Characters.Player.PlayerCrosshair;
   using Director.Inventory;
   using UnityEngine;
 
@@ -46,7 +46,7 @@ namespace Game.TheEnd
       return false;
     }
 
-    public bool UseItem(Characters.Player.PlayerCamera.PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, CrosshairType icon)
+    public bool UseItem(Characters.Player.PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, CrosshairType icon)
     {
       EndStone.PointActivated(this);
       _isActivated = true;

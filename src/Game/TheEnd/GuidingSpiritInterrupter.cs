@@ -1,7 +1,7 @@
 namespace Game.TheEnd
 {
   using System.Collections.Generic;
-  using Characters.Player.PlayerCrosshair;
+  using static Characters.Player.PlayerCrosshair;
   using Director.Inventory;
   using UnityEngine;
 
@@ -40,7 +40,7 @@ namespace Game.TheEnd
       return false;
     }
 
-    public bool UseItem(Characters.Player.PlayerCamera.PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, CrosshairType icon)
+    public bool UseItem(Characters.Player.PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, CrosshairType icon)
     {
       this.Interrupt();
 

@@ -1,6 +1,6 @@
 namespace Game.TheEnd
 {
-  using Characters.Player.PlayerCamera;
+  using Characters.Player;
   using UnityEngine;
 
   /// <summary>

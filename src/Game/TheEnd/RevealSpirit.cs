@@ -1,6 +1,6 @@
 namespace Game.TheEnd
 {
-  using Characters.Player.PlayerCrosshair;
+  using static Characters.Player.PlayerCrosshair;
   using Director.Inventory;
   using UnityEngine;
 
@@ -26,7 +26,7 @@ namespace Game.TheEnd
       return false;
     }
 
-    public bool UseItem(Characters.Player.PlayerCamera.PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, CrosshairType icon)
+    public bool UseItem(Characters.Player.PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, CrosshairType icon)
     {
       if (this.SpiritLantern.IsPickuped)
       {

@@ -1,7 +1,7 @@
 namespace Game.TheEnd
 {
   using System.Collections.Generic;
-  using Characters.Player.PlayerCamera;
+  using Characters.Player;
   using UnityEngine;
 
   /// <summary>

@@ -2,7 +2,7 @@ namespace Game.TheEnd
 {
   using System.Collections.Generic;
   using System.Linq;
-  using Characters.Player.PlayerCamera;
+  using Characters.Player;
   using Director;
   using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using Rewired;
 using UI;
-using UI.Helptext;
 using UnityEngine;
 using Game.Options;
 using Sound;

@@ -1,6 +1,5 @@
 using System;
 using UI;
-using UI.Helptext;
 using UnityEngine;
 using Game.Options;
 

@@ -1,7 +1,6 @@
 using Game.Options;
 using Sound;
 using UI;
-using UI.Helptext;
 using UnityEngine;
 
 namespace Characters.Player.MovementState

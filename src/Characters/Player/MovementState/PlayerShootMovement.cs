@@ -1,4 +1,5 @@
 using System;
+using Game;
 using Game.House;
 using UnityEngine;
 using Util;

@@ -36,8 +36,8 @@ namespace Director.Manuscript.Actions
 
         private void SetAim(bool showAim)
         {
-            // This path has no leading slash.
-            ToggableGameObject aim = ToggableGameObject.FindFirst("UI/Canvas/AimIcon");
+            // ToggableGameObject stores full paths with a leading slash.
+            ToggableGameObject aim = ToggableGameObject.FindFirst("/UI/Canvas/AimIcon");
 
             if (aim)
             {

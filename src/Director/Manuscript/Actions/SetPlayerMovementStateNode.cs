@@ -49,14 +49,14 @@ namespace Director.Manuscript.Actions
 
                 if( playerCam != null )
                 {
-                    // Only Balancing, Cutscene and Follow carry a parameter. Balancing passes a
-                    // name string, Cutscene a bool and Follow a Transform. Every other state gets
-                    // null.
+                    // Only Balancing, Cutscene and Follow carry a parameter. Balancing passes the
+                    // object found by name, Cutscene a bool and Follow a Transform. Every other
+                    // state gets null.
                     object param = null;
                     switch( MovementState )
                     {
                         case PlayerMovementState.MovementState.Balancing:
-                            param = BalancingObject;
+                            param = string.IsNullOrEmpty(BalancingObject) ? null : GameObject.Find(BalancingObject);
                             break;
 
                         case PlayerMovementState.MovementState.Cutscene:

@@ -1,0 +1,41 @@
+// Stand-in for Rewired's InputManager_Base (Guavaman Enterprises): the MonoBehaviour that a scene holds to start
+// Rewired. On Awake it asks the derived class for the platform and the external tools and marks ReInput ready;
+// on destroy ReInput is no longer ready.
+using UnityEngine;
+
+namespace Rewired
+{
+    public abstract class InputManager_Base : MonoBehaviour
+    {
+        protected Platforms.EditorPlatform editorPlatform;
+        protected Platforms.Platform platform;
+        protected Platforms.WebplayerPlatform webplayerPlatform;
+        protected bool isEditor;
+        Utils.Interfaces.IExternalTools _externalTools;
+
+        protected abstract void DetectPlatform();
+        protected abstract void CheckRecompile();
+        protected abstract Utils.Interfaces.IExternalTools GetExternalTools();
+
+        void Awake()
+        {
+            DetectPlatform();
+            _externalTools = GetExternalTools();
+            ReInput.isReady = true;
+        }
+
+        void Update()
+        {
+            if (isEditor) CheckRecompile();
+        }
+
+        void OnDestroy() => ReInput.isReady = false;
+    }
+}
+
+namespace Rewired.Platforms
+{
+    public enum Platform { Unknown, Windows }
+    public enum EditorPlatform { None }
+    public enum WebplayerPlatform { None }
+}

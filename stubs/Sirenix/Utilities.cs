@@ -1,0 +1,15 @@
+// Stand-in for Sirenix.Utilities (Odin Inspector): the ForEach extension over any sequence.
+using System;
+using System.Collections.Generic;
+
+namespace Sirenix.Utilities
+{
+    public static class LinqExtensions
+    {
+        public static IEnumerable<T> ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source) action(item);
+            return source;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+// Stand-in for UnityEngine.Debug (Unity engine): the log calls write to the console; draw calls do nothing.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static bool isDebugBuild => false;
+        /// <summary>When false the log goes nowhere (tests may quiet it).</summary>
+        public static bool Enabled = true;
+        static void Write(string kind, object message)
+        {
+            if (Enabled) Console.WriteLine(kind == null ? $"{message}" : $"{kind}: {message}");
+        }
+        public static void Log(object message) => Write(null, message);
+        public static void Log(object message, Object context) => Write(null, message);
+        public static void LogFormat(string format, params object[] args) => Write(null, string.Format(format, args));
+        public static void LogWarning(object message) => Write("Warning", message);
+        public static void LogWarning(object message, Object context) => Write("Warning", message);
+        public static void LogWarningFormat(string format, params object[] args) => Write("Warning", string.Format(format, args));
+        public static void LogError(object message) => Write("Error", message);
+        public static void LogError(object message, Object context) => Write("Error", message);
+        public static void LogErrorFormat(string format, params object[] args) => Write("Error", string.Format(format, args));
+        public static void LogException(Exception exception) => Write("Exception", exception);
+        public static void LogException(Exception exception, Object context) => Write("Exception", exception);
+        public static void Assert(bool condition, object message = null) { if (!condition) Write("Assert", message); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
+        public static void Break() { }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.GradientAlphaKey (Unity engine): alpha key of a Gradient.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+    }
+}

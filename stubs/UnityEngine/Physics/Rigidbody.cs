@@ -1,0 +1,108 @@
+// Stand-in for UnityEngine.Rigidbody (Unity engine): a plain body that keeps its velocity; forces change the
+// velocity, and each fixed step (see PhysicsWorld) moves it by its velocity, with gravity and drag. No solver.
+using System;
+
+namespace UnityEngine
+{
+    public class Rigidbody : Component
+    {
+        Vector3 _velocity, _angularVelocity;
+        bool _isKinematic;
+        internal bool sleeping;
+
+        public Rigidbody() => PhysicsWorld.Add(this);
+
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public bool useGravity { get; set; } = true;
+        public float sleepThreshold { get; set; } = 0.005f;
+        public RigidbodyConstraints constraints { get; set; }
+        public bool freezeRotation
+        {
+            get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
+            set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
+        }
+        public bool isKinematic
+        {
+            get => _isKinematic;
+            set { if (_isKinematic && !value) sleeping = false; _isKinematic = value; }
+        }
+        public Vector3 velocity
+        {
+            get => _velocity;
+            set { _velocity = value; if (value != Vector3.zero) sleeping = false; }
+        }
+        public Vector3 angularVelocity
+        {
+            get => _angularVelocity;
+            set { _angularVelocity = value; if (value != Vector3.zero) sleeping = false; }
+        }
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+
+        public void MovePosition(Vector3 p) => position = p;
+        public void MoveRotation(Quaternion r) => rotation = r;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (_isKinematic) return;
+            velocity = _velocity + Change(force, mode);
+            sleeping = false;
+        }
+        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            if (_isKinematic) return;
+            angularVelocity = _angularVelocity + Change(torque, mode);
+            sleeping = false;
+        }
+
+        Vector3 Change(Vector3 f, ForceMode mode)
+        {
+            float m = mass > 0 ? mass : 1f;
+            switch (mode)
+            {
+                case ForceMode.Force: return f * (Time.fixedDeltaTime / m);
+                case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
+                case ForceMode.Impulse: return f / m;
+                default: return f;
+            }
+        }
+
+        public void Sleep() { _velocity = _angularVelocity = Vector3.zero; sleeping = true; }
+        public void WakeUp() => sleeping = false;
+        public bool IsSleeping() => sleeping;
+
+        // One fixed step: gravity, drag, constraints, then the move.
+        internal void Step(float dt)
+        {
+            if (_isKinematic || sleeping || !gameObject.activeInHierarchy) return;
+            if (useGravity) _velocity += Physics.gravity * dt;
+            _velocity *= Mathf.Clamp01(1f - drag * dt);
+            _angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
+            var c = constraints;
+            if ((c & RigidbodyConstraints.FreezePositionX) != 0) _velocity.x = 0;
+            if ((c & RigidbodyConstraints.FreezePositionY) != 0) _velocity.y = 0;
+            if ((c & RigidbodyConstraints.FreezePositionZ) != 0) _velocity.z = 0;
+            if ((c & RigidbodyConstraints.FreezeRotationX) != 0) _angularVelocity.x = 0;
+            if ((c & RigidbodyConstraints.FreezeRotationY) != 0) _angularVelocity.y = 0;
+            if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) _angularVelocity.z = 0;
+            if (_velocity != Vector3.zero) transform.position += _velocity * dt;
+            float w = _angularVelocity.magnitude;
+            if (w > 0) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, _angularVelocity / w) * transform.rotation;
+            if (0.5f * (_velocity.sqrMagnitude + _angularVelocity.sqrMagnitude) < sleepThreshold) Sleep();
+        }
+    }
+
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112,
+        FreezeAll = 126
+    }
+}
