@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
@@ -23,7 +23,7 @@ namespace Host
             Engine.RegisterScene("soundEngines", SoundEngines);
         }
 
-        static GameObject Make(string name, Transform parent = null, params Type[] components)
+        public static GameObject Make(string name, Transform parent = null, params Type[] components)
         {
             var g = new GameObject(name, components);
             if (parent != null) g.transform.SetParent(parent, false);
