@@ -379,6 +379,7 @@ namespace UnityEngine
             Input.Reset();
             SceneManager.Reset();
             Resources.Reset();
+            RenderingStandIn.Reset();
             Resetting?.Invoke();
         }
     }

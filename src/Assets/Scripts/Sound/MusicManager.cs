@@ -10,8 +10,8 @@ namespace Assets.Scripts.Sound
     /// <summary>
     /// Singleton on the "/MusicManager" object of the sound scene. It plays one music theme at a time
     /// as a Fabric event (the theme's name, with its level as the parameter) on its own game object,
-    /// and keeps the music zones the player stands in: the last one entered chooses the music,
-    /// unless a manuscript has taken over the music with IgnoreMusicZones.
+    /// and keeps the music zones: the last one entered chooses the music, unless a manuscript has
+    /// taken over the music with IgnoreMusicZones. Nothing in these scripts enters a zone yet.
     /// </summary>
     public class MusicManager : MonoBehaviour
     {
@@ -91,37 +91,6 @@ namespace Assets.Scripts.Sound
             if (Instance != null)
             {
                 Instance._zones.Clear();
-            }
-        }
-
-        public static void EnterZone(MusicTheme theme, int level)
-        {
-            if (Instance == null || theme == null)
-            {
-                return;
-            }
-            Instance._zones.Add(new MusicZone { ThemeName = theme.ThemeName, Level = level });
-            if (!Instance.IgnoreMusicZones)
-            {
-                ResetToZone();
-            }
-        }
-
-        public static void ExitZone(MusicTheme theme, int level)
-        {
-            if (Instance == null || theme == null)
-            {
-                return;
-            }
-            int index = Instance._zones.FindLastIndex(z => z.ThemeName == theme.ThemeName && z.Level == level);
-            if (index < 0)
-            {
-                return;
-            }
-            Instance._zones.RemoveAt(index);
-            if (!Instance.IgnoreMusicZones)
-            {
-                ResetToZone();
             }
         }
 
