@@ -26,7 +26,7 @@ public class TimeController : MonoBehaviour
 
     void OnEnable() {
         _activated = false;
-        _firstFrame = false;
+        _firstFrame = true;
     }
 
     void SetupUniStorm() {
@@ -74,7 +74,7 @@ public class TimeController : MonoBehaviour
         _uniStorm.startTime = newWeather.Time / 24.0f;
         // Switches weather instantly in the editor or before the first frame, and otherwise lets
         // UniStorm blend to it.
-        if (!Application.isPlaying || !_firstFrame) {
+        if (!Application.isPlaying || _firstFrame) {
             _uniStorm.InstantWeather();
         }
         EditorUpdateUniStorm();

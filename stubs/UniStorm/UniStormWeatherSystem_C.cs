@@ -22,6 +22,13 @@ public class UniStormWeatherSystem_C : MonoBehaviour
         OverrideTransitionTime = transitionTime;
     }
 
+    internal static void ResetOverride()
+    {
+        AmbientColorsOverridden = false;
+        OverrideSkyColor = OverrideEquatorColor = OverrideGroundColor = default;
+        OverrideTransitionTime = 0f;
+    }
+
     // startTime: time of day as a 0..1 fraction. weatherForecaster: the requested weather. currentWeather: the weather
     // shown, which takes the requested one at once through InstantWeather, or after weatherChangeDuration seconds.
     public float startTime;

@@ -194,6 +194,7 @@ namespace UnityEngine
             RunInvokes();
             AfterUpdate?.Invoke();
             Each("LateUpdate", true);
+            Camera.RenderAll();
             Resume(Phase.EndOfFrame);
             ProcessDestroys();
             Input.EndFrame();

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Camera, its enums and GeometryUtility (Unity engine): a plain component that keeps its
 // settings and command buffers and does the real projection math (rays, world/screen/viewport points, frustum
-// planes). Render only runs the render callbacks (OnPreCull, OnPreRender, OnWillRenderObject, OnPostRender);
-// nothing is drawn.
+// planes). Render only runs the render callbacks (OnPreCull, OnPreRender, OnWillRenderObject, OnPostRender,
+// OnRenderImage); the frame loop renders every enabled camera after LateUpdate. Nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Rendering;
@@ -165,8 +165,43 @@ namespace UnityEngine
                 foreach (var r in FindObjectsOfType<Renderer>())
                     if (r.enabled && (cullingMask & (1 << r.gameObject.layer)) != 0) Engine.Message(r.gameObject, "OnWillRenderObject", null);
                 Engine.Message(gameObject, "OnPostRender", null);
+                RenderImageEffects();
             }
             finally { current = previous; }
+        }
+
+        // The image effects on the camera's object (OnRenderImage), in component order: each one's destination is the
+        // next one's source, and the last one writes to the camera's target (null: the screen).
+        void RenderImageEffects()
+        {
+            var effects = GetComponents<MonoBehaviour>().Select(b => (b, m: ImageEffect(b.GetType()))).Where(e => e.b.enabled && e.m != null).ToArray();
+            var source = RenderTexture.GetTemporary(pixelWidth, pixelHeight, 24);
+            for (int i = 0; i < effects.Length; i++)
+            {
+                var dest = i == effects.Length - 1 ? targetTexture : RenderTexture.GetTemporary(pixelWidth, pixelHeight, 24);
+                try { effects[i].m.Invoke(effects[i].b, new object[] { source, dest }); }
+                catch (System.Reflection.TargetInvocationException e) { Engine.Report(e.InnerException); }
+                RenderTexture.ReleaseTemporary(source);
+                source = dest;
+            }
+            if (effects.Length == 0) RenderTexture.ReleaseTemporary(source);
+        }
+
+        static System.Reflection.MethodInfo ImageEffect(System.Type type)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                var m = t.GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly,
+                    null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null);
+                if (m != null) return m;
+            }
+            return null;
+        }
+
+        // The frame's rendering (after LateUpdate): every enabled camera on an active object, by depth.
+        internal static void RenderAll()
+        {
+            foreach (var c in allCameras) if (c && c.enabled) c.Render();
         }
         public bool RenderToCubemap(RenderTexture cubemap, int faceMask = 63)
         {

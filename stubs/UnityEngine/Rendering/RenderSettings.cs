@@ -41,7 +41,7 @@ namespace UnityEngine
         }
     }
 
-    // The rendering and audio stand-ins' static state back to its start (for Engine.Reset).
+    // The rendering, audio, fog and weather stand-ins' static state back to its start (for Engine.Reset).
     internal static class RenderingStandIn
     {
         internal static void Reset()
@@ -53,6 +53,8 @@ namespace UnityEngine
             GL.modelview = Matrix4x4.identity;
             LODGroup.crossFadeAnimationDuration = 0.5f;
             AudioListener.volume = 1f; AudioListener.pause = false;
+            VolumetricFogAndMist.VolumetricFog.TargetDistance = 0f; VolumetricFogAndMist.VolumetricFog.DistanceLerpSpeed = 0f;
+            UniStormWeatherSystem_C.ResetOverride();
         }
     }
 }

@@ -1,0 +1,129 @@
+using Assets.Scripts.Director.Manuscript.Actions;
+using Director;
+using Director.Activator;
+using Rendering;
+using UnityEngine;
+using UnityEngine.PostProcessing;
+using VolumetricFogAndMist;
+using World;
+using Xunit;
+using static Game.Tests.World.WorldRig;
+
+namespace Game.Tests.World
+{
+    public class WeatherTests : EngineTest
+    {
+        readonly WeatherTime _sunny = Weather("Sunny", WeatherTime.UnistormWeather.Sunny, 12, outsideFog: 8, insideFog: 27);
+        readonly WeatherTime _storm = Weather("Storm", WeatherTime.UnistormWeather.ThunderStormOrSnowStormWinterOnly, 18, outsideFog: 4, insideFog: 20);
+        Manuscriptor _director;
+
+        void BuildWorld(System.Action more = null)
+        {
+            var setWeather = ScriptableObject.CreateInstance<SetWeather>();
+            setWeather.Weather = _storm;
+            setWeather.TransitionTime = 5;
+            Engine.Build(() =>
+            {
+                _director = WorldRig.Director(_sunny, new[] { _sunny, _storm }, Chapter(("Storm", setWeather)));
+                more?.Invoke();
+            });
+            Engine.Run(0.5f);
+        }
+
+        static GameObject ShownFor(string name, InsideCheck where, params WeatherTime[] weathers)
+        {
+            var g = Host.Scenes.Make(name);
+            var e = g.AddComponent<EnableForWeather>();
+            e.EnableFor = weathers;
+            e.CheckIndoor = where;
+            return Host.Scenes.Make(name + "Child", g.transform);
+        }
+
+        UniStormWeatherSystem_C UniStorm => _director.TimeController.GetComponent<UniStormWeatherSystem_C>();
+        VolumetricFog Fog => _director.ImageEffect.GetComponent<VolumetricFog>();
+        PostProcessingProfile PostProfile => _director.ImageEffect.GetComponent<PostProcessingBehaviour>().profile;
+
+        [Fact]
+        public void SetWeatherNodeBlendsTheWorldToTheNewWeather()
+        {
+            Texture sunnyProbe = new Texture2D(1, 1), stormProbe = new Texture2D(1, 1);
+            ReflectionProbe probe = null;
+            GameObject puddles = null, sunbeams = null;
+            BuildWorld(() =>
+            {
+                var mapper = Host.Scenes.Make("Probe").AddComponent<ReflectionProbeMapper>();
+                mapper.WeatherProbeTextures = new[] { new WeatherProbeTextures { Weather = _sunny, Texture = sunnyProbe }, new WeatherProbeTextures { Weather = _storm, Texture = stormProbe } };
+                probe = mapper.gameObject.GetComponent<ReflectionProbe>() ?? mapper.gameObject.AddComponent<ReflectionProbe>();
+                puddles = ShownFor("Puddles", InsideCheck.Ignore, _storm);
+                sunbeams = ShownFor("Sunbeams", InsideCheck.Ignore, _sunny);
+            });
+            Assert.Equal((int)WeatherTime.UnistormWeather.Sunny, UniStorm.currentWeather);
+            Assert.Equal(0.5f, UniStorm.startTime);
+            Assert.Same(_sunny.PostProcessingProfile, PostProfile);
+            Assert.Same(_sunny.FogProfile, Fog.profile);
+            Assert.Same(sunnyProbe, probe.customBakedTexture);
+            Assert.False(puddles.activeSelf);
+            Assert.True(sunbeams.activeSelf);
+
+            Manuscriptor.RunEvent("Storm");
+            Engine.Frame();
+            Assert.Same(_storm, Manuscriptor.GetCurrentWeather());
+            Assert.Equal((int)_storm.Weather, UniStorm.weatherForecaster);
+            Assert.Equal((int)_sunny.Weather, UniStorm.currentWeather); // UniStorm blends to it
+            Assert.Equal(0.75f, UniStorm.startTime);
+            Assert.Same(_storm.PostProcessingProfile, PostProfile);
+            Assert.Same(_storm.FogProfile, Fog.targetProfile);
+            Assert.Equal(5f, Fog.transitionDuration);
+            Assert.Same(stormProbe, probe.customBakedTexture);
+            Assert.Equal(4f, VolumetricFog.TargetDistance);
+            Assert.Equal(_storm.AmbientSkyColor, UniStormWeatherSystem_C.OverrideSkyColor);
+            Assert.Equal(5f, UniStormWeatherSystem_C.OverrideTransitionTime);
+            Assert.True(puddles.activeSelf);
+            Assert.False(sunbeams.activeSelf);
+
+            Engine.Run(10f);
+            Assert.Equal((int)_storm.Weather, UniStorm.currentWeather);
+            Assert.Same(_storm.FogProfile, Fog.profile);
+            Assert.Equal(4f, Fog.distance);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void EnteringAnInsideLightZoneTurnsFogAndAmbientIndoor()
+        {
+            GameObject player = null, lamp = null, garden = null;
+            BuildWorld(() =>
+            {
+                var house = Host.Scenes.Make("House").AddComponent<InsideLightZone>().GetComponent<BoxCollider>();
+                house.size = Vector3.one * 10;
+                house.isTrigger = true;
+                player = PlayerBody(new Vector3(20, 0, 0));
+                lamp = ShownFor("Lamp", InsideCheck.Indoor, _sunny);
+                garden = ShownFor("Garden", InsideCheck.Outside, _sunny);
+            });
+            Assert.False(lamp.activeSelf);
+            Assert.True(garden.activeSelf);
+
+            MoveTo(player, Vector3.zero);
+            Assert.True(InsideLightZone.IsInside);
+            Assert.Equal(27f, VolumetricFog.TargetDistance);
+            Assert.Equal(27f / _sunny.TransitionTime, VolumetricFog.DistanceLerpSpeed, 4);
+            Assert.Equal(_sunny.IndoorAmbientSkyColor, UniStormWeatherSystem_C.OverrideSkyColor);
+            Assert.Equal(3f, UniStormWeatherSystem_C.OverrideTransitionTime);
+            Assert.True(lamp.activeSelf);
+            Assert.False(garden.activeSelf);
+            Engine.Run(_sunny.TransitionTime / 2);
+            Assert.InRange(Fog.distance, 12f, 15f);
+            Engine.Run(_sunny.TransitionTime / 2);
+            Assert.Equal(27f, Fog.distance);
+
+            MoveTo(player, new Vector3(20, 0, 0));
+            Assert.False(InsideLightZone.IsInside);
+            Assert.Equal(8f, VolumetricFog.TargetDistance);
+            Assert.Equal(_sunny.AmbientSkyColor, UniStormWeatherSystem_C.OverrideSkyColor);
+            Assert.False(lamp.activeSelf);
+            Assert.True(garden.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
