@@ -117,13 +117,11 @@ namespace Rendering
 		private void UpdateDetailGroup(int index)
 		{
 			int totalId = 0;
-			int amount = 0;
+			int amount = _detailPools[index].Count;
 
 			for (int i = 0; i < _detailInfos[index].Count; i++)
 			{
 				DetailInfo info = _detailInfos[index][i];
-
-				amount = info.MaxInstances;
 
 				float dist = Vector3.Distance(info.Position, Player.transform.position);
 

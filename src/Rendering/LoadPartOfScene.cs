@@ -62,8 +62,9 @@ namespace Rendering
 
             BoxCollider boxCollider = attachedObject.GetComponent<BoxCollider>();
             boxCollider.isTrigger = true;
-            // Shifts by the lower padding on X and Y (PadZ.x is passed as y, not z).
-            boxCollider.center = _collider.center - new Vector3(PadX.x, PadZ.x);
+            // The padded box reaches PadX.x / PadZ.x past the low sides and PadX.y / PadZ.y past the
+            // high sides, so its centre moves by half their difference.
+            boxCollider.center = _collider.center + new Vector3((PadX.y - PadX.x) / 2f, 0f, (PadZ.y - PadZ.x) / 2f);
             boxCollider.size = CalculateDisableColliderSize();
         }
 

@@ -79,7 +79,6 @@ namespace Game.Tests.World
         public static PlayerCamera PlayerCamera(Vector3 at)
         {
             var player = PlayerBody(at);
-            player.AddComponent<PlayerCrosshair>();
             Scenes.Make("Waist", player.transform);
             var camera = Scenes.Make("Camera", player.transform, typeof(Camera));
             var pc = new PlayerCamera
@@ -91,7 +90,7 @@ namespace Game.Tests.World
             };
             pc.SetInstance();
             pc.Init(player.GetComponent<Rigidbody>(), camera.GetComponent<Camera>(), player.GetComponent<CapsuleCollider>(),
-                player.GetComponent<PlayerCrosshair>(), player.transform);
+                null, player.transform);
             return pc;
         }
 
