@@ -5,6 +5,7 @@ using Rendering;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using VolumetricFogAndMist;
+using UnityStandardAssets.ImageEffects;
 using World;
 using Xunit;
 using static Game.Tests.World.WorldRig;
@@ -62,6 +63,10 @@ namespace Game.Tests.World
             Assert.Same(_sunny.PostProcessingProfile, PostProfile);
             Assert.Same(_sunny.FogProfile, Fog.profile);
             Assert.Same(sunnyProbe, probe.customBakedTexture);
+            var shafts = _director.ImageEffect.GetComponent<SunShafts>();
+            Assert.Same(_director.ImageEffect.SunShaftsShader, shafts.sunShaftsShader);
+            Assert.Equal(2.5f, shafts.sunShaftBlurRadius);
+            Assert.Same(Fog, _director.ImageEffect.GetComponent<VolumetricFogPosT>().fog);
             Assert.False(puddles.activeSelf);
             Assert.True(sunbeams.activeSelf);
 
@@ -125,5 +130,101 @@ namespace Game.Tests.World
             Assert.True(garden.activeSelf);
             Assert.Empty(Engine.Exceptions);
         }
-    }
+            [Fact]
+        public void AWeatherSetBeforeTheFirstFrameShowsAtOnce()
+        {
+            Engine.Build(() => _director = WorldRig.Director(_sunny, new[] { _sunny, _storm }, Chapter()));
+            Manuscriptor.SetCurrentWeather(_storm, 0); // as loading a save does
+            Assert.Equal((int)_storm.Weather, UniStorm.currentWeather);
+            Assert.Same(_storm.FogProfile, Fog.profile);
+        }
+
+        [Fact]
+        public void ReenabledImageEffectsKeepOneOfEachPass()
+        {
+            BuildWorld();
+            _director.ImageEffect.enabled = false;
+            _director.ImageEffect.enabled = true;
+            Engine.Frame();
+            var camera = _director.ImageEffect.gameObject;
+            Assert.Single(camera.GetComponents<SunShafts>());
+            Assert.Single(camera.GetComponents<VolumetricFog>());
+            Assert.Single(camera.GetComponents<VolumetricFogPosT>());
+            Assert.Same(_sunny.FogProfile, Fog.profile);
+        }
+
+        [Fact]
+        public void ProbeMapperPicksTheWeathersTextureOrFallsBack()
+        {
+            Texture sunny = new Texture2D(1, 1), fog = new Texture2D(1, 1);
+            var foggy = Weather("Fog", WeatherTime.UnistormWeather.Foggy, 6, 3, 3);
+            ReflectionProbeMapper mapper = null;
+            Engine.Build(() =>
+            {
+                mapper = Host.Scenes.Make("Probe").AddComponent<ReflectionProbeMapper>();
+                mapper.Intensity = 1.5f;
+                mapper.WeatherProbeTextures = new[]
+                {
+                    new WeatherProbeTextures { Weather = _sunny, Texture = sunny }, new WeatherProbeTextures { Weather = foggy, Texture = fog },
+                    new WeatherProbeTextures { Weather = _storm },
+                };
+            });
+            var probe = mapper.CurrentReflectionProbe;
+            Assert.Equal(UnityEngine.Rendering.ReflectionProbeMode.Custom, probe.mode);
+            Assert.Equal(1.5f, probe.intensity);
+            mapper.SwitchWeather(foggy);
+            Assert.Same(fog, probe.customBakedTexture);
+            mapper.SwitchWeather(_storm); // no texture of its own: the last one stays
+            Assert.Same(fog, probe.customBakedTexture);
+            mapper.SwitchWeather(Weather("Snow", WeatherTime.UnistormWeather.Foggy, 6, 3, 3)); // unknown: the first entry's
+            Assert.Same(sunny, probe.customBakedTexture);
+        }
+
+        [Theory]
+        [InlineData(true, false, true)]
+        [InlineData(false, false, false)]
+        [InlineData(true, true, false)]
+        public void WeatherObjectsFollowTheStoryFlags(bool hasKey, bool burnt, bool shown)
+        {
+            GameObject child = null;
+            BuildWorld(() =>
+            {
+                child = ShownFor("Shed", InsideCheck.Ignore, _sunny);
+                var e = child.transform.parent.GetComponent<EnableForWeather>();
+                e.RequireManuscriptFlags = new[] { "HasKey" };
+                e.BlockForManuscriptFlags = new[] { "Burnt" };
+            });
+            Manuscriptor.SetFlag("HasKey", hasKey);
+            Manuscriptor.SetFlag("Burnt", burnt);
+            Manuscriptor.SetCurrentWeather(_sunny);
+            Assert.Equal(shown, child.activeSelf);
+        }
+
+        [Fact]
+        public void OverlappingLightZonesKeepThePlayerInsideUntilTheLastIsLeft()
+        {
+            GameObject player = null;
+            InsideLightZone hall = null;
+            BuildWorld(() =>
+            {
+                foreach (var x in new[] { 0f, 8f })
+                {
+                    var zone = Host.Scenes.Make("Room").AddComponent<InsideLightZone>();
+                    zone.transform.position = new Vector3(x, 0, 0);
+                    zone.GetComponent<BoxCollider>().size = Vector3.one * 10;
+                    zone.GetComponent<BoxCollider>().isTrigger = true;
+                    hall = zone;
+                }
+                player = PlayerBody(new Vector3(4, 0, 0));
+            });
+            Assert.True(InsideLightZone.IsInside);
+            MoveTo(player, new Vector3(-2, 0, 0)); // out of the hall, still in the first room
+            Assert.True(InsideLightZone.IsInside);
+            MoveTo(player, new Vector3(4, 0, 0));
+            hall.gameObject.SetActive(false); // a zone switched off while holding the player lets go of it
+            MoveTo(player, new Vector3(-20, 0, 0));
+            Assert.False(InsideLightZone.IsInside);
+            Assert.Equal(_sunny.OutsideFogDistance, VolumetricFog.TargetDistance);
+        }
+}
 }
