@@ -203,6 +203,7 @@ namespace UnityEngine
         {
             foreach (var c in allCameras) if (c && c.enabled) c.Render();
         }
+
         public bool RenderToCubemap(RenderTexture cubemap, int faceMask = 63)
         {
             var target = targetTexture;
