@@ -1,0 +1,190 @@
+// The base of the save, sound, options and input tests: the game scene's objects as its scene file would hold
+// them (the save game manager, the manuscript runner with a chapter, the scene loader, the save icon, the sound
+// engine), a garden scene with saveable props, and a main-menu button that starts or continues the game.
+using System.Reflection;
+using Director;
+using Director.Manuscript;
+using Director.Manuscript.Actions;
+using Director.Manuscript.Events;
+using Game.Options;
+using SaveGame;
+using SaveGame.HelperComponents;
+using Sound;
+using UI;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using World;
+using static Host.Scenes;
+
+namespace Game.Tests.SaveSoundOptionsInput
+{
+    public abstract class GameWorldTest : EngineTest
+    {
+        protected readonly ManuscriptData Chapter = ScriptableObject.CreateInstance<ManuscriptData>();
+        protected readonly AudioMixer Mixer = new AudioMixer();
+
+        protected GameWorldTest()
+        {
+            // What a fresh program start has: no save in memory, no chapter asked for, no scenes streamed in.
+            SaveGameManager.ClearSave();
+            SceneLoader.ResetLoadedScenes();
+            Manuscriptor.OverrideStartChapterName = null;
+            Manuscriptor.WasLoaded = false;
+            Manuscriptor.RunStartNode = true;
+            AudioManager.Mute = false;
+            Chapter.name = "Chapter1";
+            Node<StartManuscriptNode>();
+        }
+
+        protected T Node<T>(ManuscriptNode after = null) where T : ManuscriptNode
+        {
+            var node = ScriptableObject.CreateInstance<T>();
+            Chapter.Nodes.Add(node);
+            if (after != null)
+            {
+                var link = ScriptableObject.CreateInstance<ManuscriptNodeConnection>();
+                link.Input = after;
+                link.Output = node;
+                Chapter.NodeConnections.Add(link);
+            }
+            return node;
+        }
+
+        protected ManuscriptNode StartNode => Chapter.Nodes[0];
+
+        protected OnSceneSelectNode OnEvent(string name)
+        {
+            var node = Node<OnSceneSelectNode>();
+            node.EventName = name;
+            return node;
+        }
+
+        /// <summary>Sets a serialized private field, as the scene file does.</summary>
+        protected static void Serialized(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+        protected static GameObject Saveable(string guid, string name, Transform parent = null, params System.Type[] components)
+        {
+            var g = Make(name, parent, typeof(Saveable));
+            g.GetComponent<Saveable>().Guid = guid;
+            foreach (var c in components) g.AddComponent(c);
+            return g;
+        }
+
+        protected void RegisterScenes()
+        {
+            Engine.RegisterScene("mainScene", MainScene);
+            Engine.RegisterScene("garden", Garden);
+            Engine.RegisterScene("soundEngines", SoundEngines);
+        }
+
+        /// <summary>The game scene: save game manager (with the persistent prefabs it can bring back), manuscript runner, scene loader, save icon.</summary>
+        protected virtual void MainScene()
+        {
+            var prefabs = Make("Prefabs");
+            prefabs.SetActive(false);
+            var lantern = Make("Lantern", prefabs.transform, typeof(PersitantGameObject)).GetComponent<PersitantGameObject>();
+            lantern._prefabId = "Lantern";
+            Make("SaveGameManager").AddComponent<SaveGameManager>().PersistantObjects = new[] { lantern };
+
+            var weather = ScriptableObject.CreateInstance<WeatherTime>();
+            weather.name = "Sunny";
+            var director = Make("Manuscriptor");
+            var manuscriptor = director.AddComponent<Manuscriptor>();
+            manuscriptor.PlayerCamera = Make("PlayerCamera").transform;
+            Serialized(manuscriptor, "_manuscriptHandler", new ManuscriptHandler
+            {
+                _manuscripts = new[] { Chapter }, _allWeatherTimes = new WeatherTime[0], StartWeather = weather
+            });
+            director.AddComponent<Saveable>().Guid = "Manuscriptor";
+            Saveable("SceneLoader", "SceneLoader", null, typeof(SceneLoader));
+
+            var icon = Make("SaveIcon").AddComponent<Animation>();
+            icon.playAutomatically = false;
+            icon.clip = new AnimationClip { name = "Spin", length = 100 };
+            icon.gameObject.AddComponent<SaveIconImage>();
+        }
+
+        /// <summary>A level scene: a crate that keeps its place, and a lantern that becomes persistent when it first shows up.</summary>
+        protected virtual void Garden()
+        {
+            Saveable("crate", "Crate", null, typeof(SaveableLocalTransform)).transform.position = new Vector3(1, 0, 1);
+            var lantern = Saveable("lantern", "Lantern", null, typeof(PersitantGameObject));
+            lantern.GetComponent<PersitantGameObject>()._prefabId = "Lantern";
+            lantern.transform.position = new Vector3(5, 0, 5);
+
+            var door = Saveable("door", "Door", null, typeof(Animation), typeof(SaveableAnimation));
+            door.GetComponent<Saveable>().RegisterOn = SaveGame.Saveable.RegisterEvent.Start;
+            var open = new AnimationClip { name = "Open", length = 10 };
+            door.GetComponent<Animation>().playAutomatically = false;
+            door.GetComponent<Animation>().clip = open;
+            door.GetComponent<SaveableAnimation>().Animations = new[] { open };
+
+            var gate = Saveable("gate", "Gate", null, typeof(Animator), typeof(SaveableAnimatorLayer));
+            gate.GetComponent<Saveable>().RegisterOn = SaveGame.Saveable.RegisterEvent.Start;
+            gate.GetComponent<Animator>().SetStateLength("Closing", 4);
+
+            var fire = Saveable("fire", "Fire", null, typeof(ParticleSystem), typeof(SaveableParticleSystem));
+            var sparks = Make("Sparks", fire.transform).AddComponent<ParticleSystem>();
+            fire.GetComponent<SaveableParticleSystem>().ChildParticleSystems = new[] { sparks };
+            foreach (var system in fire.GetComponentsInChildren<ParticleSystem>())
+            {
+                var main = system.main;
+                main.playOnAwake = false;
+            }
+        }
+
+        /// <summary>The sound engine and the options that set its mixer, sharing one mixer asset.</summary>
+        protected void SoundEngines()
+        {
+            Make("AudioManager").AddComponent<AudioManager>().MasterMixer = Mixer;
+            Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));
+            Make("OptionsManager").AddComponent<OptionsManager>().MasterVolumeMixer = Mixer;
+        }
+
+        /// <summary>A main-menu chapter button as the menu scene holds it: clicking it starts loading the game.</summary>
+        protected Button MenuButton(MainMenuOpenChapter.SceneToLoad load, ManuscriptData chapter = null, GameLoader.Chapter saved = GameLoader.Chapter.None)
+        {
+            Button button = null;
+            Engine.Build(() =>
+            {
+                var menu = Make("MainMenu");
+                var open = Make("Chapter", menu.transform, typeof(Button)).AddComponent<MainMenuOpenChapter>();
+                open.MainMenu = menu;
+                open.LoadScene = load;
+                open.Chapter = chapter;
+                open.LoadChapter = saved;
+                button = open.GetComponent<Button>();
+                button.onClick.AddListener(open.OnChapterClicked);
+            });
+            return button;
+        }
+
+        protected void NewGame()
+        {
+            RegisterScenes();
+            MenuButton(MainMenuOpenChapter.SceneToLoad.Garden, Chapter).onClick.Invoke();
+            Run(1f);
+        }
+
+        protected void Continue(GameLoader.Chapter saved = GameLoader.Chapter.None)
+        {
+            RegisterScenes();
+            MenuButton(MainMenuOpenChapter.SceneToLoad.LoadFromDisk, null, saved).onClick.Invoke();
+            Run(1f);
+        }
+
+        /// <summary>Runs frames until the save's worker thread has written the file (it takes real time, not frames).</summary>
+        protected static void WaitForSave()
+        {
+            var manager = Object.FindObjectOfType<SaveGameManager>();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            do Engine.Frame(); while (manager.IsSaving && watch.ElapsedMilliseconds < 10000);
+        }
+
+        protected static Transform Find(string path) => GameObject.Find(path)?.transform;
+
+        protected string SaveFile => System.IO.Path.Combine(DataPath, "save.json");
+    }
+}
