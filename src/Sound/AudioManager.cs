@@ -225,12 +225,11 @@ namespace Sound
 		{
 			if(fadeTime >= 0.01f)
 			{
-				// Any fade at or above 0.01 runs at a fixed rate of 1 linear unit per second,
-				// whatever fadeTime is given.
-				Instance.StartCoroutine(Instance.FadeVolume(SoundEffectsVolumeName, targetSFXVolume, 1f));
+				// A fade at or above 0.01 s moves 1 linear unit per fadeTime.
+				Instance.StartCoroutine(Instance.FadeVolume(SoundEffectsVolumeName, targetSFXVolume, 1f / fadeTime));
 				if(setDialog)
 				{
-					Instance.StartCoroutine(Instance.FadeVolume(DialogVolumeName, targetDialogVolume, 1f));
+					Instance.StartCoroutine(Instance.FadeVolume(DialogVolumeName, targetDialogVolume, 1f / fadeTime));
 				}
 			}
 			else

@@ -183,6 +183,38 @@ namespace Game.Tests.SaveSoundOptionsInput
             do Engine.Frame(); while (manager.IsSaving && watch.ElapsedMilliseconds < 10000);
         }
 
+        /// <summary>The player as the trigger volumes see it: a tagged capsule with a kinematic body.</summary>
+        protected static Transform Player()
+        {
+            var player = Make("Player", null, typeof(CapsuleCollider));
+            player.tag = "Player";
+            var body = player.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            body.useGravity = false;
+            return player.transform;
+        }
+
+        /// <summary>A trigger volume of the given size at the given place, with the components named.</summary>
+        protected static GameObject Volume(string name, Vector3 position, float size, params System.Type[] components)
+        {
+            var g = Make(name, null, components);
+            var box = g.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = Vector3.one * size;
+            g.transform.position = position;
+            return g;
+        }
+
+        protected static Fabric.PlayingEvent Playing(string eventName, GameObject on = null) =>
+            System.Linq.Enumerable.SingleOrDefault(Fabric.EventManager.Instance.Playing,
+                p => p.Name == eventName && (on == null || ReferenceEquals(p.GameObject, on)));
+
+        protected float MixerLinear(string parameter)
+        {
+            Mixer.GetFloat(parameter, out var db);
+            return OptionsManager.ConvertDecibelToLinear(db);
+        }
+
         protected static Transform Find(string path) => GameObject.Find(path)?.transform;
 
         protected string SaveFile => System.IO.Path.Combine(DataPath, "save.json");

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Sound
     /// Singleton on the "/MusicManager" object of the sound scene. It plays one music theme at a time
     /// as a Fabric event (the theme's name, with its level as the parameter) on its own game object,
     /// and keeps the music zones: the last one entered chooses the music, unless a manuscript has
-    /// taken over the music with IgnoreMusicZones. Nothing in these scripts enters a zone yet.
+    /// taken over the music with IgnoreMusicZones. MusicZone triggers enter and leave the zones.
     /// </summary>
     public class MusicManager : MonoBehaviour
     {
@@ -81,6 +81,39 @@ namespace Assets.Scripts.Sound
             }
             var zone = Instance._zones[Instance._zones.Count - 1];
             PlayMusic(zone.ThemeName, zone.Level, false, 0f, true, 3f);
+        }
+
+        /// <summary>
+        /// The player entered a zone: its theme plays at its level, unless zones are ignored.
+        /// </summary>
+        public static void EnterZone(string themeName, int level)
+        {
+            if (Instance == null)
+            {
+                return;
+            }
+            Instance._zones.Add(new MusicZone { ThemeName = themeName, Level = level });
+            if (!Instance.IgnoreMusicZones)
+            {
+                ResetToZone();
+            }
+        }
+
+        /// <summary>
+        /// The player left a zone: the music goes back to the zone entered before it, if any.
+        /// </summary>
+        public static void ExitZone(string themeName)
+        {
+            int index = Instance == null ? -1 : Instance._zones.FindLastIndex(z => z.ThemeName == themeName);
+            if (index < 0)
+            {
+                return;
+            }
+            Instance._zones.RemoveAt(index);
+            if (!Instance.IgnoreMusicZones)
+            {
+                ResetToZone();
+            }
         }
 
         /// <summary>
