@@ -33,6 +33,8 @@ namespace Game.Tests.SaveSoundOptionsInput
             Manuscriptor.WasLoaded = false;
             Manuscriptor.RunStartNode = true;
             AudioManager.Mute = false;
+            foreach (DialogSpeaker speaker in System.Enum.GetValues(typeof(DialogSpeaker))) DialogManager.StopDialog(speaker);
+            DialogManager.UnPauseDialog();
             Chapter.name = "Chapter1";
             Node<StartManuscriptNode>();
         }
