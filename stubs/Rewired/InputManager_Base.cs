@@ -1,6 +1,6 @@
 // Stand-in for Rewired's InputManager_Base (Guavaman Enterprises): the MonoBehaviour that a scene holds to start
-// Rewired. On Awake it asks the derived class for the platform and the external tools and marks ReInput ready;
-// on destroy ReInput is no longer ready.
+// Rewired. On Awake it asks the derived class for the platform and the external tools, loads the saved user data
+// (the bindings that userDataStore.Save wrote) and marks ReInput ready; on destroy ReInput is no longer ready.
 using UnityEngine;
 
 namespace Rewired
@@ -21,6 +21,7 @@ namespace Rewired
         {
             DetectPlatform();
             _externalTools = GetExternalTools();
+            ReInput.userDataStore.Load();
             ReInput.isReady = true;
         }
 
