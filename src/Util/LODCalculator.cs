@@ -81,7 +81,7 @@ namespace Util
 
         private static Rect[][] ShowAllLODS(Vector3 startPosition)
         {
-            return new[] {new[] {new Rect(startPosition - Vector3.one*5000, Vector2.one*10000)}};
+            return new[] {new[] {new Rect(startPosition.XZ() - Vector2.one*5000, Vector2.one*10000)}};
         }
     }
 }
