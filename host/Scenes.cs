@@ -62,7 +62,7 @@ namespace Host
 
         static void SoundEngines()
         {
-            Make("AudioManager", null, typeof(AudioManager));
+            Make("AudioManager").AddComponent<AudioManager>().MasterMixer = new AudioMixer();
             Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));
         }
 

@@ -325,6 +325,28 @@ namespace UnityEngine
             return g;
         }
 
+        // Unity's serializer never leaves a serialized field of the game's scripts null: strings are empty, arrays
+        // and lists are empty, and [Serializable] classes get an instance (down to a depth limit).
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            for (var t = o.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.GetValue(o) != null) continue;
+                    var type = f.FieldType;
+                    if (type == typeof(string)) f.SetValue(o, "");
+                    else if (type.IsArray) f.SetValue(o, Array.CreateInstance(type.GetElementType(), 0));
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(type));
+                    else if (depth < 7 && type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type)
+                             && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var value = Activator.CreateInstance(type);
+                        InitSerialized(value, depth + 1);
+                        f.SetValue(o, value);
+                    }
+                }
+        }
+
         // Copies the serialized fields as Unity does: public or [SerializeField], not [NonSerialized]; references
         // into the cloned tree point at the clones; [Serializable] classes, arrays and lists are copied deep.
         static void CopyFields(object from, object to, Type type, Type stop, Dictionary<object, object> map, int depth = 0)

@@ -53,6 +53,7 @@ namespace UnityEngine
                 foreach (var t in new[] { r.m_Type0, r.m_Type1 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(c);
             Attach(c);
             Engine.Added(c);
             return c;

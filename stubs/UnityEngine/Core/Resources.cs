@@ -56,6 +56,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var o = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(o);
             Engine.Call(o, "Awake");
             Engine.Call(o, "OnEnable");
             return o;
