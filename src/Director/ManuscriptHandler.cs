@@ -290,9 +290,6 @@ namespace Director
 		{
 			var s = saveData.GetString("Manuscriptor_ManuscriptFlagNames", string.Empty).Split(';');
 			Flags.Clear();
-			// With no saved flag names, the load event and weather are not restored either.
-			if (s[0].Length == 0)
-				return;
 			foreach (var f in s)
 			{
 				// The trailing ';' leaves a final empty entry, which is skipped.

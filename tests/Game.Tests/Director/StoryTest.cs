@@ -1,0 +1,57 @@
+// The base of the story tests: a fresh engine, the story's static state cleared, and the /Director of "mainScene"
+// built from the host's builder with the chapters a test makes.
+using Director;
+using Director.Manuscript;
+using Director.Manuscript.Actions;
+using Game;
+using Host;
+using SaveGame;
+using UnityEngine;
+using World;
+
+namespace Game.Tests.Director
+{
+    public abstract class StoryTest : EngineTest
+    {
+        protected StoryTest()
+        {
+            Manuscriptor.OverrideStartChapterName = null;
+            Manuscriptor.RunStartNode = true;
+            Manuscriptor.WasLoaded = false;
+            ToggableGameObject.Clear();
+            SceneLoader.ResetLoadedScenes();
+            SaveGameManager.ClearSave();
+        }
+
+        /// <summary>Builds the save manager, a camera and the /Director with these chapters; runs one frame.</summary>
+        protected static Manuscriptor Story(ManuscriptData[] chapters, WeatherTime[] weathers = null)
+        {
+            Engine.Build(() =>
+            {
+                Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
+                Scenes.Director(Scenes.Make("Camera", null, typeof(Camera)).transform, chapters, weathers);
+            });
+            Engine.Frame();
+            return Manuscriptor.Instance;
+        }
+
+        protected static Manuscriptor Story(params ManuscriptData[] chapters) => Story(chapters, null);
+
+        /// <summary>Runs frames until the condition holds (the save game writes its file on a worker thread).</summary>
+        protected static void WaitFor(System.Func<bool> done)
+        {
+            var until = System.DateTime.Now.AddSeconds(5);
+            while (!done() && System.DateTime.Now < until)
+            {
+                Engine.Frame();
+                System.Threading.Thread.Sleep(2);
+            }
+            Xunit.Assert.True(done());
+        }
+
+        protected static SetFlagsNode SetFlag(string flag, bool value = true) =>
+            Scenes.Node<SetFlagsNode>(n => n.SetFlagNodes.Add(new SetFlagInfo { Flag = flag, Set = value }));
+
+        protected static T Node<T>(System.Action<T> set = null) where T : ManuscriptNode => Scenes.Node(set);
+    }
+}
