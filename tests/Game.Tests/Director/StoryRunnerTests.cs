@@ -14,26 +14,6 @@ namespace Game.Tests.Director
 {
     public class StoryRunnerTests : StoryTest
     {
-        /// <summary>A collider named and tagged Player, with a body so that triggers see it.</summary>
-        static GameObject Walker(Vector3 at)
-        {
-            var player = Scenes.Make("Player", null, typeof(CapsuleCollider));
-            player.tag = "Player";
-            var body = player.AddComponent<Rigidbody>();
-            body.isKinematic = true;
-            player.transform.position = at;
-            return player;
-        }
-
-        static GameObject Zone<T>(Vector3 at) where T : Component
-        {
-            var zone = Scenes.Make("Zone", null, typeof(BoxCollider));
-            zone.GetComponent<BoxCollider>().isTrigger = true;
-            zone.transform.position = at;
-            zone.AddComponent<T>();
-            return zone;
-        }
-
         [Fact]
         public void FirstChapterRunsItsStartNodeAndFollowsConnectionsEachFrame()
         {
@@ -57,7 +37,7 @@ namespace Game.Tests.Director
         {
             var start = Node<StartManuscriptNode>();
             var two = Scenes.Chapter("Two").Connect(start, Node<RunEventNode>(n => n.EventName = "Count"))
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Count"), Node<DelayNode>(n => n.Delay = 0));
+                .Connect(On("Count"), Node<DelayNode>(n => n.Delay = 0));
             GameLoader.LoadLevel(MainMenuOpenChapter.SceneToLoad.All, two);
             Story(Scenes.Chapter("One", SetFlag("One")), two);
 
@@ -83,9 +63,9 @@ namespace Game.Tests.Director
         public void TriggerZoneRunsTheNamedEventForItsTagOnce()
         {
             var chapter = Scenes.Chapter("One")
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Door"), Node<RunEventNode>(n => { n.EventName = "<Override>"; n.OverrideName = "Hall"; }))
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Hall"), SetFlag("Hall"))
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Hall"), SetFlag("Hall2"));
+                .Connect(On("Door"), Node<RunEventNode>(n => { n.EventName = "<Override>"; n.OverrideName = "Hall"; }))
+                .Connect(On("Hall"), SetFlag("Hall"))
+                .Connect(On("Hall"), SetFlag("Hall2"));
             Story(chapter);
             GameObject zone = null, other = null;
             Engine.Build(() =>
@@ -116,10 +96,10 @@ namespace Game.Tests.Director
         {
             var one = Scenes.Chapter("One")
                 .Connect(Node<StartManuscriptNode>(), Node<DelayNode>(n => n.Delay = 10))
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Leave"), Node<SetManuscriptNode>(n => { n.ManuscriptName = "Three"; n.TriggerEventAfterSet = "Arrive"; }));
+                .Connect(On("Leave"), Node<SetManuscriptNode>(n => { n.ManuscriptName = "Three"; n.TriggerEventAfterSet = "Arrive"; }));
             var two = Scenes.Chapter("Two").Connect(Node<StartManuscriptNode>(), SetFlag("TwoStart"))
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Leave"), SetFlag("LeftTwo"));
-            var three = Scenes.Chapter("Three").Connect(Node<OnSceneSelectNode>(n => n.EventName = "Arrive"), SetFlag("Arrived"));
+                .Connect(On("Leave"), SetFlag("LeftTwo"));
+            var three = Scenes.Chapter("Three").Connect(On("Arrive"), SetFlag("Arrived"));
             Story(one, two, three);
             Engine.Build(() =>
             {
@@ -147,7 +127,7 @@ namespace Game.Tests.Director
             var match = Node<MatchFlagsNode>(n => n.CheckFlagNodes.AddRange(new[] { new SetFlagInfo { Flag = "Key" }, new SetFlagInfo { Flag = "Locked", Set = false }, new SetFlagInfo() }));
             var once = Node<RunOnce>(n => n.Flag = "Opened");
             var chapter = Scenes.Chapter("One")
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Try"), match)
+                .Connect(On("Try"), match)
                 .Connect(match, SetFlag("Denied"), 1)
                 .Connect(match, once)
                 .Connect(once, Node<SetFlagsNode>(n => n.SetFlagNodes.AddRange(new[] { new SetFlagInfo { Flag = "Count" }, new SetFlagInfo { Flag = "Denied", Set = false } })))
@@ -189,8 +169,8 @@ namespace Game.Tests.Director
                 .Connect(start, withFlag ? SetFlag("A") : SetFlag(""))
                 .Connect(start, weather)
                 .Connect(weather, Node<AutoSaveNode>(n => n.EventToRun = "Resumed"))
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Resumed"), SetFlag("Resumed"))
-                .Connect(Node<OnSceneSelectNode>(n => n.EventName = "Reload"), Node<LoadGameStateFromDiskNode>());
+                .Connect(On("Resumed"), SetFlag("Resumed"))
+                .Connect(On("Reload"), Node<LoadGameStateFromDiskNode>());
             var weathers = new[] { Scenes.Weather("Day", 12, World.WeatherTime.UnistormWeather.Sunny), rain };
             Engine.RegisterScene("mainScene", () =>
             {

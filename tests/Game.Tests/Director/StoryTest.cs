@@ -3,6 +3,7 @@
 using Director;
 using Director.Manuscript;
 using Director.Manuscript.Actions;
+using Director.Manuscript.Events;
 using Game;
 using Host;
 using SaveGame;
@@ -29,6 +30,7 @@ namespace Game.Tests.Director
             Engine.Build(() =>
             {
                 Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
+                Scenes.Make("SaveIcon", null, typeof(Animation), typeof(UI.SaveIconImage));
                 Scenes.Director(Scenes.Make("Camera", null, typeof(Camera)).transform, chapters, weathers);
             });
             Engine.Frame();
@@ -48,6 +50,28 @@ namespace Game.Tests.Director
             }
             Xunit.Assert.True(done());
         }
+
+        /// <summary>A collider named and tagged Player, with a body so that triggers see it.</summary>
+        protected static GameObject Walker(Vector3 at)
+        {
+            var player = Scenes.Make("Player", null, typeof(CapsuleCollider));
+            player.tag = "Player";
+            var body = player.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            player.transform.position = at;
+            return player;
+        }
+
+        protected static GameObject Zone<T>(Vector3 at) where T : Component
+        {
+            var zone = Scenes.Make("Zone", null, typeof(BoxCollider));
+            zone.GetComponent<BoxCollider>().isTrigger = true;
+            zone.transform.position = at;
+            zone.AddComponent<T>();
+            return zone;
+        }
+
+        protected static OnSceneSelectNode On(string eventName) => Scenes.Node<OnSceneSelectNode>(n => n.EventName = eventName);
 
         protected static SetFlagsNode SetFlag(string flag, bool value = true) =>
             Scenes.Node<SetFlagsNode>(n => n.SetFlagNodes.Add(new SetFlagInfo { Flag = flag, Set = value }));
