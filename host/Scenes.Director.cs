@@ -1,15 +1,17 @@
 // What "mainScene" holds for the story: the /Director object (the Manuscriptor with its chapters and weathers, the
-// scene loader and the Saveable that hands their state to the save game), the /UniStorm weather object, and the
-// platform overlay. A chapter is an asset that the node editor makes: its nodes and the connections from a node's
+// scene loader and the Saveable that hands their state to the save game), the /UniStorm weather object, the
+// platform overlay and the developers' chapter selector. A chapter is an asset that the node editor makes: its nodes and the connections from a node's
 // output to the node it starts; Chapter, Node and Connect build one in code as the asset would hold it.
 using System;
 using System.Reflection;
 using Director;
 using Director.Achievements;
+using Director.Journal;
 using Director.Manuscript;
 using Director.Manuscript.Events;
 using Rendering;
 using SaveGame;
+using TMPro;
 using UnityEngine;
 using World;
 
@@ -18,7 +20,7 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>
-        /// Builds /UniStorm, /Director and /OverlayManager (call it inside a scene builder or Engine.Build, after the
+        /// Builds /UniStorm, /Director, /OverlayManager and /DeveloperOverlay (call it inside a scene builder or Engine.Build, after the
         /// SaveGameManager). The camera is the player's: the Manuscriptor turns it on, and the weather's image effects
         /// live on it. With no chapters given, the game's first chapter stands in; the first weather is the start one.
         /// </summary>
@@ -36,6 +38,7 @@ namespace Host
             director.AddComponent<SceneLoader>();
             director.AddComponent<Saveable>().Guid = "Director";
             Make("OverlayManager", null, typeof(OverlayManager));
+            Make("DeveloperOverlay", null, typeof(TextMeshProUGUI), typeof(SubChaptorSelector));
             return director;
         }
 

@@ -1,6 +1,8 @@
-// Stand-in for the GOG Galaxy SDK's C# API (GOG sp. z o.o.): Init works in-process, but there is no Galaxy client,
-// so SignIn never succeeds: ProcessData tells the registered auth listeners that the connection failed, and
-// achievements are kept in memory only. Nothing throws after Shutdown (the game shuts down from a finalizer).
+// Stand-in for the GOG Galaxy SDK's C# API (GOG sp. z o.o.): Init works in-process; a Galaxy client runs only when
+// the host or a test says so (GalaxyInstance.ClientRunning, false by default): then ProcessData signs in and tells the
+// auth listeners, else it tells them that the connection failed. Overlay changes that the client raises
+// (PostOverlayVisibility) reach the overlay listeners in ProcessData. Achievements are kept in memory only. Nothing
+// throws after Shutdown (the game shuts down from a finalizer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,9 +55,9 @@ namespace Galaxy.Api
 
     public sealed class IUser
     {
-        internal bool signInPending;
+        internal bool signInPending, signedIn;
         public void SignIn(bool requireOnline = false) => signInPending = true;
-        public bool SignedIn() => false;
+        public bool SignedIn() => signedIn;
     }
 
     public sealed class IStats
@@ -78,6 +80,14 @@ namespace Galaxy.Api
         static IUser _user = new IUser();
         static IStats _stats = new IStats();
         static bool _initialized;
+        static readonly List<bool> _overlay = new List<bool>();
+        static GalaxyInstance() => UnityEngine.Engine.Resetting += () => { ClientRunning = false; Shutdown(false); };
+
+        /// <summary>Whether a Galaxy client is running (the host's or a test's state).</summary>
+        public static bool ClientRunning { get; set; }
+
+        /// <summary>Raises an overlay change from the client (the host's or a test's event); ProcessData delivers it.</summary>
+        public static void PostOverlayVisibility(bool visible) { lock (_overlay) _overlay.Add(visible); }
 
         public static void Init(InitParams initParams)
         {
@@ -91,15 +101,23 @@ namespace Galaxy.Api
 
         public static void ProcessData()
         {
-            if (!_initialized || !_user.signInPending) return;
+            if (!_initialized) return;
+            bool[] overlay;
+            lock (_overlay) { overlay = _overlay.ToArray(); _overlay.Clear(); }
+            foreach (var visible in overlay)
+                foreach (var listener in _registrar.Of<IOverlayVisibilityChangeListener>(ListenerType.OVERLAY_VISIBILITY_CHANGE)) listener.OnOverlayVisibilityChanged(visible);
+            if (!_user.signInPending) return;
             _user.signInPending = false;
-            foreach (var listener in _registrar.Of<IAuthListener>(ListenerType.AUTH)) listener.OnAuthFailure(FailureReason.FAILURE_REASON_CONNECTION_FAILURE);
+            _user.signedIn = ClientRunning;
+            foreach (var listener in _registrar.Of<IAuthListener>(ListenerType.AUTH))
+                if (ClientRunning) listener.OnAuthSuccess(); else listener.OnAuthFailure(FailureReason.FAILURE_REASON_CONNECTION_FAILURE);
         }
 
         public static void Shutdown(bool unloadModule)
         {
             _initialized = false;
             _registrar.Clear();
+            lock (_overlay) _overlay.Clear();
             _user = new IUser();
             _stats = new IStats();
         }

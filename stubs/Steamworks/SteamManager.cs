@@ -1,8 +1,8 @@
 // Stand-in for SteamManager, the helper script that Steamworks.NET users copy into their project (global
-// namespace): it would start Steam; with no Steam client here it never is initialized.
+// namespace): it starts Steam, so it is initialized once SteamAPI.Init has succeeded.
 using UnityEngine;
 
 public class SteamManager : MonoBehaviour
 {
-    public static bool Initialized => false;
+    public static bool Initialized => Steamworks.SteamAPI.Initialized;
 }

@@ -11,6 +11,7 @@ namespace Director.Achievements
         private static SteamHandler Instance;
 
         private bool _gameWasPaused;
+        private Steamworks.Callback<Steamworks.GameOverlayActivated_t> _overlayCallback;
 
         public SteamHandler()
         {
@@ -29,8 +30,8 @@ namespace Director.Achievements
                 return;
             }
             // Registers for overlay open and close, which pauses and resumes the game the same way
-            // as for GOG.
-            Steamworks.Callback<Steamworks.GameOverlayActivated_t>.Create(OnGameOverlayActivated);
+            // as for GOG; kept in a field, since Steamworks.NET unregisters a collected callback.
+            _overlayCallback = Steamworks.Callback<Steamworks.GameOverlayActivated_t>.Create(OnGameOverlayActivated);
             // User stats are requested up front, since Steam ignores SetAchievement until they
             // have loaded.
             Steamworks.SteamUserStats.RequestUserStats(Steamworks.SteamUser.GetSteamID());

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => false;
+        /// <summary>True in a development build: false unless the host or a test says so.</summary>
+        public static bool isDebugBuild { get; set; }
         /// <summary>When false the log goes nowhere (tests may quiet it).</summary>
         public static bool Enabled = true;
         static void Write(string kind, object message)
