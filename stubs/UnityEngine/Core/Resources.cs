@@ -36,7 +36,7 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object =>
-            _registered.Values.OfType<T>().Concat(Engine.All().SelectMany(g => g.components).OfType<T>()).Distinct().ToArray();
+            _registered.Values.OfType<T>().Concat(Engine.All().SelectMany(g => g.components.Prepend<Object>(g)).OfType<T>()).Distinct().ToArray();
 
         public static void UnloadAsset(Object asset) { }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }

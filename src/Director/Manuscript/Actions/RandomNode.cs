@@ -14,7 +14,7 @@ namespace Director.Manuscript.Actions
 
         public bool PreventTwoInARow;
 
-        int _activeOutput = 0;
+        int _activeOutput = -1;
 
         public override Vector2 NodeDrawSize
         {
