@@ -1,0 +1,147 @@
+// The nodes that act on the player, and the click that runs an event. The player's scene builder is not merged yet:
+// the player here is the least these need (body, capsule, Waist, Camera, PlayerMovement with its movement states,
+// crosshair, flashlight), beside a /UI whose GUIWindowHandler only answers HasWindowOpen.
+using Characters.Player;
+using Characters.Player.MovementState;
+using Director;
+using Director.Manuscript.Actions;
+using Fabric;
+using Host;
+using Sound;
+using UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Director
+{
+    public class PlayerNodeTests : StoryTest
+    {
+        static GameObject Player()
+        {
+            var ui = Scenes.Make("UI").AddComponent<GUIWindowHandler>();
+            ui.enabled = false;
+            GUIWindowHandler.Instance = ui;
+            Scenes.Make("InputManager", null, typeof(Util.InputManager));
+            Scenes.Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
+            Scenes.Make("LRInput", null, typeof(LRInput));
+            var player = Scenes.Make("Player", null, typeof(Rigidbody), typeof(CapsuleCollider));
+            player.tag = "Player";
+            player.GetComponent<Rigidbody>().useGravity = false;
+            var camera = Scenes.Make("Camera", Scenes.Make("Waist", player.transform).transform, typeof(Camera));
+            var light = Scenes.Make("FlashLight", camera.transform, typeof(Light));
+            light.AddComponent<FlashLight>().ConeCollider = light.AddComponent<BoxCollider>();
+            player.AddComponent<PlayerMovement>()._playerCamera = new PlayerCamera
+            {
+                PlayerFPSMovement = new PlayerFPSMovement { Sprint = new PlayerSprint(), Crouch = new PlayerCrouch() },
+                PlayerBalanceMovement = new PlayerBalanceMovement(), PlayerCutsceneMovement = new PlayerCutsceneMovement(),
+                PlayerCrawlMovement = new PlayerCrawlMovement(), PlayerShootMovement = new PlayerShootMovement(),
+                PlayerLadderMovement = new PlayerLadderMovement(), PlayerScreenshotMovement = new PlayerScreenshotMovement(),
+                PlayerInMenuState = new PlayerInMenuState(),
+            };
+            var aim = Scenes.Make("AimIcon", Scenes.Make("Canvas", ui.transform, typeof(Canvas)).transform, typeof(Image));
+            aim.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+            player.AddComponent<PlayerCrosshair>().AimIcon = aim;
+            return player;
+        }
+
+        [Fact]
+        public void PlayerNodesTeleportPlaceAndControlThePlayer()
+        {
+            var teleport = Node<TeleportPlayerNode>(n => n.DesitnationName = "/Spot");
+            var place = Node<SetPlayerTransformNode>(n => { n.TargetName = "/Mark"; n.MovementSpeed = 10; n.RotationSpeed = 720; n.SetCutsceneState = true; });
+            var chapter = Scenes.Chapter("One")
+                .Connect(On("Jump"), teleport).Connect(teleport, SetFlag("Teleported"))
+                .Connect(On("Walk"), place).Connect(place, SetFlag("Placed"), 1)
+                .Connect(On("Control"), Node<PauseInputNode>(n => n.Seconds = 0.5f))
+                .Connect(On("Control"), Node<ShowCrosshairNode>(n => n.Hide = true))
+                .Connect(On("Control"), Node<EnableFlashlight>(n => n.Enabled = true))
+                .Connect(On("Control"), Node<SetEnableNotebookNode>(n => n.Enable = true))
+                .Connect(On("Control"), Node<DropPickupablesNode>())
+                .Connect(On("Control"), Node<SoundEventNode>(n => n.SoundEvent = new SoundEvent { EventName = "Sfx/Thunder" }))
+                .Connect(On("Cut"), Node<SetPlayerMovementStateNode>(n => n.MovementState = PlayerMovementState.MovementState.Cutscene));
+            Story(chapter);
+            GameObject player = null, box = null;
+            Engine.Build(() =>
+            {
+                Scenes.Make("AudioManager", null, typeof(AudioManager));
+                player = Player();
+                Scenes.Make("Spot").transform.position = new Vector3(5, 0, 5);
+                var mark = Scenes.Make("Mark");
+                mark.transform.position = new Vector3(1, 0, 0);
+                mark.transform.rotation = Quaternion.Euler(0, 90, 0);
+                var help = Scenes.Make("HelpText").AddComponent<HelpTextScreen>();
+                help.TextParent = help.gameObject;
+                help.PickupablesInstructions = new System.Collections.Generic.List<HelpTextScreen.InstructionAndButton>();
+                box = Scenes.Make("Box", null, typeof(Rigidbody));
+                box.AddComponent<Pickupable>();
+            });
+            Engine.Frame();
+            var camera = PlayerCamera.Instance;
+
+            Manuscriptor.RunEvent("Jump");
+            Run(0.1f);
+            Assert.False(Manuscriptor.GetFlag("Teleported"));
+            Run(0.2f);
+            Assert.True(Manuscriptor.GetFlag("Teleported"));
+            Assert.Equal(new Vector3(5, 0, 5), player.transform.position);
+
+            Manuscriptor.RunEvent("Walk");
+            Run(0.1f);
+            Assert.Equal(PlayerMovementState.MovementState.Cutscene, camera.CurrentMovementState);
+            Run(1f);
+            Assert.True(Manuscriptor.GetFlag("Placed"));
+            Assert.True(Vector2.Distance(new Vector2(1, 0), new Vector2(player.transform.position.x, player.transform.position.z)) <= 0.1f);
+            Assert.Equal(90, GameObject.Find("Waist").transform.eulerAngles.y, 0);
+            Assert.Equal(PlayerMovementState.MovementState.FPS, camera.CurrentMovementState);
+
+            camera.DisableNotebook = camera.HasPickupable = true;
+            camera.Pickupable = box.GetComponent<Pickupable>();
+            Manuscriptor.RunEvent("Control");
+            Engine.Frame();
+            Assert.True(camera.PauseInput);
+            Assert.True(PlayerCrosshair.HideCrosshair);
+            Assert.True(player.GetComponentInChildren<FlashLight>().EnableFlashlight);
+            Assert.False(camera.DisableNotebook);
+            Assert.False(camera.HasPickupable);
+            Assert.True(box.GetComponent<Rigidbody>().useGravity);
+            Assert.Contains(EventManager.Instance.Playing, p => p.Name == "Sfx/Thunder" && p.GameObject == camera.Camera);
+            Run(0.6f);
+            Assert.False(camera.PauseInput);
+
+            Manuscriptor.RunEvent("Cut");
+            Run(0.1f);
+            Assert.Equal(PlayerMovementState.MovementState.Cutscene, camera.CurrentMovementState);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        /// <summary>The player aims at an object that runs an event on click and presses Interact with an empty hand;
+        /// set to trigger once, a second click does nothing.</summary>
+        [Fact]
+        public void ClickingAnObjectWithAnEmptyHandRunsItsEvent()
+        {
+            var chapter = Scenes.Chapter("One").Connect(On("Ring"), Node<RunOnce>(n => n.Flag = "Rung")).Connect(On("Ring"), SetFlag("RingCount"));
+            Story(chapter);
+            ManuscriptEventOnMouseClicked bell = null;
+            Engine.Build(() =>
+            {
+                Player();
+                var target = Scenes.Make("Bell", null, typeof(BoxCollider));
+                target.layer = 8;
+                target.transform.position = GameObject.Find("Camera").transform.position + Vector3.forward;
+                bell = target.AddComponent<ManuscriptEventOnMouseClicked>();
+                bell.TriggerEvent = "Ring";
+                bell.TriggerOnce = true;
+            });
+            Engine.Frame();
+            Assert.True(bell.CanInteract(null));
+            Rewired.ReInput.SetButton("Interact", true);
+            Engine.Frame();
+            Rewired.ReInput.SetButton("Interact", false);
+            Engine.Frame();
+            Assert.True(Manuscriptor.GetFlag("RingCount"));
+            Assert.False(bell.CanInteract(null));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
