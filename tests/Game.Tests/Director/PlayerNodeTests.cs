@@ -37,7 +37,7 @@ namespace Game.Tests.Director
                 PlayerBalanceMovement = new PlayerBalanceMovement(), PlayerCutsceneMovement = new PlayerCutsceneMovement(),
                 PlayerCrawlMovement = new PlayerCrawlMovement(), PlayerShootMovement = new PlayerShootMovement(),
                 PlayerLadderMovement = new PlayerLadderMovement(), PlayerScreenshotMovement = new PlayerScreenshotMovement(),
-                PlayerInMenuState = new PlayerInMenuState(),
+                PlayerInMenuState = new PlayerInMenuState(), PlayerPickupableCandleData = new PlayerPickupableCandleData(),
             };
             var aim = Scenes.Make("AimIcon", Scenes.Make("Canvas", ui.transform, typeof(Canvas)).transform, typeof(Image));
             aim.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
@@ -59,6 +59,8 @@ namespace Game.Tests.Director
                 .Connect(On("Control"), Node<SetEnableNotebookNode>(n => n.Enable = true))
                 .Connect(On("Control"), Node<DropPickupablesNode>())
                 .Connect(On("Control"), Node<SoundEventNode>(n => n.SoundEvent = new SoundEvent { EventName = "Sfx/Thunder" }))
+                .Connect(On("Lantern"), Node<ChangeLanternNode>(n => n.ChangeTo = ChangeLanternMode.Pickup))
+                .Connect(On("Drop"), Node<ChangeLanternNode>(n => n.ChangeTo = ChangeLanternMode.Drop))
                 .Connect(On("Cut"), Node<SetPlayerMovementStateNode>(n => n.MovementState = PlayerMovementState.MovementState.Cutscene));
             Story(chapter);
             GameObject player = null, box = null;
@@ -73,6 +75,10 @@ namespace Game.Tests.Director
                 var help = Scenes.Make("HelpText").AddComponent<HelpTextScreen>();
                 help.TextParent = help.gameObject;
                 help.PickupablesInstructions = new System.Collections.Generic.List<HelpTextScreen.InstructionAndButton>();
+                var lantern = Scenes.Make("Lantern").AddComponent<MireVia.PickupableCandle>();
+                lantern.ParentObject = lantern.gameObject;
+                lantern.FlameOld = Scenes.Make("Flame", lantern.transform, typeof(Light)).GetComponent<Light>();
+                lantern.Renderer = Scenes.Make("Mesh", lantern.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
                 box = Scenes.Make("Box", null, typeof(Rigidbody));
                 box.AddComponent<Pickupable>();
             });
@@ -108,6 +114,17 @@ namespace Game.Tests.Director
             Assert.Contains(EventManager.Instance.Playing, p => p.Name == "Sfx/Thunder" && p.GameObject == camera.Camera);
             Run(0.6f);
             Assert.False(camera.PauseInput);
+
+            Manuscriptor.RunEvent("Lantern");
+            Run(0.1f);
+            Assert.True(camera.HasPickupableCandle);
+            var held = GameObject.Find("/Lantern").transform;
+            Manuscriptor.RunEvent("Drop");
+            Run(0.1f);
+            var left = held.position;
+            player.transform.position += new Vector3(3, 0, 0);
+            Run(0.1f);
+            Assert.Equal(left, held.position);
 
             Manuscriptor.RunEvent("Cut");
             Run(0.1f);

@@ -30,10 +30,12 @@ namespace Director.Manuscript.Actions
             {
                 GUIWindowHandler window = gui.GetComponent<GUIWindowHandler>();
 
-                // StoryLine is never read here, so entering this node has no visible effect beyond
-                // the base step.
+                // The journal screen under the UI keeps the entry.
                 if (window != null)
                 {
+                    var journal = window.GetComponentInChildren<Director.Journal.JournalScreen>(true);
+                    if (journal != null)
+                        journal.AddEntry(StoryLine);
                 }
             }
         }
