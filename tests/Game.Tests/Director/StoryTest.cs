@@ -22,6 +22,8 @@ namespace Game.Tests.Director
             ToggableGameObject.Clear();
             SceneLoader.ResetLoadedScenes();
             SaveGameManager.ClearSave();
+            Characters.Player.PlayerCamera.Instance = null;
+            foreach (Sound.DialogSpeaker speaker in System.Enum.GetValues(typeof(Sound.DialogSpeaker))) Sound.DialogManager.StopDialog(speaker);
         }
 
         /// <summary>Builds the save manager, a camera and the /Director with these chapters; runs one frame.</summary>
