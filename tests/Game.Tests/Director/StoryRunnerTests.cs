@@ -162,7 +162,7 @@ namespace Game.Tests.Director
         [InlineData(false)]
         public void AutoSaveKeepsFlagsWeatherAndLoadEventThatLoadingRestores(bool withFlag)
         {
-            var rain = Scenes.Weather("Rain", 20, World.WeatherTime.UnistormWeather.HeavyRainNoThunder);
+            var rain = Scenes.Weather("Rain", 20, global::World.WeatherTime.UnistormWeather.HeavyRainNoThunder);
             var start = Node<StartManuscriptNode>();
             var weather = Node<SetWeather>(n => n.Weather = rain);
             var chapter = Scenes.Chapter("One")
@@ -171,7 +171,7 @@ namespace Game.Tests.Director
                 .Connect(weather, Node<AutoSaveNode>(n => n.EventToRun = "Resumed"))
                 .Connect(On("Resumed"), SetFlag("Resumed"))
                 .Connect(On("Reload"), Node<LoadGameStateFromDiskNode>());
-            var weathers = new[] { Scenes.Weather("Day", 12, World.WeatherTime.UnistormWeather.Sunny), rain };
+            var weathers = new[] { Scenes.Weather("Day", 12, global::World.WeatherTime.UnistormWeather.Sunny), rain };
             Engine.RegisterScene("mainScene", () =>
             {
                 Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));

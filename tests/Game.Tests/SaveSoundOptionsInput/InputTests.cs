@@ -92,7 +92,7 @@ namespace Game.Tests.SaveSoundOptionsInput
             GameObject pause = null;
             Engine.Build(() =>
             {
-                Make("SceneLoader", null, typeof(Director.SceneLoader));
+                Make("SceneLoader", null, typeof(global::Director.SceneLoader));
                 var ui = Make("UI", null, typeof(Canvas)).AddComponent<GUIWindowHandler>();
                 ui.Canvas = ui.GetComponent<Canvas>();
                 pause = Make("InGameMenu", ui.transform, typeof(InGameMenu));

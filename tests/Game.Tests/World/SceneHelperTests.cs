@@ -30,7 +30,7 @@ namespace Game.Tests.World
             });
             Engine.Run(0.1f);
 
-            Director.Manuscriptor.RunEvent("OpenExit");
+            global::Director.Manuscriptor.RunEvent("OpenExit");
             Engine.Run(0.5f);
             Assert.InRange(door.transform.position.x, 8.9f, 9.1f);
             Assert.True(door.GetComponent<MeshRenderer>().enabled);
@@ -38,7 +38,7 @@ namespace Game.Tests.World
             Assert.InRange(door.transform.position.x, 7.9f, 8f);
             Assert.False(door.GetComponent<MeshRenderer>().enabled);
 
-            Director.Manuscriptor.RunEvent("CloseExit");
+            global::Director.Manuscriptor.RunEvent("CloseExit");
             Engine.Run(0.05f);
             Assert.True(door.GetComponent<MeshRenderer>().enabled);
             Engine.Run(1.2f);
