@@ -22,7 +22,7 @@ namespace Game.Tests.Director
             ToggableGameObject.Clear();
             SceneLoader.ResetLoadedScenes();
             SaveGameManager.ClearSave();
-            Characters.Player.PlayerCamera.Instance = null;
+            global::Characters.Player.PlayerCamera.Instance = null;
             foreach (Sound.DialogSpeaker speaker in System.Enum.GetValues(typeof(Sound.DialogSpeaker))) Sound.DialogManager.StopDialog(speaker);
         }
 

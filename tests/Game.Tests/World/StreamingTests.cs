@@ -23,7 +23,7 @@ namespace Game.Tests.World
         public void ReflectionProbesInRangeOfThePlayerAreEnabled()
         {
             ReflectionProbe near = null, far = null;
-            Characters.Player.PlayerCamera player = null;
+            global::Characters.Player.PlayerCamera player = null;
             Engine.Build(() =>
             {
                 near = Probe(new Vector3(150, 0, 0));
