@@ -182,6 +182,7 @@ namespace UnityEngine
 
             _colliders.RemoveAll(c => c.destroyed);
             var live = _colliders.Where(c => c.live).ToArray();
+            StopAtStatic(live);
             var bounds = live.Select(c => c.WorldBounds()).ToArray();
             var bodies = live.Select(c => c.attachedRigidbody).ToArray();
             var now = new Dictionary<(Collider, Collider), bool>();
@@ -209,6 +210,37 @@ namespace UnityEngine
             foreach (var pair in now)
                 if (!before.TryGetValue(pair.Key, out var t) || t != pair.Value) Both(pair.Key, pair.Value, "Enter");
                 else if (pair.Value) Both(pair.Key, true, "Stay");
+        }
+
+        // A moving body does not pass into a static collider (one without a Rigidbody): it is pushed back out
+        // along the axis of least overlap and loses its velocity into it, so it rests on floors and stops at walls.
+        static void StopAtStatic(Collider[] live)
+        {
+            foreach (var c in live)
+            {
+                var rb = c.attachedRigidbody;
+                if (c.isTrigger || !Dynamic(rb) || rb.sleeping) continue;
+                foreach (var s in live)
+                {
+                    if (s.isTrigger || !ReferenceEquals(s.attachedRigidbody, null)) continue;
+                    Bounds a = c.WorldBounds(), b = s.WorldBounds();
+                    if (!a.Intersects(b)) continue;
+                    var up = a.max - b.min;
+                    var down = b.max - a.min;
+                    int axis = 0;
+                    float depth = float.MaxValue, sign = 0f;
+                    for (int i = 0; i < 3; i++)
+                    {
+                        if (down[i] < depth) { depth = down[i]; axis = i; sign = 1f; }
+                        if (up[i] < depth) { depth = up[i]; axis = i; sign = -1f; }
+                    }
+                    var push = Vector3.zero;
+                    push[axis] = depth * sign;
+                    rb.transform.position += push;
+                    var v = rb.velocity;
+                    if (v[axis] * sign < 0f) { v[axis] = 0f; rb.velocity = v; }
+                }
+            }
         }
 
         static void Both((Collider a, Collider b) pair, bool trigger, string phase)
