@@ -202,9 +202,10 @@ namespace Characters.Player.MovementState
                               out gameObject,
                               out icon);
 
-            // Interactions fire only in FPS mode. A miss while holding an item with an
-            // interactable found plays the refusal animation instead.
-            if (InputManager.Instance.InFPSMode && didHit)
+            // Interactions fire only in FPS mode, on a usable interactable or on an object of the
+            // interact layers without one (it gets "MouseClicked"). A miss while holding an item
+            // with an interactable found plays the refusal animation instead.
+            if (InputManager.Instance.InFPSMode && (didHit || (interactable == null && gameObject != null)))
             {
                 var interactData = new PlayerCamera.PlayerInteractData { hit = hit, rayStart = rayStart };
                 Interact(hit, interactable, gameObject, icon, interactData);
