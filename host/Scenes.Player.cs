@@ -28,7 +28,7 @@ namespace Host
             player.transform.position = position;
 
             var body = player.AddComponent<Rigidbody>();
-            body.mass = 40f;
+            body.mass = 55f;
             body.freezeRotation = true;
             var capsule = player.AddComponent<CapsuleCollider>();
             capsule.height = 1.8f;
@@ -87,7 +87,6 @@ namespace Host
             PuzzleModeData = new PlayerPuzzleModeData(),
             PlayerFPSMovement = new PlayerFPSMovement
             {
-                JumpForce = 160f,
                 SleepAtMovement = 0.001f,
                 Sprint = new PlayerSprint
                 {

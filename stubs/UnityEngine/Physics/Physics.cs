@@ -183,6 +183,7 @@ namespace UnityEngine
             _colliders.RemoveAll(c => c.destroyed);
             var live = _colliders.Where(c => c.live).ToArray();
             StopAtStatic(live);
+            foreach (var b in _bodies.ToArray()) if (!b.destroyed && b.gameObject != null) b.SleepCheck(dt);
             var bounds = live.Select(c => c.WorldBounds()).ToArray();
             var bodies = live.Select(c => c.attachedRigidbody).ToArray();
             var now = new Dictionary<(Collider, Collider), bool>();

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Rigidbody (Unity engine): a plain body that keeps its velocity; forces change the
-// velocity, and each fixed step (see PhysicsWorld) moves it by its velocity, with gravity and drag. No solver.
+// velocity, and each fixed step (see PhysicsWorld) moves it by its velocity, with gravity and drag; it stops at
+// static colliders and sleeps after 0.4 s at rest. No other solving.
 using System;
 
 namespace UnityEngine
@@ -9,6 +10,7 @@ namespace UnityEngine
         Vector3 _velocity, _angularVelocity;
         bool _isKinematic;
         internal bool sleeping;
+        float _stillTime;
 
         public Rigidbody() => PhysicsWorld.Add(this);
 
@@ -70,7 +72,7 @@ namespace UnityEngine
             }
         }
 
-        public void Sleep() { _velocity = _angularVelocity = Vector3.zero; sleeping = true; }
+        public void Sleep() { _velocity = _angularVelocity = Vector3.zero; sleeping = true; _stillTime = 0f; }
         public void WakeUp() => sleeping = false;
         public bool IsSleeping() => sleeping;
 
@@ -91,7 +93,15 @@ namespace UnityEngine
             if (_velocity != Vector3.zero) transform.position += _velocity * dt;
             float w = _angularVelocity.magnitude;
             if (w > 0) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, _angularVelocity / w) * transform.rotation;
-            if (0.5f * (_velocity.sqrMagnitude + _angularVelocity.sqrMagnitude) < sleepThreshold) Sleep();
+        }
+
+        // Run after contacts are resolved: like PhysX, a body sleeps once its energy has stayed below the threshold
+        // for 0.4 s (so not at the top of a jump, where it is still for a moment).
+        internal void SleepCheck(float dt)
+        {
+            if (_isKinematic || sleeping || !gameObject.activeInHierarchy) return;
+            _stillTime = 0.5f * (_velocity.sqrMagnitude + _angularVelocity.sqrMagnitude) < sleepThreshold ? _stillTime + dt : 0f;
+            if (_stillTime >= 0.4f - 1e-4f) Sleep();
         }
     }
 

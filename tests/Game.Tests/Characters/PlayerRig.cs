@@ -1,15 +1,17 @@
 // The player in a game scene, for tests: World() builds what the scene holds around the player (options, input,
-// sound, the UI's window handler and help text, the director's inventory and scene loader, a floor) and the
-// player from Host.Scenes.Player, and runs the first frames. AimAt turns the view the game's own way (the
-// "SetRotation" message that PlayerMovement takes); Interact presses the Interact action through Rewired's
-// input state for one frame, so PlayerMovementState's interaction loop does the rest.
+// sound, the UI's window handler and help text, the director's inventory and scene loader, the save game, a
+// floor) and the player from Host.Scenes.Player, and runs the first frames. AimAt turns the view the game's own
+// way (the "SetRotation" message that PlayerMovement takes); Interact presses the Interact action through
+// Rewired's input state for one frame, so PlayerMovementState's interaction loop does the rest.
 using Characters.Player;
 using Director;
 using Director.Inventory;
 using Director.Journal;
+using Director.Manuscript;
 using Game;
 using Game.Options;
 using Rewired;
+using SaveGame;
 using Sound;
 using UI;
 using UnityEngine;
@@ -31,6 +33,7 @@ namespace Game.Tests.Characters
                 Host.Scenes.Make("AudioManager", null, typeof(AudioManager));
                 Host.Scenes.Make("InputManager", null, typeof(Util.InputManager));
                 Host.Scenes.Make("Director", null, typeof(Inventory), typeof(SceneLoader));
+                Host.Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
                 UI();
                 var floor = Host.Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
@@ -97,6 +100,18 @@ namespace Game.Tests.Characters
         {
             AimAt(point);
             Interact();
+        }
+
+        /// <summary>Runs a manuscript node as the story runner does: EnterNode, then Process each frame until it is done.</summary>
+        public static void RunNode(ManuscriptNode node)
+        {
+            var manuscript = ScriptableObject.CreateInstance<ManuscriptData>();
+            node.EnterNode(null, manuscript);
+            for (int i = 0; i < 600 && !node.DeactivateNode; i++)
+            {
+                node.Process(null, manuscript);
+                Engine.Frame();
+            }
         }
 
         /// <summary>Presses or releases a Rewired button, then runs one frame.</summary>
