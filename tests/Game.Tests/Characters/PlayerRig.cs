@@ -79,6 +79,9 @@ namespace Game.Tests.Characters
             return g;
         }
 
+        /// <summary>The player's camera.</summary>
+        public static Transform Eye => PlayerCamera.Instance.Camera.transform;
+
         /// <summary>Turns the player's view toward <paramref name="point"/>, as the game's "SetRotation" message does.</summary>
         public static void AimAt(Vector3 point)
         {

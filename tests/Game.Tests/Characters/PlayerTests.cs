@@ -242,5 +242,41 @@ namespace Game.Tests.Characters
             ((ISaveble)player.GetComponent<PlayerMovement>()).Load(new SaveData());
             Assert.Equal(new Vector3(3f, 0f, -2f), player.transform.position);
         }
+
+        [Fact]
+        public void ACarriedObjectTurnsWithTheMouseWhileBackIsHeldAndTheDropNodeDropsIt()
+        {
+            GameObject mug = null;
+            Engine.Build(() =>
+            {
+                mug = Host.Scenes.Make("Mug", null, typeof(Rigidbody), typeof(BoxCollider));
+                mug.transform.position = new Vector3(0f, 1.2f, 1f);
+                mug.GetComponent<BoxCollider>().size = Vector3.one * 0.2f;
+                mug.AddComponent<Saveable>().Guid = "Mug";
+                var pickupable = mug.AddComponent<Pickupable>();
+                pickupable.OnPickupEvent = "";
+                pickupable.PickupSoundEvent = pickupable.CollisionSoundEvent = new Sound.SoundEvent();
+            });
+            PlayerRig.AimAndInteract(mug.transform.position);
+            Assert.True(Cam.HasPickupable);
+            Run(0.5f);
+            Assert.True(Vector3.Distance(PlayerRig.Eye.position + PlayerRig.Eye.forward * 0.5f, mug.transform.position) < 0.01f);
+
+            PlayerRig.Press("Back");
+            ReInput.SetAxis("Mouse X", 20f);
+            var before = mug.transform.rotation;
+            Run(0.5f);
+            Assert.True(Cam.IsRotatingPickupable);
+            Assert.True(Quaternion.Angle(before, mug.transform.rotation) > 10f);
+            Assert.Equal(0f, Waist.eulerAngles.y, 2);
+            ReInput.SetButton("Back", false);
+            Engine.Frame();
+            Assert.False(Cam.IsRotatingPickupable);
+
+            PlayerRig.RunNode(Node<DropPickupablesNode>());
+            Assert.False(Cam.HasPickupable);
+            Assert.True(mug.GetComponent<Rigidbody>().useGravity);
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

@@ -65,6 +65,7 @@ namespace Characters.Player.Movement
           Rotation = Quaternion.RotateTowards(Rotation, Quaternion.LookRotation(LimitForward), Time.deltaTime * 20f);
           _cameraRotater.SetRotation(Rotation);
           _eulerRotation = Rotation.eulerAngles;
+          if (_eulerRotation.x > 180) _eulerRotation.x -= 360;
         }        
       }
     }
