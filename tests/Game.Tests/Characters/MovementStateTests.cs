@@ -189,5 +189,72 @@ namespace Game.Tests.Characters
             Assert.False(shooter.InShootMode);
             Assert.True(Capsule.enabled);
         }
+
+        // A drawer to look into: using it moves the player to its view point (Investigate, a puzzle close-up view).
+        static InvestigatePoint Drawer(Vector3 at, Vector3 viewPoint, Quaternion viewRotation)
+        {
+            var drawer = Build("Drawer", at, typeof(BoxCollider), typeof(InvestigatePoint));
+            drawer.layer = 8;
+            drawer.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+            var point = drawer.GetComponent<InvestigatePoint>();
+            point.InvestigateEvent = "";
+            point.PlayerTransform = Build("DrawerView", viewPoint).transform;
+            point.PlayerTransform.rotation = viewRotation;
+            return point;
+        }
+
+        [Fact]
+        public void APuzzleViewGlidesInFreesTheCursorPassesClicksOnAndBackGlidesOut()
+        {
+            var drawer = Drawer(new Vector3(0f, 1f, 1.2f), new Vector3(0f, 0f, 0.4f), Quaternion.Euler(40f, 0f, 0f));
+            var flashlight = Build("FlashlightInDrawer", new Vector3(0f, 1.75f - 0.6f, 0.4f + 0.6f / Mathf.Tan(40f * Mathf.Deg2Rad)), typeof(BoxCollider), typeof(PickupableFlashlight));
+            flashlight.layer = 8;
+            flashlight.GetComponent<BoxCollider>().size = Vector3.one * 0.1f;
+            flashlight.GetComponent<PickupableFlashlight>().ParentObject = flashlight;
+
+            PlayerRig.AimAndInteract(drawer.transform.position);
+            Assert.Equal(State.Investigate, Cam.CurrentMovementState);
+            Assert.False(drawer.gameObject.activeSelf);
+            Assert.True(Body.isKinematic);
+            Assert.True(Cam.Crosshair.CanMoveMouseFreely && Cam.Crosshair.ShowPuzzleCursor);
+            Run(0.1f);
+            Assert.True(_player.transform.position.z is > 0.05f and < 0.35f);
+            Run(1f);
+            Assert.Equal(0.4f, _player.transform.position.z, 3);
+            Assert.Equal(40f, PlayerRig.Eye.eulerAngles.x, 1);
+
+            PlayerRig.Interact();
+            Assert.False(flashlight.activeSelf);
+
+            PlayerRig.Press("Back");
+            PlayerRig.Press("Back", false);
+            Assert.Equal(State.Investigate, Cam.CurrentMovementState);
+            Run(1f);
+            Assert.Equal(State.FPS, Cam.CurrentMovementState);
+            Assert.Equal(0f, _player.transform.position.z, 3);
+            Assert.True(drawer.gameObject.activeSelf);
+            Assert.False(Body.isKinematic);
+            Assert.False(Cam.Crosshair.CanMoveMouseFreely);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void LeavingAPuzzleViewTurnsTheViewBackBeforeFpsResumes()
+        {
+            // The view point is where the player stands, turned a quarter to the right.
+            var drawer = Drawer(new Vector3(0f, 1.75f, 1.2f), Vector3.zero, Quaternion.Euler(0f, 90f, 0f));
+            PlayerRig.AimAndInteract(drawer.transform.position);
+            Run(1f);
+            Assert.Equal(90f, Waist.eulerAngles.y, 1);
+
+            PlayerRig.Press("Back");
+            PlayerRig.Press("Back", false);
+            Engine.Frame();
+            Assert.Equal(State.Investigate, Cam.CurrentMovementState);
+            Assert.InRange(Waist.eulerAngles.y, 10f, 85f);
+            Run(0.5f);
+            Assert.Equal(State.FPS, Cam.CurrentMovementState);
+            Assert.Equal(0f, Mathf.DeltaAngle(0f, Waist.eulerAngles.y), 1);
+        }
     }
 }

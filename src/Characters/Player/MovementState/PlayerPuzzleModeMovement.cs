@@ -134,7 +134,7 @@ namespace Characters.Player.MovementState
                 CameraRotator.SetRotation(rotation);
 
                 if (Vector3.Distance(Transform.position, _playerOriginalPosition) <= 0.01f
-                    && Vector3.Angle(PlayerCamera.Instance.Camera.transform.eulerAngles, _playerOriginalRotation) <= 1)
+                    && Quaternion.Angle(PlayerCamera.Instance.Camera.transform.rotation, Quaternion.Euler(_playerOriginalRotation)) <= 1)
                 {
                     PlayerCamera.Instance.SetMovementState(MovementState.FPS);
                 }
