@@ -155,6 +155,12 @@ namespace Game.Tests.Characters
             Assert.Same(shell.InventorySprite, Icon.overrideSprite);
             Assert.Equal(new Vector3(300f, 200f, 0f), Crosshair.AimIcon.transform.position);
             Assert.False(Cursor.visible);
+
+            PlayerRig.Press("Back"); // puts the item back
+            Engine.Frame();
+            Assert.Null(Crosshair.PickedUpItem);
+            Assert.False(PlayerCamera.Instance.HasItem);
+            Assert.True(Cursor.visible);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Characters.Player;
 using Director.Manuscript.Actions;
 using Fabric;
@@ -255,6 +256,94 @@ namespace Game.Tests.Characters
             Run(0.5f);
             Assert.Equal(State.FPS, Cam.CurrentMovementState);
             Assert.Equal(0f, Mathf.DeltaAngle(0f, Waist.eulerAngles.y), 1);
+        }
+
+        [Fact]
+        public void TheFollowNodeHandsTheCameraToAnObjectAndFpsTakesItBack()
+        {
+            var rig = Build("CutsceneCamera", new Vector3(4f, 3f, 2f));
+            rig.transform.rotation = Quaternion.Euler(30f, 200f, 0f);
+            var follow = Node<SetPlayerMovementStateNode>();
+            follow.MovementState = State.Follow;
+            follow.ParentTransform = "CutsceneCamera";
+            PlayerRig.RunNode(follow);
+            Engine.Frame();
+            Assert.Equal(rig.transform.position, PlayerRig.Eye.position);
+            Assert.True(Quaternion.Angle(rig.transform.rotation, PlayerRig.Eye.rotation) < 0.1f);
+            Assert.False(Cam.Crosshair.AimIcon.activeSelf);
+
+            var fps = Node<SetPlayerMovementStateNode>();
+            fps.MovementState = State.FPS;
+            PlayerRig.RunNode(fps);
+            Assert.Equal(new Vector3(0f, 0.85f, 0f), PlayerRig.Eye.localPosition);
+            Assert.Equal(Quaternion.identity, PlayerRig.Eye.localRotation);
+        }
+
+        [Fact]
+        public void InTheMenuStateInputMovesNothing()
+        {
+            var menu = Node<SetPlayerMovementStateNode>();
+            menu.MovementState = State.InMenu;
+            PlayerRig.RunNode(menu);
+            ReInput.SetAxis("Vertical", 1f);
+            ReInput.SetAxis("Mouse X", 1f);
+            Run(1f);
+            Assert.Equal(State.InMenu, Cam.CurrentMovementState);
+            Assert.True(_player.transform.position.magnitude < 0.01f);
+            Assert.Equal(0f, Waist.eulerAngles.y);
+        }
+
+        static void LaunchedWithDev(bool dev)
+        {
+            var developer = typeof(Build.Developer);
+            developer.GetField("_hasFetchedCommandLine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            developer.GetField("_hasCommandLine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dev);
+        }
+
+        static void PressKey(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            Engine.Frame();
+            Input.SetKey(key, false);
+        }
+
+        [Fact]
+        public void F11GivesDevelopersAFreeCameraThatUsesThingsFromAfar()
+        {
+            LaunchedWithDev(false);
+            PressKey(KeyCode.F11);
+            Engine.Frame();
+            Assert.Equal(State.FPS, Cam.CurrentMovementState);
+
+            var far = Build("FarFlashlight", new Vector3(0f, 1.75f, 30f), typeof(BoxCollider), typeof(PickupableFlashlight));
+            far.layer = 8;
+            far.GetComponent<PickupableFlashlight>().ParentObject = far;
+            var wall = Build("PlainWall", new Vector3(3f, 1.75f, 10f), typeof(BoxCollider));
+            wall.layer = 8;
+            try
+            {
+                LaunchedWithDev(true);
+                PressKey(KeyCode.F11);
+                Engine.Frame();
+                Assert.Equal(State.Screenshot, Cam.CurrentMovementState);
+                ReInput.SetAxis("Vertical", 1f);
+                Run(0.5f);
+                ReInput.SetAxis("Vertical", 0f);
+                Assert.True(PlayerRig.Eye.localPosition.z > 0.3f);
+                Assert.True(_player.transform.position.magnitude < 0.01f);
+
+                PlayerRig.Interact();
+                Assert.False(far.activeSelf);
+                PlayerRig.AimAt(wall.transform.position);
+                PlayerRig.Interact();
+                Assert.Empty(Engine.Exceptions);
+
+                PressKey(KeyCode.F11);
+                Engine.Frame();
+                Assert.Equal(State.FPS, Cam.CurrentMovementState);
+                Assert.Equal(new Vector3(0f, 0.85f, 0f), PlayerRig.Eye.localPosition);
+            }
+            finally { LaunchedWithDev(false); }
         }
     }
 }

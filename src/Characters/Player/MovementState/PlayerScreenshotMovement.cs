@@ -104,7 +104,7 @@ namespace Characters.Player.MovementState
 			if (layer == playerInteractLayer || layer == playerInteractPhysicsLayer)
 			{
 				var receiver = gObject.GetComponent<IInteractable>();
-				if (receiver.CanInteract())
+				if (receiver != null && receiver.CanInteract())
 				{
 					var data = new PlayerCamera.PlayerInteractData()
 					{
