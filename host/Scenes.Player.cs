@@ -64,9 +64,10 @@ namespace Host
             coneCollider.size = new Vector3(4f, 4f, 12f);
             flashlight.AddComponent<FlashLight>().ConeCollider = coneCollider;
 
+            // The sounds come first: they must read the landing before PlayerMovement clears the time in the air.
+            AddSounds(player);
             player.AddComponent<PlayerMovement>()._playerCamera = NewPlayerCamera();
             AddCrosshair(player, canvas);
-            AddSounds(player);
 
             var death = new AnimationClip { name = "playerDeathBite", length = 2.5f, legacy = true };
             var animation = player.AddComponent<Animation>();

@@ -136,6 +136,7 @@ namespace Characters.Player
       }
 
       SetFlashlight(false);
+      ConeCollider.enabled = false;
     }
   }
 }

@@ -77,6 +77,7 @@ namespace Characters.Player
             _stepSound = GetComponent<PlayerStepSound>();
             _stepSound.PlayerCamera = _playerCamera;
             _ghostsInView = new List<GhostInView>();
+            StartCoroutine(FindGhostsInView(.5f));
 
             // Sorted highest threshold first, so FirstOrDefault in MakeBreathSound picks the
             // strongest sound the current exhaustion reaches.

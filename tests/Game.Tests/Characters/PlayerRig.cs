@@ -36,7 +36,7 @@ namespace Game.Tests.Characters
                 Host.Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
                 UI();
                 var floor = Host.Scenes.Make("Floor", null, typeof(BoxCollider));
-                floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+                floor.GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);
                 player = Host.Scenes.Player(position, rotation);
             });
