@@ -18,9 +18,17 @@ namespace Host
         /// Builds the player standing at <paramref name="position"/>, looking along <paramref name="rotation"/>.
         /// The crosshair icon goes under <paramref name="canvas"/>, else under "/UI/Canvas" if the UI is built,
         /// else under a canvas of its own. With <paramref name="saveGuid"/> the player is tracked by the save game
-        /// (a SaveGameManager must then be in the scene).
+        /// (a SaveGameManager must then be in the scene). Awake and OnEnable run once it is all set up, at the end of
+        /// the outermost Engine.Build.
         /// </summary>
         public static GameObject Player(Vector3 position = default, Quaternion? rotation = null, Transform canvas = null, string saveGuid = null)
+        {
+            GameObject player = null;
+            Engine.Build(() => player = BuildPlayer(position, rotation, canvas, saveGuid));
+            return player;
+        }
+
+        static GameObject BuildPlayer(Vector3 position, Quaternion? rotation, Transform canvas, string saveGuid)
         {
             var player = Make("Player");
             player.tag = "Player";

@@ -117,6 +117,14 @@ namespace Game.Tests.Characters
             }
         }
 
+        /// <summary>Runs frames until <paramref name="condition"/> holds (true) or <paramref name="seconds"/> pass (false).</summary>
+        public static bool RunUntil(System.Func<bool> condition, float seconds)
+        {
+            for (var end = Time.time + seconds; Time.time < end; Engine.Frame())
+                if (condition()) return true;
+            return condition();
+        }
+
         /// <summary>Presses or releases a Rewired button, then runs one frame.</summary>
         public static void Press(string action, bool pressed = true)
         {
