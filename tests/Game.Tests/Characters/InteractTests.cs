@@ -10,11 +10,9 @@ using Xunit;
 namespace Game.Tests.Characters
 {
     // Aiming at things and pressing Interact (the 1.8 m ray through the crosshair), and the crosshair itself.
-    public class InteractTests : EngineTest
+    public class InteractTests : PlayerTest
     {
-        readonly GameObject _player;
-        public InteractTests() => _player = PlayerRig.World();
-        PlayerCrosshair Crosshair => _player.GetComponent<PlayerCrosshair>();
+        PlayerCrosshair Crosshair => Player.GetComponent<PlayerCrosshair>();
         Image Icon => Crosshair.AimIcon.GetComponent<Image>();
 
         static ItemData Item(string name)
@@ -47,7 +45,7 @@ namespace Game.Tests.Characters
             var inventory = GameObject.Find("/Director").GetComponent<Inventory>();
             inventory.PickedUpItems.Add(item);
             Crosshair.PickedUpItem = item;
-            PlayerCamera.Instance.HasItem = true;
+            Cam.HasItem = true;
             return inventory;
         }
 
@@ -63,7 +61,7 @@ namespace Game.Tests.Characters
             Assert.True(hole.transform.GetChild(0).gameObject.activeSelf);
             Assert.Empty(inventory.PickedUpItems);
             Assert.Null(Crosshair.PickedUpItem);
-            Assert.False(PlayerCamera.Instance.HasItem);
+            Assert.False(Cam.HasItem);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -101,17 +99,10 @@ namespace Game.Tests.Characters
         [Fact]
         public void AClickableObjectWithoutInteractableIsSentMouseClicked()
         {
-            GameObject fire = null;
-            Engine.Build(() =>
-            {
-                var sparks = Host.Scenes.Make("Sparks");
-                fire = Host.Scenes.Make("MysticFire", null, typeof(BoxCollider), typeof(Animation));
-                fire.layer = 8;
-                fire.transform.position = new Vector3(0f, 0.5f, 1.2f);
-                fire.GetComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "DyingFire");
-                fire.AddComponent<MysticFire>().SpawnParticlePrefab = sparks;
-            });
-            Run(1f);
+            var fire = Build("MysticFire", new Vector3(0f, 0.5f, 1.2f), Vector3.one, false, 8, typeof(Animation));
+            fire.GetComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "DyingFire");
+            fire.AddComponent<MysticFire>().SpawnParticlePrefab = Build("Sparks", Vector3.zero);
+            Run(1f); // a stoke within the first 0.8 s counts as a repeat
 
             PlayerRig.AimAndInteract(fire.transform.position);
 
@@ -159,7 +150,7 @@ namespace Game.Tests.Characters
             PlayerRig.Press("Back"); // puts the item back
             Engine.Frame();
             Assert.Null(Crosshair.PickedUpItem);
-            Assert.False(PlayerCamera.Instance.HasItem);
+            Assert.False(Cam.HasItem);
             Assert.True(Cursor.visible);
         }
     }

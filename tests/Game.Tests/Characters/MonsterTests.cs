@@ -12,10 +12,9 @@ using State = Characters.Player.MovementState.PlayerMovementState.MovementState;
 namespace Game.Tests.Characters
 {
     // Monsters: patrol, hearing and chase, search, attack and the player's death.
-    public class MonsterTests : EngineTest
+    public class MonsterTests : PlayerTest
     {
-        readonly GameObject _player;
-        public MonsterTests() => _player = PlayerRig.World(new Vector3(0f, 0f, -20f));
+        public MonsterTests() : base(new Vector3(0f, 0f, -20f)) { }
 
         static bool In(MonsterAI m, string state) => m.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
         static float Param(MonsterAI m, int id) => m.GetComponent<Animator>().GetFloat(id);
@@ -88,7 +87,7 @@ namespace Game.Tests.Characters
             Assert.True(PlayerRig.RunUntil(() => EventManager.Instance.Posted.Any(e => e.EventName.StartsWith("Monster/Attack")), 2f));
             ReInput.SetAxis("Vertical", 0f);
             Assert.Equal(attacks, EventManager.Instance.Posted.First(e => e.EventName.StartsWith("Monster/Attack")).EventName != "Monster/AttackGrab");
-            Assert.Equal(State.FPS, PlayerCamera.Instance.CurrentMovementState);
+            Assert.Equal(State.FPS, Cam.CurrentMovementState);
             if (!attacks) return;
             Assert.True(PlayerRig.RunUntil(() => In(monster, "Chase"), 1.5f));
             Assert.True(monster.GetComponent<Animator>().GetBool(Animator.StringToHash("AttackDone")));
@@ -103,9 +102,9 @@ namespace Game.Tests.Characters
             Run(0.2f);
             ReInput.SetAxis("Vertical", 1f);
             Run(1.5f);
-            Assert.Same(monster.transform, _player.transform.parent);
-            Assert.Equal(State.Cutscene, PlayerCamera.Instance.CurrentMovementState);
-            Assert.True(_player.GetComponent<Animation>().IsPlaying("playerDeathBite"));
+            Assert.Same(monster.transform, Player.transform.parent);
+            Assert.Equal(State.Cutscene, Cam.CurrentMovementState);
+            Assert.True(Player.GetComponent<Animation>().IsPlaying("playerDeathBite"));
             Assert.True(In(monster, "AttackGrab"));
             Assert.Empty(Engine.Exceptions);
         }

@@ -14,45 +14,16 @@ using State = Characters.Player.MovementState.PlayerMovementState.MovementState;
 namespace Game.Tests.Characters
 {
     // The special movement states, each started the way the game starts it.
-    public class MovementStateTests : EngineTest
+    public class MovementStateTests : PlayerTest
     {
-        readonly GameObject _player;
-        public MovementStateTests() => _player = PlayerRig.World();
-
-        static PlayerCamera Cam => PlayerCamera.Instance;
-        Rigidbody Body => _player.GetComponent<Rigidbody>();
-        CapsuleCollider Capsule => _player.GetComponent<CapsuleCollider>();
-        Transform Waist => _player.transform.Find("Waist");
         static int Posted(string name) => EventManager.Instance.Posted.Count(e => e.EventName == name && e.EventAction == EventAction.PlaySound);
 
-        static GameObject Build(string name, Vector3 at, params System.Type[] components)
-        {
-            GameObject g = null;
-            Engine.Build(() =>
-            {
-                g = Host.Scenes.Make(name, null, components);
-                g.transform.position = at;
-            });
-            return g;
-        }
-
-        static T Node<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
-
         // A fallen tree to walk over: the trigger at its foot (its right axis along the trunk) and the trunk that shakes.
-        GameObject Tree()
+        static void Tree()
         {
-            GameObject trigger = null;
-            Engine.Build(() =>
-            {
-                var trunk = Host.Scenes.Make("TreeWalkOver", null, typeof(Animation));
-                trunk.GetComponent<Animation>().AddClip(new AnimationClip { length = 0.5f }, "TreeShaking");
-                trigger = Host.Scenes.Make("BalanceTrigger", null, typeof(BoxCollider), typeof(PlayerBalanceTrigger));
-                trigger.transform.SetPositionAndRotation(new Vector3(0f, 1f, 0f), Quaternion.Euler(0f, -90f, 0f));
-                var box = trigger.GetComponent<BoxCollider>();
-                box.isTrigger = true;
-                box.size = new Vector3(10f, 2f, 1f);
-            });
-            return trigger;
+            Build("TreeWalkOver", Vector3.zero, null, false, 0, typeof(Animation)).GetComponent<Animation>().AddClip(new AnimationClip { length = 0.5f }, "TreeShaking");
+            var trigger = Build("BalanceTrigger", Vector3.up, new Vector3(10f, 2f, 1f), true, 0, typeof(PlayerBalanceTrigger));
+            trigger.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
         }
 
         [Fact]
@@ -67,27 +38,27 @@ namespace Game.Tests.Characters
             ReInput.SetAxis("Vertical", 1f);
             ReInput.SetAxis("Horizontal", 1f);
             Run(2f);
-            Assert.True(_player.transform.position.z > 0.3f);
-            Assert.Equal(0f, _player.transform.position.x, 3);
+            Assert.True(Player.transform.position.z > 0.3f);
+            Assert.Equal(0f, Player.transform.position.x, 3);
             Assert.True(Posted("Player/TreeStep") >= 2);
             Assert.True(GameObject.Find("TreeWalkOver").GetComponent<Animation>().IsPlaying("TreeShaking"));
 
             var breakTree = Node<SendMessageNode>();
             breakTree.SendMessageNodes.Add(new SendMessageInfo { ObjectName = "/Player", Method = "BreakTree" });
             PlayerRig.RunNode(breakTree);
-            var z = _player.transform.position.z;
+            var z = Player.transform.position.z;
             Run(0.7f);
-            Assert.InRange(_player.transform.position.z - z, 0f, 0.1f); // only the last push dies down
-            z = _player.transform.position.z;
+            Assert.InRange(Player.transform.position.z - z, 0f, 0.1f); // only the last push dies down
+            z = Player.transform.position.z;
             Run(1.5f);
-            Assert.True(_player.transform.position.z > z + 0.3f);
+            Assert.True(Player.transform.position.z > z + 0.3f);
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
         public void AfterTheConeEasesTheViewBackTheMouseStillTurnsIt()
         {
-            PlayerRig.AimAt(PlayerRig.Eye.position + Quaternion.Euler(-10f, 70f, 0f) * Vector3.forward);
+            PlayerRig.AimAt(Eye.position + Quaternion.Euler(-10f, 70f, 0f) * Vector3.forward);
             Tree();
             Run(1.5f);
             Assert.Equal(State.Balancing, Cam.CurrentMovementState);
@@ -97,15 +68,13 @@ namespace Game.Tests.Characters
             ReInput.SetAxis("Mouse X", -0.2f);
             Run(0.5f);
             Assert.True(Mathf.DeltaAngle(Waist.eulerAngles.y, yaw) > 5f);
-            Assert.True(PlayerRig.Eye.localEulerAngles.x > 300f); // still looking up, not snapped down
+            Assert.True(Eye.localEulerAngles.x > 300f); // still looking up, not snapped down
         }
 
         [Fact]
         public void TheCrawlNodeLowersThePlayerWhoThenCrawlsOnlyForward()
         {
-            var crawl = Node<SetPlayerMovementStateNode>();
-            crawl.MovementState = State.Crawl;
-            PlayerRig.RunNode(crawl);
+            SetState(State.Crawl);
             Run(0.5f);
             Assert.Equal(State.Crawl, Cam.CurrentMovementState);
             Assert.Equal(0.5f, Capsule.height, 2);
@@ -113,17 +82,15 @@ namespace Game.Tests.Characters
 
             ReInput.SetAxis("Vertical", -1f);
             Run(0.5f);
-            Assert.Equal(0f, _player.transform.position.z, 2);
+            Assert.Equal(0f, Player.transform.position.z, 2);
 
             ReInput.SetAxis("Vertical", 1f);
             Run(2f);
-            Assert.True(_player.transform.position.z > 0.3f);
+            Assert.True(Player.transform.position.z > 0.3f);
             Assert.True(Posted("Player/CrawlStep") >= 2);
 
             ReInput.SetAxis("Vertical", 0f);
-            var fps = Node<SetPlayerMovementStateNode>();
-            fps.MovementState = State.FPS;
-            PlayerRig.RunNode(fps);
+            SetState(State.FPS);
             Run(2f);
             Assert.Equal(1.8f, Capsule.height, 2);
             Assert.Equal(0f, Cam.CurrentForwardRotation);
@@ -133,23 +100,19 @@ namespace Game.Tests.Characters
         [Fact]
         public void UsingALadderClimbsItWithStepsAndLeavingItsVolumeEndsTheClimb()
         {
-            var ladder = Build("Ladder", new Vector3(0f, 2f, 0.8f), typeof(BoxCollider), typeof(Ladder));
-            ladder.layer = 8;
+            var ladder = Build("Ladder", new Vector3(0f, 2f, 0.8f), new Vector3(1.2f, 4f, 1f), true, 8, typeof(Ladder));
             ladder.transform.rotation = Quaternion.Euler(0f, -90f, 0f); // its right axis faces the wall
-            var box = ladder.GetComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = new Vector3(1.2f, 4f, 1f);
             ladder.GetComponent<Ladder>().DistanceToLadder = 0.5f;
 
             PlayerRig.AimAndInteract(ladder.transform.position + Vector3.down * 0.5f);
             Run(1f);
             Assert.Equal(State.Ladder, Cam.CurrentMovementState);
             Assert.False(Body.useGravity);
-            Assert.Equal(0.3f, _player.transform.position.z, 2);
+            Assert.Equal(0.3f, Player.transform.position.z, 2);
 
             ReInput.SetAxis("Vertical", 1f);
             Run(1f);
-            Assert.Equal(2f, _player.transform.position.y, 1);
+            Assert.Equal(2f, Player.transform.position.y, 1);
             Assert.True(Posted("Player/LadderWood") >= 4);
 
             Run(3f);
@@ -160,24 +123,17 @@ namespace Game.Tests.Characters
         [Fact]
         public void TheCannonTakesThePlayerToItsHandleAndBackLowersThemAgain()
         {
-            CannonShooter shooter = null;
-            Engine.Build(() =>
-            {
-                var mount = Host.Scenes.Make("Cannon");
-                mount.transform.position = new Vector3(0f, 1f, 2f);
-                var loader = Host.Scenes.Make("CannonLoader", mount.transform, typeof(BoxCollider));
-                loader.layer = 8;
-                loader.transform.localPosition = new Vector3(0f, 0f, -0.8f);
-                shooter = loader.AddComponent<CannonShooter>();
-                shooter.StandTransform = Host.Scenes.Make("Stand", mount.transform).transform;
-                shooter.StandTransform.localPosition = new Vector3(0f, -1f, -1.5f);
-                Host.Scenes.Make("SteeringHandle", mount.transform).transform.localPosition = new Vector3(0f, 0.35f, -1f);
-            });
+            // The cannon turns on its mount; the player stands at the handle to aim it.
+            var mount = Build("Cannon", new Vector3(0f, 1f, 2f)).transform;
+            var shooter = Build("CannonLoader", new Vector3(0f, 1f, 1.2f), Vector3.one, false, 8, typeof(CannonShooter)).GetComponent<CannonShooter>();
+            shooter.StandTransform = Build("Stand", new Vector3(0f, 0f, 0.5f)).transform;
+            Build("SteeringHandle", new Vector3(0f, 1.35f, 1f)).transform.parent = mount;
+            shooter.transform.parent = mount;
             PlayerRig.AimAndInteract(shooter.transform.position);
             Run(2f);
             Assert.Equal(State.Shoot, Cam.CurrentMovementState);
             Assert.True(shooter.InShootMode);
-            Assert.Equal(0f, _player.transform.position.y, 1);
+            Assert.Equal(0f, Player.transform.position.y, 1);
 
             ReInput.SetAxis("Mouse X", 30f);
             Run(1f);
@@ -194,9 +150,7 @@ namespace Game.Tests.Characters
         // A drawer to look into: using it moves the player to its view point (Investigate, a puzzle close-up view).
         static InvestigatePoint Drawer(Vector3 at, Vector3 viewPoint, Quaternion viewRotation)
         {
-            var drawer = Build("Drawer", at, typeof(BoxCollider), typeof(InvestigatePoint));
-            drawer.layer = 8;
-            drawer.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+            var drawer = Build("Drawer", at, Vector3.one * 0.3f, false, 8, typeof(InvestigatePoint));
             var point = drawer.GetComponent<InvestigatePoint>();
             point.InvestigateEvent = "";
             point.PlayerTransform = Build("DrawerView", viewPoint).transform;
@@ -208,9 +162,8 @@ namespace Game.Tests.Characters
         public void APuzzleViewGlidesInFreesTheCursorPassesClicksOnAndBackGlidesOut()
         {
             var drawer = Drawer(new Vector3(0f, 1f, 1.2f), new Vector3(0f, 0f, 0.4f), Quaternion.Euler(40f, 0f, 0f));
-            var flashlight = Build("FlashlightInDrawer", new Vector3(0f, 1.75f - 0.6f, 0.4f + 0.6f / Mathf.Tan(40f * Mathf.Deg2Rad)), typeof(BoxCollider), typeof(PickupableFlashlight));
-            flashlight.layer = 8;
-            flashlight.GetComponent<BoxCollider>().size = Vector3.one * 0.1f;
+            var at = new Vector3(0f, 1.75f - 0.6f, 0.4f + 0.6f / Mathf.Tan(40f * Mathf.Deg2Rad)); // 0.6 m below the view's line
+            var flashlight = Build("FlashlightInDrawer", at, Vector3.one * 0.1f, false, 8, typeof(PickupableFlashlight));
             flashlight.GetComponent<PickupableFlashlight>().ParentObject = flashlight;
 
             PlayerRig.AimAndInteract(drawer.transform.position);
@@ -219,10 +172,10 @@ namespace Game.Tests.Characters
             Assert.True(Body.isKinematic);
             Assert.True(Cam.Crosshair.CanMoveMouseFreely && Cam.Crosshair.ShowPuzzleCursor);
             Run(0.1f);
-            Assert.True(_player.transform.position.z is > 0.05f and < 0.35f);
+            Assert.True(Player.transform.position.z is > 0.05f and < 0.35f);
             Run(1f);
-            Assert.Equal(0.4f, _player.transform.position.z, 3);
-            Assert.Equal(40f, PlayerRig.Eye.eulerAngles.x, 1);
+            Assert.Equal(0.4f, Player.transform.position.z, 3);
+            Assert.Equal(40f, Eye.eulerAngles.x, 1);
 
             PlayerRig.Interact();
             Assert.False(flashlight.activeSelf);
@@ -232,7 +185,7 @@ namespace Game.Tests.Characters
             Assert.Equal(State.Investigate, Cam.CurrentMovementState);
             Run(1f);
             Assert.Equal(State.FPS, Cam.CurrentMovementState);
-            Assert.Equal(0f, _player.transform.position.z, 3);
+            Assert.Equal(0f, Player.transform.position.z, 3);
             Assert.True(drawer.gameObject.activeSelf);
             Assert.False(Body.isKinematic);
             Assert.False(Cam.Crosshair.CanMoveMouseFreely);
@@ -263,33 +216,26 @@ namespace Game.Tests.Characters
         {
             var rig = Build("CutsceneCamera", new Vector3(4f, 3f, 2f));
             rig.transform.rotation = Quaternion.Euler(30f, 200f, 0f);
-            var follow = Node<SetPlayerMovementStateNode>();
-            follow.MovementState = State.Follow;
-            follow.ParentTransform = "CutsceneCamera";
-            PlayerRig.RunNode(follow);
+            SetState(State.Follow, "CutsceneCamera");
             Engine.Frame();
-            Assert.Equal(rig.transform.position, PlayerRig.Eye.position);
-            Assert.True(Quaternion.Angle(rig.transform.rotation, PlayerRig.Eye.rotation) < 0.1f);
+            Assert.Equal(rig.transform.position, Eye.position);
+            Assert.True(Quaternion.Angle(rig.transform.rotation, Eye.rotation) < 0.1f);
             Assert.False(Cam.Crosshair.AimIcon.activeSelf);
 
-            var fps = Node<SetPlayerMovementStateNode>();
-            fps.MovementState = State.FPS;
-            PlayerRig.RunNode(fps);
-            Assert.Equal(new Vector3(0f, 0.85f, 0f), PlayerRig.Eye.localPosition);
-            Assert.Equal(Quaternion.identity, PlayerRig.Eye.localRotation);
+            SetState(State.FPS);
+            Assert.Equal(new Vector3(0f, 0.85f, 0f), Eye.localPosition);
+            Assert.Equal(Quaternion.identity, Eye.localRotation);
         }
 
         [Fact]
         public void InTheMenuStateInputMovesNothing()
         {
-            var menu = Node<SetPlayerMovementStateNode>();
-            menu.MovementState = State.InMenu;
-            PlayerRig.RunNode(menu);
+            SetState(State.InMenu);
             ReInput.SetAxis("Vertical", 1f);
             ReInput.SetAxis("Mouse X", 1f);
             Run(1f);
             Assert.Equal(State.InMenu, Cam.CurrentMovementState);
-            Assert.True(_player.transform.position.magnitude < 0.01f);
+            Assert.True(Player.transform.position.magnitude < 0.01f);
             Assert.Equal(0f, Waist.eulerAngles.y);
         }
 
@@ -315,11 +261,9 @@ namespace Game.Tests.Characters
             Engine.Frame();
             Assert.Equal(State.FPS, Cam.CurrentMovementState);
 
-            var far = Build("FarFlashlight", new Vector3(0f, 1.75f, 30f), typeof(BoxCollider), typeof(PickupableFlashlight));
-            far.layer = 8;
+            var far = Build("FarFlashlight", new Vector3(0f, 1.75f, 30f), Vector3.one, false, 8, typeof(PickupableFlashlight));
             far.GetComponent<PickupableFlashlight>().ParentObject = far;
-            var wall = Build("PlainWall", new Vector3(3f, 1.75f, 10f), typeof(BoxCollider));
-            wall.layer = 8;
+            var wall = Build("PlainWall", new Vector3(3f, 1.75f, 10f), Vector3.one, false, 8);
             try
             {
                 LaunchedWithDev(true);
@@ -329,8 +273,8 @@ namespace Game.Tests.Characters
                 ReInput.SetAxis("Vertical", 1f);
                 Run(0.5f);
                 ReInput.SetAxis("Vertical", 0f);
-                Assert.True(PlayerRig.Eye.localPosition.z > 0.3f);
-                Assert.True(_player.transform.position.magnitude < 0.01f);
+                Assert.True(Eye.localPosition.z > 0.3f);
+                Assert.True(Player.transform.position.magnitude < 0.01f);
 
                 PlayerRig.Interact();
                 Assert.False(far.activeSelf);
@@ -341,7 +285,7 @@ namespace Game.Tests.Characters
                 PressKey(KeyCode.F11);
                 Engine.Frame();
                 Assert.Equal(State.FPS, Cam.CurrentMovementState);
-                Assert.Equal(new Vector3(0f, 0.85f, 0f), PlayerRig.Eye.localPosition);
+                Assert.Equal(new Vector3(0f, 0.85f, 0f), Eye.localPosition);
             }
             finally { LaunchedWithDev(false); }
         }

@@ -4,10 +4,12 @@
 // way (the "SetRotation" message that PlayerMovement takes); Interact presses the Interact action through
 // Rewired's input state for one frame, so PlayerMovementState's interaction loop does the rest.
 using Characters.Player;
+using Characters.Player.MovementState;
 using Director;
 using Director.Inventory;
 using Director.Journal;
 using Director.Manuscript;
+using Director.Manuscript.Actions;
 using Game;
 using Game.Options;
 using Rewired;
@@ -130,6 +132,46 @@ namespace Game.Tests.Characters
         {
             ReInput.SetButton(action, pressed);
             Engine.Frame();
+        }
+    }
+
+    /// <summary>The base of the player's tests: a fresh engine and the player in its world, and what the tests reach.</summary>
+    public abstract class PlayerTest : EngineTest
+    {
+        protected readonly GameObject Player;
+        protected PlayerTest(Vector3 at = default) => Player = PlayerRig.World(at);
+
+        protected static PlayerCamera Cam => PlayerCamera.Instance;
+        protected static Transform Eye => PlayerRig.Eye;
+        protected Rigidbody Body => Player.GetComponent<Rigidbody>();
+        protected CapsuleCollider Capsule => Player.GetComponent<CapsuleCollider>();
+        protected Transform Waist => Player.transform.Find("Waist");
+        protected static T Node<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
+
+        /// <summary>Builds an object as a scene holds it; with a box size, it has a box collider (a trigger if asked).</summary>
+        protected static GameObject Build(string name, Vector3 at, Vector3? box = null, bool trigger = false, int layer = 0, params System.Type[] components)
+        {
+            GameObject g = null;
+            Engine.Build(() =>
+            {
+                g = Host.Scenes.Make(name, null, components);
+                g.transform.position = at;
+                g.layer = layer;
+                if (box == null) return;
+                var collider = g.AddComponent<BoxCollider>();
+                collider.size = box.Value;
+                collider.isTrigger = trigger;
+            });
+            return g;
+        }
+
+        /// <summary>Runs the manuscript node that sets the player's movement state.</summary>
+        protected static void SetState(PlayerMovementState.MovementState state, string parent = null)
+        {
+            var node = Node<SetPlayerMovementStateNode>();
+            node.MovementState = state;
+            node.ParentTransform = parent;
+            PlayerRig.RunNode(node);
         }
     }
 }

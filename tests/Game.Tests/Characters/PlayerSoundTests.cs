@@ -11,15 +11,11 @@ using Xunit;
 namespace Game.Tests.Characters
 {
     // Footsteps, body sounds, fear and the flashlight.
-    public class PlayerSoundTests : EngineTest
+    public class PlayerSoundTests : PlayerTest
     {
-        readonly GameObject _player;
-        public PlayerSoundTests() => _player = PlayerRig.World();
-
-        PlayerStepSound Steps => _player.GetComponent<PlayerStepSound>();
-        static PlayerCamera Cam => PlayerCamera.Instance;
+        PlayerStepSound Steps => Player.GetComponent<PlayerStepSound>();
         int Played(string name) => EventManager.Instance.Posted.Count(e => e.EventName == name && e.EventAction == EventAction.PlaySound
-                                                                          && e.parentGameObject == _player && e.Result == Result.Success);
+                                                                          && e.parentGameObject == Player && e.Result == Result.Success);
         static float Alert(MonsterAI m) => m.Alertness - m.MinAlertness;
 
         [Fact]
@@ -37,7 +33,7 @@ namespace Game.Tests.Characters
             Assert.InRange(Played("Footsteps/Grass/Walk"), 3, 5);
             Assert.True(Alert(near) > 0.5f);
             Assert.Equal(0f, Alert(far));
-            Assert.True(Vector3.Distance(near.ChasePosition, _player.transform.position) < 1.5f);
+            Assert.True(Vector3.Distance(near.ChasePosition, Player.transform.position) < 1.5f);
         }
 
         [Theory]
@@ -55,15 +51,7 @@ namespace Game.Tests.Characters
         [Fact]
         public void InWaterTheStepsSplash()
         {
-            Engine.Build(() =>
-            {
-                var pond = Host.Scenes.Make("Pond", null, typeof(BoxCollider));
-                pond.tag = "Water";
-                pond.transform.position = new Vector3(0f, 0f, 3f);
-                var box = pond.GetComponent<BoxCollider>();
-                box.isTrigger = true;
-                box.size = new Vector3(4f, 1f, 4f);
-            });
+            Build("Pond", new Vector3(0f, 0f, 3f), new Vector3(4f, 1f, 4f), true).tag = "Water";
             ReInput.SetAxis("Vertical", 1f);
             Run(3f);
             Assert.Equal(1, Steps.WaterCount);
@@ -114,12 +102,7 @@ namespace Game.Tests.Characters
         [InlineData(0f, 10f)]  // ahead, behind a wall
         public void NoFearFromAMonsterOutOfSight(float x, float z)
         {
-            Engine.Build(() =>
-            {
-                var wall = Host.Scenes.Make("Wall", null, typeof(BoxCollider));
-                wall.transform.position = new Vector3(0f, 1.5f, 5f);
-                wall.GetComponent<BoxCollider>().size = new Vector3(6f, 3f, 0.3f);
-            });
+            Build("Wall", new Vector3(0f, 1.5f, 5f), new Vector3(6f, 3f, 0.3f));
             MonsterRig.Manager();
             MonsterRig.Monster(new Vector3(x, 0f, z), Vector3.forward);
             Run(3f);
@@ -142,19 +125,13 @@ namespace Game.Tests.Characters
             Assert.Equal(Cam.MaxTiredness - 4f + 0.5f * 0.02f, Cam.Tiredness, 0);
         }
 
-        Light Light => _player.GetComponentInChildren<Light>();
-        Collider Cone => _player.GetComponentInChildren<FlashLightCone>().GetComponent<Collider>();
+        Light Light => Player.GetComponentInChildren<Light>();
+        Collider Cone => Player.GetComponentInChildren<FlashLightCone>().GetComponent<Collider>();
 
         void PickUpTheFlashlight()
         {
-            GameObject pickup = null;
-            Engine.Build(() =>
-            {
-                pickup = Host.Scenes.Make("FlashlightOnTable", null, typeof(BoxCollider));
-                pickup.layer = 8;
-                pickup.transform.position = new Vector3(0f, 1f, 1f);
-                pickup.AddComponent<PickupableFlashlight>().ParentObject = pickup;
-            });
+            var pickup = Build("FlashlightOnTable", new Vector3(0f, 1f, 1f), Vector3.one * 0.3f, false, 8, typeof(PickupableFlashlight));
+            pickup.GetComponent<PickupableFlashlight>().ParentObject = pickup;
             PlayerRig.AimAndInteract(pickup.transform.position);
             Assert.False(pickup.activeSelf);
         }
@@ -205,8 +182,7 @@ namespace Game.Tests.Characters
         {
             PickUpTheFlashlight();
             Run(1.1f);
-            var disable = ScriptableObject.CreateInstance<EnableFlashlight>();
-            PlayerRig.RunNode(disable);
+            PlayerRig.RunNode(Node<EnableFlashlight>()); // Enabled: false
             Run(0.5f);
             Assert.True(Light.enabled);
             Assert.True(Light.intensity < 1.5f);

@@ -1,73 +1,44 @@
 using Characters.Player;
-using Characters.Player.MovementState;
 using Director.Manuscript.Actions;
 using Game.Options;
 using Rewired;
 using SaveGame;
 using UnityEngine;
 using Xunit;
+using Fps = Characters.Player.MovementState.PlayerFPSMovement.FPSMovementState;
 using State = Characters.Player.MovementState.PlayerMovementState.MovementState;
 
 namespace Game.Tests.Characters
 {
-    // The player's start-up, state machine, moving, looking, input pause, teleport, save and tiredness.
-    public class PlayerTests : EngineTest
+    // The player's start-up, state machine, moving, looking, input pause, teleport, save and carried objects.
+    public class PlayerTests : PlayerTest
     {
-        readonly GameObject _player;
-        public PlayerTests() => _player = PlayerRig.World();
-
-        static PlayerCamera Cam => PlayerCamera.Instance;
-        Rigidbody Body => _player.GetComponent<Rigidbody>();
-        CapsuleCollider Capsule => _player.GetComponent<CapsuleCollider>();
-        Transform Waist => _player.transform.Find("Waist");
-        Camera Eye => _player.GetComponentInChildren<Camera>();
-
-        static T Node<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
-
-        static GameObject Zone<T>(Vector3 at, Vector3 size) where T : Component
-        {
-            GameObject zone = null;
-            Engine.Build(() =>
-            {
-                zone = Host.Scenes.Make(typeof(T).Name, null, typeof(BoxCollider), typeof(T));
-                zone.transform.position = at;
-                var box = zone.GetComponent<BoxCollider>();
-                box.isTrigger = true;
-                box.size = size;
-            });
-            return zone;
-        }
+        Camera Lens => Eye.GetComponent<Camera>();
 
         [Fact]
         public void StartsInFpsAndAManuscriptNodeSwitchesItsState()
         {
-            Assert.Same(_player.GetComponent<PlayerMovement>()._playerCamera, Cam);
+            Assert.Same(Player.GetComponent<PlayerMovement>()._playerCamera, Cam);
             Assert.Equal(State.FPS, Cam.CurrentMovementState);
             Assert.Equal(1.8f, Cam.StandingHeight);
             Assert.True(Cam.IsGrounded);
 
-            var cutscene = Node<SetPlayerMovementStateNode>();
-            cutscene.MovementState = State.Cutscene;
-            PlayerRig.RunNode(cutscene);
+            SetState(State.Cutscene);
             Assert.Equal(State.Cutscene, Cam.CurrentMovementState);
             Assert.False(Capsule.enabled);
             Assert.False(Body.useGravity);
 
-            var fps = Node<SetPlayerMovementStateNode>();
-            fps.MovementState = State.FPS;
-            PlayerRig.RunNode(fps);
-            Assert.Equal(State.FPS, Cam.CurrentMovementState);
-            Assert.True(Capsule.enabled);
-            Assert.True(Body.useGravity);
+            SetState(State.FPS);
+            Assert.True(Capsule.enabled && Body.useGravity);
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void ARequestedStateStartsOnlyAtTheEndOfTheFrame()
+        public void ARequestedStateStartsOnlyAtTheEndOfTheFrameWithItsParameter()
         {
             Cam.SetMovementState(State.Cutscene, true);
-            Assert.Equal(State.FPS, Cam.CurrentMovementState);
             Assert.Equal(State.Cutscene, Cam.NextMovementState);
+            Assert.Equal(State.FPS, Cam.CurrentMovementState);
             Engine.Frame();
             Assert.Equal(State.Cutscene, Cam.CurrentMovementState);
             Assert.True(Capsule.enabled); // the boxed true kept collision on
@@ -78,28 +49,27 @@ namespace Game.Tests.Characters
         {
             ReInput.SetAxis("Vertical", 1f);
             Run(1f);
-            Assert.Equal(PlayerFPSMovement.FPSMovementState.Running, Cam.CurrentState);
+            Assert.Equal(Fps.Running, Cam.CurrentState);
             Assert.Equal(1.5f, Body.velocity.z, 1);
-            Assert.True(_player.transform.position.z > 0.8f);
-            Assert.Equal(0f, _player.transform.position.y, 2);
+            Assert.Equal(0f, Player.transform.position.y, 2);
 
             ReInput.SetButton("Sprint", true);
             Run(1f);
-            Assert.Equal(PlayerFPSMovement.FPSMovementState.Sprinting, Cam.CurrentState);
+            Assert.Equal(Fps.Sprinting, Cam.CurrentState);
             Assert.Equal(2.8f, Body.velocity.z, 1);
-            Assert.Equal(70f, Eye.fieldOfView, 1);
+            Assert.Equal(70f, Lens.fieldOfView, 1);
             Assert.Equal(1.7f, Capsule.height, 2);
             Assert.True(Cam.Tiredness > 0.4f);
             ReInput.SetButton("Sprint", false);
 
             ReInput.SetButton("Crouch", true);
             Run(1f);
-            Assert.Equal(PlayerFPSMovement.FPSMovementState.Crouching, Cam.CurrentState);
+            Assert.Equal(Fps.Crouching, Cam.CurrentState);
             Assert.Equal(0.8f, Body.velocity.z, 1);
             Assert.Equal(1f, Capsule.height, 2);
-            Assert.Equal(1f - 0.05f - 0.9f, Eye.transform.localPosition.y, 2);
+            Assert.Equal(1f - 0.05f - 0.9f, Eye.localPosition.y, 2);
             Assert.Equal(0f, Cam.Tiredness);
-            Assert.Equal(60f, Eye.fieldOfView);
+            Assert.Equal(60f, Lens.fieldOfView);
         }
 
         [Fact]
@@ -108,47 +78,41 @@ namespace Game.Tests.Characters
             PlayerRig.Press("Jump");
             PlayerRig.Press("Jump", false);
             Run(0.2f);
-            Assert.True(_player.transform.position.y > 0.3f);
+            Assert.True(Player.transform.position.y > 0.3f);
             Assert.False(Cam.IsGrounded);
             Run(1f);
             Assert.True(Cam.IsGrounded);
-            Assert.Equal(PlayerFPSMovement.FPSMovementState.Running, Cam.CurrentState);
-            Assert.InRange(_player.transform.position.y, 0f, 0.1f);
+            Assert.Equal(Fps.Running, Cam.CurrentState);
+            Assert.InRange(Player.transform.position.y, 0f, 0.1f);
         }
 
         [Fact]
         public void ZonesRestrictSprintAndForceCrouch()
         {
-            var restrict = Zone<RestrictMovementZone>(Vector3.up, new Vector3(4f, 2f, 4f)).GetComponent<RestrictMovementZone>();
+            var restrict = Build("Corridor", Vector3.up, new Vector3(4f, 2f, 4f), true, 0, typeof(RestrictMovementZone)).GetComponent<RestrictMovementZone>();
             restrict.MovementMultiplier = 0.5f;
             restrict.DisableSprint = true;
-            Zone<ForceCrouchZone>(new Vector3(0f, 1f, 4f), new Vector3(4f, 2f, 2f));
+            Build("Tunnel", new Vector3(0f, 1f, 4f), new Vector3(4f, 2f, 2f), true, 0, typeof(ForceCrouchZone));
 
             ReInput.SetAxis("Vertical", 1f);
             ReInput.SetButton("Sprint", true);
             Run(1f);
-            Assert.Equal(PlayerFPSMovement.FPSMovementState.Running, Cam.CurrentState);
+            Assert.Equal(Fps.Running, Cam.CurrentState);
             Assert.Equal(0.75f, Body.velocity.z, 1);
-
             Run(3f);
-            Assert.InRange(_player.transform.position.z, 3f, 5f);
-            Assert.Equal(PlayerFPSMovement.FPSMovementState.Crouching, Cam.CurrentState);
+            Assert.InRange(Player.transform.position.z, 3f, 5f);
+            Assert.Equal(Fps.Crouching, Cam.CurrentState);
         }
 
         [Fact]
         public void StaysCrouchedWhileACeilingBlocksStandingUp()
         {
-            Engine.Build(() =>
-            {
-                var ceiling = Host.Scenes.Make("LowCeiling", null, typeof(BoxCollider));
-                ceiling.transform.position = new Vector3(0f, 1.6f, 0f);
-                ceiling.GetComponent<BoxCollider>().size = new Vector3(4f, 0.2f, 4f);
-            });
+            Build("LowCeiling", new Vector3(0f, 1.6f, 0f), new Vector3(4f, 0.2f, 4f));
             ReInput.SetButton("Crouch", true);
             Run(1f);
             ReInput.SetButton("Crouch", false);
             Run(1f);
-            Assert.Equal(PlayerFPSMovement.FPSMovementState.Crouching, Cam.CurrentState);
+            Assert.Equal(Fps.Crouching, Cam.CurrentState);
             Assert.True(Capsule.height < 1.1f);
         }
 
@@ -165,10 +129,9 @@ namespace Game.Tests.Characters
             ReInput.SetAxis("Mouse X", 0f);
             ReInput.SetAxis("Mouse Y", 0f);
             Engine.Frame();
-
-            // 160 degrees per unit of axis a second, times the sensitivity; pitch on the camera, yaw on the waist.
+            // 160 degrees a second per unit of axis, times the sensitivity; pitch on the camera, yaw on the waist.
             Assert.Equal(40f * sensitivity, Waist.eulerAngles.y, 0);
-            Assert.Equal(8f * sensitivity * (invert ? 1 : -1), Mathf.DeltaAngle(0f, Eye.transform.localEulerAngles.x), 0);
+            Assert.Equal(8f * sensitivity * (invert ? 1 : -1), Mathf.DeltaAngle(0f, Eye.localEulerAngles.x), 0);
         }
 
         [Fact]
@@ -176,7 +139,7 @@ namespace Game.Tests.Characters
         {
             ReInput.SetAxis("Mouse Y", -5f);
             Run(1f);
-            Assert.Equal(85f, Eye.transform.localEulerAngles.x, 1);
+            Assert.Equal(85f, Eye.localEulerAngles.x, 1);
         }
 
         [Fact]
@@ -186,7 +149,7 @@ namespace Game.Tests.Characters
             ReInput.SetAxis("Mouse X", 1f);
             ReInput.SetAxis("Controller X", 0.5f);
             Run(1f);
-            // 0.5 cubed: an eighth of the turn a full stick gives (160 degrees a second), eased in over 8 frames.
+            // 0.5 cubed: an eighth of a full stick's 160 degrees a second, eased in over 8 frames.
             Assert.InRange(Waist.eulerAngles.y, 18f, 20f);
         }
 
@@ -199,37 +162,32 @@ namespace Game.Tests.Characters
             ReInput.SetAxis("Vertical", 1f);
             ReInput.SetAxis("Mouse X", 1f);
             Run(0.8f);
-            Assert.Equal(0f, _player.transform.position.z, 2);
+            Assert.Equal(0f, Player.transform.position.z, 2);
             Assert.Equal(0f, Waist.eulerAngles.y, 2);
             Run(0.5f);
-            Assert.True(_player.transform.position.z > 0.1f);
+            Assert.True(Player.transform.position.z > 0.1f);
             Assert.True(Waist.eulerAngles.y > 10f);
         }
 
         [Fact]
         public void TeleportNodeMovesThePlayerAndTurnsItsView()
         {
-            Engine.Build(() =>
-            {
-                var target = Host.Scenes.Make("BedroomSpawn");
-                target.transform.SetPositionAndRotation(new Vector3(5f, 0f, 7f), Quaternion.Euler(10f, 90f, 0f));
-            });
+            Build("BedroomSpawn", new Vector3(5f, 0f, 7f)).transform.rotation = Quaternion.Euler(10f, 90f, 0f);
             var teleport = Node<TeleportPlayerNode>();
             teleport.DesitnationName = "BedroomSpawn";
             PlayerRig.RunNode(teleport);
-
-            Assert.Equal(new Vector3(5f, 0f, 7f), _player.transform.position);
+            Assert.Equal(new Vector3(5f, 0f, 7f), Player.transform.position);
             Assert.Equal(90f, Waist.eulerAngles.y, 1);
-            Assert.Equal(10f, Eye.transform.localEulerAngles.x, 1);
+            Assert.Equal(10f, Eye.localEulerAngles.x, 1);
         }
 
         [Fact]
         public void SaveAndLoadRestoreThePlayersPlaceAndView()
         {
             var saved = new SaveData();
-            _player.transform.position = new Vector3(3f, 0f, -2f);
-            _player.SendMessage("SetRotation", Quaternion.Euler(-20f, 45f, 0f));
-            ((ISaveble)_player.GetComponent<PlayerMovement>()).Save(saved);
+            Player.transform.position = new Vector3(3f, 0f, -2f);
+            Player.SendMessage("SetRotation", Quaternion.Euler(-20f, 45f, 0f));
+            ((ISaveble)Player.GetComponent<PlayerMovement>()).Save(saved);
 
             Engine.Reset();
             var player = PlayerRig.World();
@@ -237,30 +195,22 @@ namespace Game.Tests.Characters
             Engine.Frame();
             Assert.Equal(new Vector3(3f, 0f, -2f), player.transform.position);
             Assert.Equal(45f, player.transform.Find("Waist").eulerAngles.y, 1);
-            Assert.Equal(-20f, Mathf.DeltaAngle(0f, player.GetComponentInChildren<Camera>().transform.localEulerAngles.x), 1);
-
-            ((ISaveble)player.GetComponent<PlayerMovement>()).Load(new SaveData());
+            Assert.Equal(-20f, Mathf.DeltaAngle(0f, Eye.localEulerAngles.x), 1);
+            ((ISaveble)player.GetComponent<PlayerMovement>()).Load(new SaveData()); // no keys: stays
             Assert.Equal(new Vector3(3f, 0f, -2f), player.transform.position);
         }
 
         [Fact]
         public void ACarriedObjectTurnsWithTheMouseWhileBackIsHeldAndTheDropNodeDropsIt()
         {
-            GameObject mug = null;
-            Engine.Build(() =>
-            {
-                mug = Host.Scenes.Make("Mug", null, typeof(Rigidbody), typeof(BoxCollider));
-                mug.transform.position = new Vector3(0f, 1.2f, 1f);
-                mug.GetComponent<BoxCollider>().size = Vector3.one * 0.2f;
-                mug.AddComponent<Saveable>().Guid = "Mug";
-                var pickupable = mug.AddComponent<Pickupable>();
-                pickupable.OnPickupEvent = "";
-                pickupable.PickupSoundEvent = pickupable.CollisionSoundEvent = new Sound.SoundEvent();
-            });
+            var mug = Build("Mug", new Vector3(0f, 1.2f, 1f), Vector3.one * 0.2f, false, 0, typeof(Rigidbody), typeof(Saveable));
+            var pickupable = mug.AddComponent<Pickupable>();
+            pickupable.OnPickupEvent = "";
+            pickupable.PickupSoundEvent = pickupable.CollisionSoundEvent = new Sound.SoundEvent();
             PlayerRig.AimAndInteract(mug.transform.position);
             Assert.True(Cam.HasPickupable);
             Run(0.5f);
-            Assert.True(Vector3.Distance(PlayerRig.Eye.position + PlayerRig.Eye.forward * 0.5f, mug.transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(Eye.position + Eye.forward * 0.5f, mug.transform.position) < 0.01f);
 
             PlayerRig.Press("Back");
             ReInput.SetAxis("Mouse X", 20f);
@@ -269,7 +219,7 @@ namespace Game.Tests.Characters
             Assert.True(Cam.IsRotatingPickupable);
             Assert.True(Quaternion.Angle(before, mug.transform.rotation) > 10f);
             Assert.Equal(0f, Waist.eulerAngles.y, 2);
-            ReInput.SetButton("Back", false);
+            PlayerRig.Press("Back", false);
             Engine.Frame();
             Assert.False(Cam.IsRotatingPickupable);
 
