@@ -124,6 +124,11 @@ namespace Game.Tests.Characters
             Assert.Same(Crosshair.InteractHandTexture, Icon.overrideSprite);
             Assert.Equal(Vector3.one * Crosshair.InteractSizeMultiplier, Icon.transform.localScale);
 
+            var ladder = Build("Ladder", new Vector3(1f, 1.2f, 0f), Vector3.one * 0.3f, true, 8, typeof(Game.Well.Ladder));
+            PlayerRig.AimAt(ladder.transform.position);
+            Engine.Frame();
+            Assert.Same(Crosshair.InteractFootstepsTexture, Icon.overrideSprite); // the ladder's own symbol
+
             PlayerCrosshair.HideCrosshair = true;
             Engine.Frame();
             Assert.False(Crosshair.AimIcon.activeSelf);

@@ -135,6 +135,24 @@ namespace Game.Tests.Characters
         }
 
         [Fact]
+        public void WithMouseSmoothingAFlickIsSpreadOverTheSmoothingTime()
+        {
+            OptionsManager.SmoothMouseOverTime.Value = 0.2f;
+            ReInput.SetAxis("Mouse X", 3f);
+            Engine.Frame();
+            ReInput.SetAxis("Mouse X", 0f);
+            Assert.Equal(0f, Waist.eulerAngles.y);
+            Run(0.1f);
+            var turned = Waist.eulerAngles.y;
+            Assert.True(turned > 1f);
+            Run(0.2f);
+            Assert.True(Waist.eulerAngles.y > turned);
+            turned = Waist.eulerAngles.y;
+            Run(0.2f);
+            Assert.Equal(turned, Waist.eulerAngles.y);
+        }
+
+        [Fact]
         public void PitchStopsAt85Degrees()
         {
             ReInput.SetAxis("Mouse Y", -5f);
