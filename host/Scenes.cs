@@ -1,13 +1,20 @@
 // What the first scenes hold, as Unity would load them from the scene files: the objects, their components and
 // the values set on them in the inspector. The game's own classes do the rest once the engine runs them.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Director.Manuscript;
+using Director.Story;
 using Game;
+using Manuscriptor = Director.Manuscriptor;
+using SaveGameManager = SaveGame.SaveGameManager;
 using Game.Options;
 using Sound;
 using UI;
+using UI.Options;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -21,6 +28,8 @@ namespace Host
             Engine.RegisterScene("mainMenu", MainMenu);
             Engine.RegisterScene("eventSystem", EventSystemScene);
             Engine.RegisterScene("soundEngines", SoundEngines);
+            Engine.RegisterScene("mainScene", MainScene);
+            Engine.RegisterScene("terrain", Terrain);
         }
 
         public static GameObject Make(string name, Transform parent = null, params Type[] components)
@@ -30,27 +39,188 @@ namespace Host
             return g;
         }
 
+        /// <summary>The sound mixer asset that the options and the sound engine share (kept with the host's assets).</summary>
+        public static AudioMixer Mixer
+        {
+            get
+            {
+                var mixer = Resources.Load<AudioMixer>("MasterMixer");
+                if (mixer == null) Resources.Register("MasterMixer", mixer = new AudioMixer { name = "MasterMixer" });
+                return mixer;
+            }
+        }
+
+        /// <summary>The options, which the menu's and the game's scenes both hold.</summary>
+        public static OptionsManager Options()
+        {
+            var options = Make("OptionsManager").AddComponent<OptionsManager>();
+            options.MasterVolumeMixer = Mixer;
+            return options;
+        }
+
         static void MainMenu()
         {
-            Make("OptionsManager").AddComponent<OptionsManager>().MasterVolumeMixer = new AudioMixer();
-            var menu = Make("MainMenu", null, typeof(Canvas), typeof(AudioListener));
+            Options();
+            var text = MenuText();
+            var menu = Make("MainMenu", null, typeof(Canvas), typeof(GraphicRaycaster), typeof(AudioListener));
+            var raycaster = menu.GetComponent<GraphicRaycaster>();
             var mainMenu = menu.AddComponent<UI.MainMenu>();
-            mainMenu.StartInMenu = Make("StartInMenu", menu.transform).transform;
-            mainMenu.WelcomeMenu = Make("WelcomeMenu", menu.transform).transform;
+            mainMenu.OnClickSoundEvent = new SoundEvent { EventName = "UI/Click" };
+            var start = mainMenu.StartInMenu = Make("StartInMenu", menu.transform).transform;
+            var welcome = mainMenu.WelcomeMenu = Make("WelcomeMenu", menu.transform).transform;
+            var chapters = Make("Chapters", menu.transform).transform;
+            var options = Make("Options", menu.transform).transform;
             mainMenu.DarkBackgroundImage = Make("DarkBackgroundImage", menu.transform, typeof(Image)).transform;
             mainMenu.BackgroundImage = Make("BackgroundImage", menu.transform, typeof(Image)).transform;
-            mainMenu.InputBlocker = Make("InputBlocker", menu.transform).transform;
-            mainMenu.OnClickSoundEvent = new SoundEvent { EventName = "UI/Click" };
+            mainMenu.InputBlocker = Make("InputBlocker", menu.transform, typeof(Image), typeof(InputBlocker)).transform;
 
-            var start = mainMenu.StartInMenu;
-            Make("Continue", start, typeof(Button), typeof(RemoveIfNoSaveGame));
-            var chapter = Make("NewGame", start, typeof(Button)).AddComponent<MainMenuOpenChapter>();
-            chapter.MainMenu = menu;
-            chapter.LoadScene = MainMenuOpenChapter.SceneToLoad.All;
-            Make("Version", start, typeof(Text), typeof(ShowVersionText));
-            Make("Quit", start, typeof(Button));
+            // Every button clicks; a page button hides the start page and shows its own; Back (or Cancel) closes a page.
+            Button Click(string name, Transform parent, UnityAction action = null)
+            {
+                var button = Make(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+                button.onClick.AddListener(mainMenu.PlayClickSound);
+                if (action != null) button.onClick.AddListener(action);
+                return button;
+            }
+            UnityAction Show(Transform page) => () => { start.gameObject.SetActive(false); page.gameObject.SetActive(true); };
+            SwitchScreenStack Back(Transform page, string button = "Back", bool saveOptions = false)
+            {
+                var stack = page.gameObject.AddComponent<SwitchScreenStack>();
+                stack.OtherScreen = start.gameObject;
+                stack.SaveOnExit = saveOptions;
+                var back = Click(button, page, stack.CloseScreen);
+                Make("Glyph", back.transform, typeof(Image), typeof(ControllerHelpButton));
+                var navigation = page.gameObject.AddComponent<ControllerInMenu>();
+                navigation.GraphicRaycaster = raycaster;
+                navigation.FirstButton = navigation.ReturnButton = back;
+                return stack;
+            }
+            MainMenuOpenChapter Open(string name, Transform parent, MainMenuOpenChapter.SceneToLoad load, ManuscriptData chapter = null,
+                GameLoader.Chapter saved = GameLoader.Chapter.None)
+            {
+                var open = Click(name, parent).gameObject.AddComponent<MainMenuOpenChapter>();
+                (open.MainMenu, open.LoadScene, open.Chapter, open.LoadChapter) = (menu, load, chapter, saved);
+                open.GetComponent<Button>().onClick.AddListener(open.OnChapterClicked);
+                return open;
+            }
+
+            // The welcome page of the first launch: OK goes on to the start page.
+            Make("Text", welcome, typeof(Text)).GetComponent<Text>().text = text.GetLine("UI/Welcome");
+            Back(welcome, "Ok");
+
+            // The start page: continue the saved game, a new game from the first chapter, the chapters, the options, quit;
+            // the developers' area buttons show while F8 is held; the version.
+            var continueGame = Open("Continue", start, MainMenuOpenChapter.SceneToLoad.LoadFromDisk);
+            continueGame.gameObject.AddComponent<RemoveIfNoSaveGame>();
+            var newGame = Open("NewGame", start, MainMenuOpenChapter.SceneToLoad.All, FirstChapter());
+            Click("Chapters", start, Show(chapters));
+            Click("Options", start, Show(options));
+            Click("Quit", start, newGame.OnQuit);
+            var areas = Make("SceneSelect", start, typeof(HiddenGameObjectKeyCombo));
+            areas.GetComponent<HiddenGameObjectKeyCombo>().GameObjects = new[] { Make("Title", areas.transform, typeof(Text)) };
+            foreach (var area in new[] { "CarDrive", "CampFire", "Maze", "Garden", "Estate", "Courtyard", "Laundry", "Rootcellar", "Lake", "End" })
+            {
+                var button = Open(area, areas.transform, Enum.Parse<MainMenuOpenChapter.SceneToLoad>(area), FirstChapter());
+                Make("Label", button.transform, typeof(Text)).GetComponent<Text>().text = area;
+                button.gameObject.AddComponent<HiddenButtonKeyCombo>();
+            }
+            Make("Version", start, typeof(Text), typeof(ShowVersionText)).GetComponent<ShowVersionText>().VersionLine = text.GetLineRaw("UI/Version");
+            var controller = menu.AddComponent<ControllerInMainMenu>();
+            controller.GraphicRaycaster = raycaster;
+            controller.ContinueButton = continueGame.GetComponent<Button>();
+            controller.StartButton = newGame.GetComponent<Button>();
+
+            // The chapters page: a scrolled list of the chapters' start saves, each locked until the story unlocks it;
+            // up and down on a controller walk the list.
+            var list = Make("List", chapters, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
+            list.viewport = (RectTransform)Make("Viewport", list.transform, typeof(RectTransform)).transform;
+            list.content = (RectTransform)Make("Content", list.viewport, typeof(RectTransform)).transform;
+            var chapterButtons = new List<Selectable>();
+            foreach (GameLoader.Chapter saved in Enum.GetValues(typeof(GameLoader.Chapter)))
+            {
+                if (saved == GameLoader.Chapter.None) continue;
+                var button = Open(saved.ToString(), list.content, MainMenuOpenChapter.SceneToLoad.LoadFromDisk, null, saved);
+                button.gameObject.AddComponent<UnlockForChapter>().UnlocksWithChapter = (int)saved;
+                button.gameObject.AddComponent<ScrollViewSetFocus>().ScrollRect = list;
+                chapterButtons.Add(button.GetComponent<Button>());
+            }
+            Back(chapters);
+            var walk = chapters.gameObject.AddComponent<ControllerInMenuButtons>();
+            walk.Buttons = chapterButtons;
+
+            // The options page: a control bound to each option, the quality preset, display and resolution pickers, and
+            // the reboot notice; leaving it saves the options.
+            foreach (OptionsManager.Options option in Enum.GetValues(typeof(OptionsManager.Options)))
+            {
+                if (OptionsManager.GetFloatField(option) is CachedFloatField real)
+                {
+                    var slider = Ranged(options, option, real.Min, real.Max, false);
+                    var bound = slider.gameObject.AddComponent<OptionSlider>();
+                    bound.Option = option;
+                    slider.onValueChanged.AddListener(_ => bound.OnValueChanged());
+                }
+                else if (OptionsManager.GetIntField(option) is CachedIntField whole)
+                {
+                    var slider = Ranged(options, option, whole.Min, whole.Max, true);
+                    var bound = slider.gameObject.AddComponent<OptionIntSlider>();
+                    bound.Option = option;
+                    slider.onValueChanged.AddListener(_ => bound.OnValueChanged());
+                }
+                else if (OptionsManager.GetBoolField(option) != null)
+                {
+                    var toggle = Make(option.ToString(), options, typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+                    var bound = toggle.gameObject.AddComponent<OptionToggle>();
+                    bound.Option = option;
+                    toggle.onValueChanged.AddListener(_ => bound.OnChange());
+                }
+            }
+            var quality = Picker(options, "Quality", 4);
+            var preset = quality.gameObject.AddComponent<OptionsPresetDropdown>();
+            (preset.TextLineLow, preset.TextLineMedium, preset.TextLineHigh, preset.TextLineCustom) = (text.GetLineRaw("UI/Options/Low"),
+                text.GetLineRaw("UI/Options/Medium"), text.GetLineRaw("UI/Options/High"), text.GetLineRaw("UI/Options/Custom"));
+            quality.onValueChanged.AddListener(_ => preset.OnValueChanged());
+            var display = Picker(options, "Display", 0);
+            var monitors = display.gameObject.AddComponent<OptionSelectScreen>();
+            display.onValueChanged.AddListener(_ => monitors.OnValueChanged());
+            var resolution = Picker(options, "Resolution", 0);
+            var sizes = resolution.gameObject.AddComponent<OptionsScreenResolution>();
+            resolution.onValueChanged.AddListener(_ => sizes.OnValueChanged());
+            Make("RebootNotice", options, typeof(Text), typeof(OptionRequireRebootText)).GetComponent<Text>().text = text.GetLine("UI/Options/Reboot");
+            Back(options, saveOptions: true).CheckDropDownsBeforeBack = new[] { quality, display, resolution };
 
             Make("InputManager").AddComponent<Util.InputManager>().IsMainMenu = true;
+        }
+
+        // A slider set to its option's range, as the inspector sets it.
+        static Slider Ranged(Transform parent, OptionsManager.Options option, float min, float max, bool whole)
+        {
+            var slider = Make(option.ToString(), parent, typeof(Image), typeof(Slider)).GetComponent<Slider>();
+            (slider.minValue, slider.maxValue, slider.wholeNumbers) = (min, max, whole);
+            return slider;
+        }
+
+        // A dropdown with its caption and the template of its list's items.
+        static Dropdown Picker(Transform parent, string name, int options)
+        {
+            var dropdown = Make(name, parent, typeof(Image), typeof(Dropdown)).GetComponent<Dropdown>();
+            dropdown.captionText = Make("Label", dropdown.transform, typeof(Text)).GetComponent<Text>();
+            var template = Make("Template", dropdown.transform, typeof(RectTransform));
+            template.SetActive(false);
+            dropdown.template = (RectTransform)template.transform;
+            dropdown.itemText = Make("Item Label", template.transform, typeof(Text)).GetComponent<Text>();
+            for (int i = 0; i < options; i++) dropdown.options.Add(new Dropdown.OptionData("Option " + i));
+            return dropdown;
+        }
+
+        // The menu's lines, as the story database holds them.
+        static StoryDatabase MenuText()
+        {
+            var text = ScriptableObject.CreateInstance<StoryDatabase>();
+            text.Lines = new List<StoryDatabase.TextValue>();
+            foreach (var (key, line) in new[] { ("UI/Version", "Version {0}"), ("UI/Welcome", "Welcome"), ("UI/Options/Low", "Low"),
+                ("UI/Options/Medium", "Medium"), ("UI/Options/High", "High"), ("UI/Options/Custom", "Custom"), ("UI/Options/Reboot", "Restart the game to apply") })
+                text.AddLocale("en-us", key, line);
+            return text;
         }
 
         static void EventSystemScene()
@@ -62,21 +232,29 @@ namespace Host
 
         static void SoundEngines()
         {
-            Make("AudioManager").AddComponent<AudioManager>().MasterMixer = new AudioMixer();
+            Make("AudioManager").AddComponent<AudioManager>().MasterMixer = Mixer;
             Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));
         }
 
-        /// <summary>Prints what the loaded scenes show: each scene's active objects, and those kept across loads.</summary>
+        /// <summary>
+        /// Prints what the loaded scenes show (each scene's active objects, and those kept across loads), the chapter
+        /// that the story runs and whether a save exists.
+        /// </summary>
         public static void Report()
         {
             var scenes = Enumerable.Range(0, SceneManager.sceneCount).Select(SceneManager.GetSceneAt).ToList();
             var kept = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.scene.name == "DontDestroyOnLoad");
             if (kept != null) scenes.Add(kept.gameObject.scene);
-            foreach (var scene in scenes)
+            foreach (var scene in scenes.Where(s => s.rootCount > 0))
             {
                 Console.WriteLine($"Scene '{scene.name}':");
                 foreach (var root in scene.GetRootGameObjects()) Print(root.transform, "  ");
             }
+            var empty = scenes.Where(s => s.rootCount == 0).Select(s => s.name).ToArray();
+            if (empty.Length > 0) Console.WriteLine($"Scenes with no objects of their own here: {string.Join(", ", empty)}");
+            if (Manuscriptor.Instance != null)
+                Console.WriteLine($"Chapter '{Manuscriptor.CurrentChapterName}'{(Manuscriptor.WasLoaded ? " (continued from the save)" : "")}, running: {string.Join(", ", Manuscriptor.ActiveNodes.Select(n => n.Identifier))}");
+            Console.WriteLine(SaveGameManager.SaveFileExist ? $"Saved game: {SaveGameManager.SavePath}" : "No saved game");
         }
 
         static void Print(Transform t, string indent)
