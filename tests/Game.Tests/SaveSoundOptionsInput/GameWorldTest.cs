@@ -1,7 +1,6 @@
-// The base of the save, sound, options and input tests: the game scene's objects as its scene file would hold
-// them (the save game manager, the manuscript runner with a chapter, the scene loader, the save icon, the sound
-// engine), a garden scene with saveable props, and a main-menu button that starts or continues the game.
-using System.Reflection;
+// The base of the save, sound, options and input tests: the game scene's objects as the host builds them (the save
+// game manager, the Director's manuscript runner with a chapter and its scene loader), the save icon, the sound
+// engine, a garden scene with saveable props, and a main-menu button that starts or continues the game.
 using Director;
 using Director.Manuscript;
 using Director.Manuscript.Actions;
@@ -14,7 +13,6 @@ using UI;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using World;
 using static Host.Scenes;
 
 namespace Game.Tests.SaveSoundOptionsInput
@@ -62,10 +60,6 @@ namespace Game.Tests.SaveSoundOptionsInput
             return node;
         }
 
-        /// <summary>Sets a serialized private field, as the scene file does.</summary>
-        protected static void Serialized(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
         protected static GameObject Saveable(string guid, string name, Transform parent = null, params System.Type[] components)
         {
             var g = Make(name, parent, typeof(Saveable));
@@ -81,26 +75,16 @@ namespace Game.Tests.SaveSoundOptionsInput
             Engine.RegisterScene("soundEngines", SoundEngines);
         }
 
-        /// <summary>The game scene: save game manager (with the persistent prefabs it can bring back), manuscript runner, scene loader, save icon.</summary>
+        /// <summary>The game scene as the host builds it, without the player and the UI: the save game manager (with the
+        /// persistent prefabs it can bring back), the /Director with the chapter, and the save icon.</summary>
         protected virtual void MainScene()
         {
             var prefabs = Make("Prefabs");
             prefabs.SetActive(false);
             var lantern = Make("Lantern", prefabs.transform, typeof(PersitantGameObject)).GetComponent<PersitantGameObject>();
             lantern._prefabId = "Lantern";
-            Make("SaveGameManager").AddComponent<SaveGameManager>().PersistantObjects = new[] { lantern };
-
-            var weather = ScriptableObject.CreateInstance<WeatherTime>();
-            weather.name = "Sunny";
-            var director = Make("Manuscriptor");
-            var manuscriptor = director.AddComponent<Manuscriptor>();
-            manuscriptor.PlayerCamera = Make("PlayerCamera").transform;
-            Serialized(manuscriptor, "_manuscriptHandler", new ManuscriptHandler
-            {
-                _manuscripts = new[] { Chapter }, _allWeatherTimes = new WeatherTime[0], StartWeather = weather
-            });
-            director.AddComponent<Saveable>().Guid = "Manuscriptor";
-            Saveable("SceneLoader", "SceneLoader", null, typeof(SceneLoader));
+            Host.Scenes.SaveGame(lantern);
+            Host.Scenes.Director(Make("PlayerCamera").transform, new[] { Chapter });
 
             var icon = Make("SaveIcon").AddComponent<Animation>();
             icon.playAutomatically = false;

@@ -32,7 +32,7 @@ namespace Game.Tests.SaveSoundOptionsInput
             Assert.Equal(4f, (float)json["crate"]["_vector3s"]["SaveableLocalTransform_LocalPosition"]["z"]);
             Assert.Equal("Chapter1/Start", (string)json["SaveInfo"]["_strings"]["Chapter"]);
             Assert.Contains("garden;", (string)json["SaveInfo"]["_strings"]["Scenes"]);
-            Assert.Equal("Resume", (string)json["Manuscriptor"]["_strings"]["Manuscriptor_EventToRunOnLoad"]);
+            Assert.Equal("Resume", (string)json["Director"]["_strings"]["Manuscriptor_EventToRunOnLoad"]);
             Assert.Equal("Lantern", (string)json["lantern"]["_persitantPrefab"]);
             Assert.False(File.Exists(Path.Combine(DataPath, "tmpSave.json")));
             Assert.True(Find("/SaveIcon").GetComponent<Animation>().isPlaying);
