@@ -55,7 +55,7 @@ namespace UI
             }
             // Sets the exact target, since the loop stops within 0.001 of it.
             _screen.color = new Color(_screen.color.r, _screen.color.g, _screen.color.b, target);
-            if (target > 0.01f) {
+            if (target < 0.01f) {
                 _screen.enabled = false;
             }
         }

@@ -145,7 +145,7 @@ namespace UI
             if (_textIndex < _fullText.Length &&
                 _timeSinceLastLetter >= _delayTimes[Mathf.Max(_delayIndex - 1, 0)])
             {
-                _timeSinceLastLetter = 0;
+                _timeSinceLastLetter -= _delayTimes[Mathf.Max(_delayIndex - 1, 0)];
                 Text.text += _fullText[_textIndex];
                 _textIndex++;
                 _delayIndex++;

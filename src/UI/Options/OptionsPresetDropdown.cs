@@ -88,7 +88,7 @@ namespace UI.Options
             _dropDown.options[3].text = TextLineCustom.Text;
             // Labels are set after the value so the caption shows the localised text of the
             // choice.
-            _dropDown.itemText.text = _dropDown.options[_dropDown.value].text;
+            _dropDown.captionText.text = _dropDown.options[_dropDown.value].text;
         }
 
         public void OnValueChanged()
