@@ -98,9 +98,10 @@ namespace UI
 		public SoundEvent OnClickSoundEvent;
 		void Start()
 		{
-			_enterLockCodeScreen = EnterLockCodeWindow.GetComponentInChildren<EnterLockCodeScreen>();
-			_enterLockCodeGardenScreen = EnterLockCodeGardenWindow.GetComponentInChildren<EnterLockCodeScreen>();
-			_inventory = InventoryWindow.GetComponentInChildren<Director.Inventory.InventoryScreen>();
+			// The windows start closed, so their screens are looked up among inactive objects too.
+			_enterLockCodeScreen = EnterLockCodeWindow.GetComponentInChildren<EnterLockCodeScreen>(true);
+			_enterLockCodeGardenScreen = EnterLockCodeGardenWindow.GetComponentInChildren<EnterLockCodeScreen>(true);
+			_inventory = InventoryWindow.GetComponentInChildren<Director.Inventory.InventoryScreen>(true);
 			var camera = Canvas.worldCamera;
 			// The world camera is cleared and set again, which makes the canvas pick it up again
 			// after load.

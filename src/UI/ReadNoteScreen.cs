@@ -216,9 +216,8 @@ namespace UI
 
         public void SetNextPage()
         {
-            // A linked part always wins over a page turn, so this branch runs only when no next
-            // part exists.
-            if (_nextPartInSeries == null)
+            // The note's own pages come first; past its last page a linked next part is opened.
+            if (_currentPageIndex < _currentNote.StoryPages.Count - 1 || _nextPartInSeries == null)
             {
                 _currentPageIndex++;
                 // Clamping keeps the index in range if this is called on the last page.
@@ -243,7 +242,7 @@ namespace UI
 
         public void SetPreviousPage()
         {
-            if (_previousPartInSeries == null)
+            if (_currentPageIndex > 0 || _previousPartInSeries == null)
             {
                 _currentPageIndex--;
                 _currentPageIndex = Mathf.Clamp(_currentPageIndex, 0, _currentNote.StoryPages.Count - 1);

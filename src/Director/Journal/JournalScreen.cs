@@ -106,15 +106,13 @@ namespace Director.Journal
 
         private void Update()
         {
-            // The NextPage action turns back and PreviousPage turns forward; swapping these
-            // reverses the controller page direction.
-            if (LRInput.GetKeyDown("NextPage") && HasPreviousPage())
-            {
-                PreviousPage();
-            }
-            else if (LRInput.GetKeyDown("PreviousPage") && HasNextPage())
+            if (LRInput.GetKeyDown("NextPage") && HasNextPage())
             {
                 NextPage();
+            }
+            else if (LRInput.GetKeyDown("PreviousPage") && HasPreviousPage())
+            {
+                PreviousPage();
             }
             else if (LRInput.GetKeyDown("ClearText") && _entries.Count > 0)
             {
@@ -310,9 +308,13 @@ namespace Director.Journal
         }
 
         #region Entries
+        /// <summary>
+        /// The new entry is played, and its spread shown, the next time the journal opens.
+        /// </summary>
         public void AddEntry(StoryLine text)
         {
-            Debug.Log("Tried to add journal text! Story line: " + text.LinePath);
+            _entries.Add(text);
+            _hasPlayedLatestEntry = false;
         }
         #endregion
 

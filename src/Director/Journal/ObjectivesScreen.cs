@@ -59,7 +59,12 @@ namespace Director.Journal
             // Lines with an empty path are not listed but still update the headline.
             if (found < 0 && !line.LinePath.Equals(string.Empty))
             {
-                _currentLines.Add(line);
+                // Once every slot is used, the line replaces the one of the slot it takes, so a
+                // line's index stays its slot.
+                if (_currentLines.Count >= Objectives.Count)
+                    _currentLines[_currentIndex] = line;
+                else
+                    _currentLines.Add(line);
                 Objectives[_currentIndex].text = line.Text;
                 Objectives[_currentIndex].fontStyle = FontStyles.Normal;
                 Objectives[_currentIndex].gameObject.SetActive(true);
@@ -88,8 +93,6 @@ namespace Director.Journal
                 {
                     saveData.Put(string.Format("ObjectivesScreen_ObjectivesLine{0}LinePath", index), 
                         _currentLines[index].LinePath);
-                    // Assumes objective i sits in slot i, which stops holding once the slot index
-                    // has wrapped.
                     saveData.Put(string.Format("ObjectivesScreen_ObjectivesLine{0}Done", index), 
                         Objectives[index].fontStyle == FontStyles.Strikethrough);
                 }
@@ -122,6 +125,8 @@ namespace Director.Journal
                         Objectives[index].gameObject.SetActive(false);
                     }
                 }
+                // The next objective takes the slot after the loaded ones.
+                _currentIndex = Mathf.Min(count, Objectives.Count) % Objectives.Count;
             }
         }
 
