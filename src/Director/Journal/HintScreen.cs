@@ -29,7 +29,8 @@ namespace Director.Journal
 
         private void Awake()
         {
-            ReavealButton.GetComponentInChildren<Text>().text = RevealHintLine.Text;
+            // A load before the first opening may have hidden the button already.
+            ReavealButton.GetComponentInChildren<Text>(true).text = RevealHintLine.Text;
         }
 
         void OnEnable()

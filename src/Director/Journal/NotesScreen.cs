@@ -113,7 +113,9 @@ namespace Director.Journal
         {
             if (!_initialized)
             {
-                _noteButtons = NoteButtons.GetComponentsInChildren<Button>().ToList();
+                // AddNote and Load can come while the notebook is closed, so the closed buttons
+                // count too.
+                _noteButtons = NoteButtons.GetComponentsInChildren<Button>(true).ToList();
 
                 DisableButtons();
 
@@ -123,7 +125,7 @@ namespace Director.Journal
                     _noteEntries.Add(new List<NoteData>(totalEntries));
                 }
 
-                _categoryButtons = NoteCategoryButtons.GetComponentsInChildren<Button>().ToList();
+                _categoryButtons = NoteCategoryButtons.GetComponentsInChildren<Button>(true).ToList();
                 UpdateCategoryButtons();
 
                 NoEntriesText.text = NoEntriesLine.Text;

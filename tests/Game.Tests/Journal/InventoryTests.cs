@@ -17,21 +17,6 @@ namespace Game.Tests.Windows
 {
     public class InventoryTests : WindowTest
     {
-        static GameObject Thing<T>(string name, Vector3 at) where T : Component
-        {
-            GameObject thing = null;
-            Engine.Build(() =>
-            {
-                thing = Scenes.Make(name, null, typeof(MeshRenderer), typeof(MeshFilter), typeof(BoxCollider));
-                thing.layer = LayerMask.NameToLayer("PlayerInteract");
-                thing.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
-                thing.transform.position = at;
-                thing.AddComponent<T>();
-            });
-            Engine.Frame();
-            return thing;
-        }
-
         [Fact]
         public void AnItemIsPickedUpWithItsSoundAndTextGivenAndTakenByTheStoryAndKeptByTheSave()
         {

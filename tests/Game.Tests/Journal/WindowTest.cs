@@ -37,7 +37,7 @@ namespace Game.Tests.Windows
                 ("UI/NewItem", "New item "), ("UI/Notes/NewNote", "New note "), ("UI/Notes/Garden", "Garden"), ("UI/Notes/Lake", "Lake"),
                 ("UI/Hints/Location", "Location"), ("UI/Hints/NoHintsHere", "No hints here"), ("UI/Objectives/Objective", "Objectives"),
                 ("Items/Key", "A rusty key"), ("Notes/Letter", "Letter"), ("Notes/Letter/1", "Dear Marie,"), ("Notes/Letter/2", "Yours."),
-                ("Notes/Diary", "Diary"), ("Notes/Diary/1", "Day one"), ("Hints/Garden", "Garden"), ("Hints/Garden/1", "Look up."),
+                ("Notes/Diary", "Diary"), ("Notes/Diary/1", "Day one"), ("Hints/Garden", "Garden"), ("Hints/Lake", "Lake"), ("Hints/Garden/1", "Look up."),
                 ("Hints/Garden/2", "Climb the tree."), ("Obj/Key", "Find the key"), ("Obj/Gate", "Open the gate"), ("Area/Garden", "Garden"),
                 ("Journal/1", "I woke up."), ("Journal/2", "The lake."), ("Journal/3", "The house."),
             })
@@ -70,6 +70,22 @@ namespace Game.Tests.Windows
                 Ui = Scenes.GameUI(text: Db);
             });
             Run(1.6f);
+        }
+
+        /// <summary>An object the player can interact with (on the interact layer), with the component T.</summary>
+        protected static GameObject Thing<T>(string name, Vector3 at) where T : Component
+        {
+            GameObject thing = null;
+            Engine.Build(() =>
+            {
+                thing = Scenes.Make(name, null, typeof(MeshRenderer), typeof(MeshFilter), typeof(BoxCollider));
+                thing.layer = LayerMask.NameToLayer("PlayerInteract");
+                thing.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+                thing.transform.position = at;
+                thing.AddComponent<T>();
+            });
+            Engine.Frame();
+            return thing;
         }
 
         protected static Inventory Inventory => GameObject.Find("/Director").GetComponent<Inventory>();
