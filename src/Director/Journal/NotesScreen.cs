@@ -113,8 +113,8 @@ namespace Director.Journal
         {
             if (!_initialized)
             {
-                // AddNote and Load can come while the notebook is closed, so the closed buttons
-                // count too.
+                // AddNote and Load can come while the notebook is closed, so here and where the
+                // buttons are labelled, closed objects count too.
                 _noteButtons = NoteButtons.GetComponentsInChildren<Button>(true).ToList();
 
                 DisableButtons();
@@ -156,7 +156,7 @@ namespace Director.Journal
                     var            button    = _categoryButtons[_activeTabs];
                     NoteCategory   category  = (NoteCategory) i;
                     button.gameObject.SetActive(true);
-                    TextMeshProUGUI textmesh = button.GetComponentInChildren<TextMeshProUGUI>();
+                    TextMeshProUGUI textmesh = button.GetComponentInChildren<TextMeshProUGUI>(true);
                     textmesh.text = GetCategoryAsText(category);
 
                     // The current tab is left non-interactable; Update finds the current tab by
@@ -259,7 +259,7 @@ namespace Director.Journal
         {
             var note = _noteEntries[currentListIndex][currentEntryIndex];
             _noteButtons[currentEntryIndex].gameObject.SetActive(true);
-            _noteButtons[currentEntryIndex].GetComponentInChildren<Text>().text = note.Name.Text;
+            _noteButtons[currentEntryIndex].GetComponentInChildren<Text>(true).text = note.Name.Text;
 
             // Copying to a local lets the listener capture this note rather than a shared
             // variable.

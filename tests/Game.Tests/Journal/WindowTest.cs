@@ -38,7 +38,7 @@ namespace Game.Tests.Windows
                 ("UI/Hints/Location", "Location"), ("UI/Hints/NoHintsHere", "No hints here"), ("UI/Objectives/Objective", "Objectives"),
                 ("Items/Key", "A rusty key"), ("Notes/Letter", "Letter"), ("Notes/Letter/1", "Dear Marie,"), ("Notes/Letter/2", "Yours."),
                 ("Notes/Diary", "Diary"), ("Notes/Diary/1", "Day one"), ("Hints/Garden", "Garden"), ("Hints/Lake", "Lake"), ("Hints/Garden/1", "Look up."),
-                ("Hints/Garden/2", "Climb the tree."), ("Obj/Key", "Find the key"), ("Obj/Gate", "Open the gate"), ("Area/Garden", "Garden"),
+                ("Hints/Garden/2", "Climb the tree."), ("Obj/Key", "Find the key"), ("Obj/Gate", "Open the gate"), ("Obj/Door", "Open the door"), ("Area/Garden", "Garden"),
                 ("Journal/1", "I woke up."), ("Journal/2", "The lake."), ("Journal/3", "The house."),
             })
                 Db.Lines.Add(new StoryDatabase.TextValue { Key = key, Value = new List<string> { value } });
