@@ -1,6 +1,6 @@
 // The player in a game scene, for tests: World() builds what the scene holds around the player (options, input,
-// sound, the UI's window handler and help text, the director's inventory and scene loader, the save game, a
-// floor) and the player from Host.Scenes.Player, and runs the first frames. AimAt turns the view the game's own
+// sound, the director's inventory and scene loader, the save game, a floor), the player from Host.Scenes.Player
+// and the in-game UI from Host.Scenes.GameUI, and runs the first frames. AimAt turns the view the game's own
 // way (the "SetRotation" message that PlayerMovement takes); Interact presses the Interact action through
 // Rewired's input state for one frame, so PlayerMovementState's interaction loop does the rest.
 using Characters.Player;
@@ -34,49 +34,14 @@ namespace Game.Tests.Characters
                 Host.Scenes.Make("InputManager", null, typeof(Util.InputManager));
                 Host.Scenes.Make("Director", null, typeof(Inventory), typeof(SceneLoader));
                 Host.Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
-                UI();
                 var floor = Host.Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);
                 player = Host.Scenes.Player(position, rotation);
+                Host.Scenes.GameUI();
             });
             Engine.Run(0.1f);
             return player;
-        }
-
-        // The in-game UI as far as the player's code reaches it: the window handler on "/UI" with its windows
-        // (closed), the canvas and the help text screen.
-        static void UI()
-        {
-            var ui = Host.Scenes.Make("UI");
-            var handler = ui.AddComponent<GUIWindowHandler>();
-            var canvas = Host.Scenes.Make("Canvas", ui.transform, typeof(Canvas));
-            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-            handler.Canvas = canvas.GetComponent<Canvas>();
-            var help = Host.Scenes.Make("HelpText", canvas.transform).AddComponent<HelpTextScreen>();
-            help.TextParent = Host.Scenes.Make("Lines", help.transform);
-            help.CogInstructions = help.CogPlaceInstructions = help.PipeInstructions = help.PipePlaceInstructions = help.CanonInstructions =
-                help.PuzzleModeInstructions = help.PickupablesInstructions = help.PlankInstructions = help.PuzzleBoxInstructions =
-                    new System.Collections.Generic.List<HelpTextScreen.InstructionAndButton>();
-            handler.InGameMenu = Closed("InGameMenu", canvas.transform).transform;
-            handler.InventoryWindow = Closed("InventoryWindow", canvas.transform).transform;
-            var notebook = Closed("Notebook", canvas.transform);
-            handler.NoteScreen = Host.Scenes.Make("Notes", notebook.transform).AddComponent<NotesScreen>();
-            handler.HintScreen = Host.Scenes.Make("Hints", notebook.transform).AddComponent<HintScreen>();
-            handler.ObjectivesScreen = Host.Scenes.Make("Objectives", notebook.transform).AddComponent<ObjectivesScreen>();
-            handler.ReadNoteScreen = Closed("ReadNote", canvas.transform).AddComponent<ReadNoteScreen>();
-            handler.TypeyConversationScreen = Closed("TypeyConversation", canvas.transform).AddComponent<TypeyConversationScreen>();
-            handler.DialogOptionsWindow = Closed("DialogOptions", canvas.transform).transform;
-            handler.EnterLockCodeWindow = Closed("EnterLockCode", canvas.transform).transform;
-            handler.EnterLockCodeGardenWindow = Closed("EnterLockCodeGarden", canvas.transform).transform;
-            handler.CreditsWindow = Closed("Credits", canvas.transform).transform;
-        }
-
-        static GameObject Closed(string name, Transform parent)
-        {
-            var g = Host.Scenes.Make(name, parent);
-            g.SetActive(false);
-            return g;
         }
 
         /// <summary>The player's camera.</summary>

@@ -51,6 +51,12 @@ namespace Game.Tests.Windows
         /// <summary>Builds the game scene with these chapters and runs until the window keys work.</summary>
         protected void World(params ManuscriptData[] chapters)
         {
+            Build(chapters);
+            Run(1.6f);
+        }
+
+        protected void Build(params ManuscriptData[] chapters)
+        {
             Engine.RegisterScene("mainMenu", () => Scenes.Make("MainMenu"));
             Engine.Build(() =>
             {
@@ -69,7 +75,6 @@ namespace Game.Tests.Windows
                 Scenes.Director(PlayerObject.GetComponentInChildren<Camera>().transform, chapters.Length > 0 ? chapters : null);
                 Ui = Scenes.GameUI(text: Db);
             });
-            Run(1.6f);
         }
 
         /// <summary>An object the player can interact with (on the interact layer), with the component T.</summary>
