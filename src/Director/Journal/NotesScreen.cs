@@ -113,7 +113,9 @@ namespace Director.Journal
         {
             if (!_initialized)
             {
-                _noteButtons = NoteButtons.GetComponentsInChildren<Button>().ToList();
+                // AddNote and Load can come while the notebook is closed, so here and where the
+                // buttons are labelled, closed objects count too.
+                _noteButtons = NoteButtons.GetComponentsInChildren<Button>(true).ToList();
 
                 DisableButtons();
 
@@ -123,7 +125,7 @@ namespace Director.Journal
                     _noteEntries.Add(new List<NoteData>(totalEntries));
                 }
 
-                _categoryButtons = NoteCategoryButtons.GetComponentsInChildren<Button>().ToList();
+                _categoryButtons = NoteCategoryButtons.GetComponentsInChildren<Button>(true).ToList();
                 UpdateCategoryButtons();
 
                 NoEntriesText.text = NoEntriesLine.Text;
@@ -154,7 +156,7 @@ namespace Director.Journal
                     var            button    = _categoryButtons[_activeTabs];
                     NoteCategory   category  = (NoteCategory) i;
                     button.gameObject.SetActive(true);
-                    TextMeshProUGUI textmesh = button.GetComponentInChildren<TextMeshProUGUI>();
+                    TextMeshProUGUI textmesh = button.GetComponentInChildren<TextMeshProUGUI>(true);
                     textmesh.text = GetCategoryAsText(category);
 
                     // The current tab is left non-interactable; Update finds the current tab by
@@ -257,7 +259,7 @@ namespace Director.Journal
         {
             var note = _noteEntries[currentListIndex][currentEntryIndex];
             _noteButtons[currentEntryIndex].gameObject.SetActive(true);
-            _noteButtons[currentEntryIndex].GetComponentInChildren<Text>().text = note.Name.Text;
+            _noteButtons[currentEntryIndex].GetComponentInChildren<Text>(true).text = note.Name.Text;
 
             // Copying to a local lets the listener capture this note rather than a shared
             // variable.
