@@ -1,23 +1,20 @@
-// The player in a game scene, for tests: World() builds what the scene holds around the player (options, input,
-// sound, the director's inventory and scene loader, the save game, a floor), the player from Host.Scenes.Player
-// and the in-game UI from Host.Scenes.GameUI, and runs the first frames. AimAt turns the view the game's own
+// The player in a game scene, for tests: World() builds the game scene from Host.Scenes.MainScene (options, save
+// game, the player, the Director, the in-game UI) with what the other scenes give around it (input, sound, a floor),
+// and runs the first frames. AimAt turns the view the game's own
 // way (the "SetRotation" message that PlayerMovement takes); Interact presses the Interact action through
 // Rewired's input state for one frame, so PlayerMovementState's interaction loop does the rest.
 using Characters.Player;
 using Characters.Player.MovementState;
 using Director;
-using Director.Inventory;
 using Director.Journal;
 using Director.Manuscript;
 using Director.Manuscript.Actions;
 using Game;
-using Game.Options;
 using Rewired;
 using SaveGame;
 using Sound;
 using UI;
 using UnityEngine;
-using UnityEngine.Audio;
 
 namespace Game.Tests.Characters
 {
@@ -27,20 +24,21 @@ namespace Game.Tests.Characters
         public static GameObject World(Vector3 position = default, Quaternion? rotation = null)
         {
             GameObject player = null;
+            // What a fresh program start has: no save in memory, no chapter asked for.
+            SaveGameManager.ClearSave();
+            Manuscriptor.OverrideStartChapterName = null;
+            Manuscriptor.WasLoaded = false;
+            Manuscriptor.RunStartNode = true;
             Engine.Build(() =>
             {
-                Host.Scenes.Make("OptionsManager").AddComponent<OptionsManager>().MasterVolumeMixer = new AudioMixer();
                 Host.Scenes.Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
                 Host.Scenes.Make("LRInput", null, typeof(LRInput));
                 Host.Scenes.Make("AudioManager", null, typeof(AudioManager));
                 Host.Scenes.Make("InputManager", null, typeof(Util.InputManager));
-                Host.Scenes.Make("Director", null, typeof(Inventory), typeof(SceneLoader));
-                Host.Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
                 var floor = Host.Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);
-                player = Host.Scenes.Player(position, rotation);
-                Host.Scenes.GameUI();
+                player = Host.Scenes.MainScene(null, position, rotation);
             });
             Engine.Run(0.1f);
             return player;

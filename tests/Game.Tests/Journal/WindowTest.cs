@@ -1,6 +1,6 @@
-// The base of the inventory, journal and window tests: the game scene as "mainScene" holds it (options, input, sound,
-// event system, save game, a floor, the player, the /Director with a chapter and the /UI from Scenes.GameUI), with
-// the UI's lines in a story database. Window keys work once GUIWindowHandler has waited for the loading (1.5 s).
+// The base of the inventory, journal and window tests: the game scene from Scenes.MainScene (options, save game, the
+// player, the /Director with a chapter and the /UI from Scenes.GameUI, with the UI's lines in a story database) and
+// what the other scenes give around it (input, sound, event system, a floor). Window keys work once GUIWindowHandler has waited for the loading (1.5 s).
 using System.Collections.Generic;
 using System.Linq;
 using Characters.Player;
@@ -25,7 +25,7 @@ namespace Game.Tests.Windows
     public abstract class WindowTest : Game.Tests.Director.StoryTest
     {
         protected static readonly StoryDatabase Db = ScriptableObject.CreateInstance<StoryDatabase>();
-        protected readonly AudioMixer Mixer = new AudioMixer();
+        protected static AudioMixer Mixer => Scenes.Mixer;
         protected GUIWindowHandler Ui;
         protected GameObject PlayerObject;
 
@@ -60,20 +60,17 @@ namespace Game.Tests.Windows
             Engine.RegisterScene("mainMenu", () => Scenes.Make("MainMenu"));
             Engine.Build(() =>
             {
-                Scenes.Make("OptionsManager").AddComponent<OptionsManager>().MasterVolumeMixer = Mixer;
                 Scenes.Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
                 Scenes.Make("LRInput", null, typeof(LRInput));
                 Scenes.Make("AudioManager").AddComponent<AudioManager>().MasterMixer = Mixer;
                 Scenes.Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));
                 Scenes.Make("InputManager", null, typeof(Util.InputManager));
                 Scenes.Make("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
-                Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
                 var floor = Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);
-                PlayerObject = Scenes.Player();
-                Scenes.Director(PlayerObject.GetComponentInChildren<Camera>().transform, chapters.Length > 0 ? chapters : null);
-                Ui = Scenes.GameUI(text: Db);
+                PlayerObject = Scenes.MainScene(chapters.Length > 0 ? chapters : null, text: Db);
+                Ui = Object.FindObjectOfType<GUIWindowHandler>();
             });
         }
 
