@@ -48,6 +48,9 @@ namespace Host
             return Engine.Exceptions.Count == 0 ? 0 : 1;
         }
 
+        /// <summary>Takes one step that needs values (click, set, press, hold) and says what it did.</summary>
+        public static string Do(params string[] words) => Do(words[0], new Queue<string>(words.Skip(1)));
+
         static string Do(string step, Queue<string> steps)
         {
             var argument = steps.Dequeue();

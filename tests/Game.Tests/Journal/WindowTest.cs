@@ -1,6 +1,7 @@
 // The base of the inventory, journal and window tests: the game scene from Scenes.MainScene (options, save game, the
 // player, the /Director with a chapter and the /UI from Scenes.GameUI, with the UI's lines in a story database) and
-// what the other scenes give around it (input, sound, event system, a floor). Window keys work once GUIWindowHandler has waited for the loading (1.5 s).
+// what the other scenes give around it (input, sound, event system, a floor). Window keys work once GUIWindowHandler
+// has waited for the loading (1.5 s).
 using System.Collections.Generic;
 using System.Linq;
 using Characters.Player;
