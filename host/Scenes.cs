@@ -132,14 +132,24 @@ namespace Host
 
             // The chapters page: a scrolled list of the chapters' start saves, each locked until the story unlocks it;
             // up and down on a controller walk the list.
+            // Each chapter's button lies in a row of 60 units, from the top; the view shows five rows.
             var list = Make("List", chapters, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
-            list.viewport = (RectTransform)Make("Viewport", list.transform, typeof(RectTransform)).transform;
-            list.content = (RectTransform)Make("Content", list.viewport, typeof(RectTransform)).transform;
+            RectTransform Top(string name, Transform parent, float height)
+            {
+                var rect = (RectTransform)Make(name, parent, typeof(RectTransform)).transform;
+                rect.anchorMin = rect.anchorMax = rect.pivot = new Vector2(0.5f, 1f);
+                rect.sizeDelta = new Vector2(400f, height);
+                return rect;
+            }
+            list.viewport = Top("Viewport", list.transform, 300f);
+            list.content = Top("Content", list.viewport, 60f * (int)GameLoader.Chapter.None);
             var chapterButtons = new List<Selectable>();
             foreach (GameLoader.Chapter saved in Enum.GetValues(typeof(GameLoader.Chapter)))
             {
                 if (saved == GameLoader.Chapter.None) continue;
-                var button = Open(saved.ToString(), list.content, MainMenuOpenChapter.SceneToLoad.LoadFromDisk, null, saved);
+                var row = Make("Row", list.content, typeof(RectTransform)).transform;
+                row.localPosition = new Vector3(0f, -60f * (int)saved, 0f);
+                var button = Open(saved.ToString(), row, MainMenuOpenChapter.SceneToLoad.LoadFromDisk, null, saved);
                 button.gameObject.AddComponent<UnlockForChapter>().UnlocksWithChapter = (int)saved;
                 button.gameObject.AddComponent<ScrollViewSetFocus>().ScrollRect = list;
                 chapterButtons.Add(button.GetComponent<Button>());

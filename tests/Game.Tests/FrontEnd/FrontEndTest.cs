@@ -16,7 +16,7 @@ namespace Game.Tests.FrontEnd
     public abstract class FrontEndTest : EngineTest, IDisposable
     {
         protected const string StartPage = "/MainMenu/StartInMenu/", OptionsPage = "/MainMenu/Options/";
-        protected const string ChapterList = "/MainMenu/Chapters/List/Viewport/Content/";
+        protected const string ChapterList = "/MainMenu/Chapters/List/Viewport/Content/Row/";
 
         protected FrontEndTest()
         {

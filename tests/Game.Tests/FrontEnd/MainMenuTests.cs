@@ -27,7 +27,7 @@ namespace Game.Tests.FrontEnd
             base.Dispose();
         }
 
-        static Button[] ChapterButtons => GameObject.Find(ChapterList).GetComponentsInChildren<Button>();
+        static Button[] ChapterButtons => GameObject.Find("/MainMenu/Chapters/List").GetComponentsInChildren<Button>();
 
         [Fact]
         public void TheFirstLaunchIsWelcomedThenTheStartPageShowsTheVersionGreysWhatCannotBeUsedAndQuits()
