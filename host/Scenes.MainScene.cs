@@ -1,7 +1,7 @@
 // What "mainScene" holds, the scene that GameLoader loads first when a game starts or continues (the chapter's scenes
-// come on top of it): the options, the save game with the persistent objects it can bring back, the player, the /Director
-// (the Manuscriptor with the game's chapters and its scene loader; the UI gives it the inventory) and the in-game /UI
-// with its windows, texts, fades and icons.
+// come on top of it): the options, the cursor's input manager, the save game with the persistent objects it can bring
+// back, the player, the /Director (the Manuscriptor with the game's chapters and its scene loader; the UI gives it the
+// inventory) and the in-game /UI with its windows, texts, fades and icons.
 using Director.Manuscript;
 using Director.Story;
 using SaveGame;
@@ -24,6 +24,7 @@ namespace Host
             StoryDatabase text = null, params PersitantGameObject[] persistent)
         {
             Options();
+            Make("InputManager", null, typeof(Util.InputManager));
             SaveGame(persistent);
             var player = Player(playerAt, facing, saveGuid: "Player");
             Director(player.GetComponentInChildren<Camera>().transform, chapters);

@@ -168,10 +168,13 @@ namespace Host
             }
             var candle = Part<CandleHelpTextScreen>("CandleHelpText", canvas);
             candle.TextParent = Make("Lines", candle.transform);
+            Part<Text>("Line0", candle.TextParent.transform);
+            candle.Instructions = new List<HelpTextScreen.InstructionAndButton> { new HelpTextScreen.InstructionAndButton { ButtonName = "Light", InstructionLine = Line("Candle/Light") } };
             candle.ControllerHelpButton = Part<MultipleControllerHelpButton>("Button", candle.transform, true, typeof(Image)).gameObject;
             var screenText = Part<ScreenText>("ScreenText", canvas, true, typeof(Text));
             Part<MultipleControllerHelpButton>("Button", screenText.transform, true, typeof(Image));
-            Part<SubTitles>("SubTitles", canvas, true, typeof(Text));
+            var subtitles = Part<SubTitles>("SubTitles", canvas, true, typeof(Text));
+            (subtitles.MarieLinesColor, subtitles.SpeakyLinesColor, subtitles.OtherLinesColor) = (Color.white, new Color(0.6f, 0.8f, 1f), Color.grey);
             Part<PuzzleBoxSubtitles>("PuzzleBoxSubtitles", canvas, true, typeof(Text));
             Part<RetrospectSubtitles>("RetrospectSubtitles", canvas, true, typeof(Text));
             Part<FadeControl>("ScreenFade", canvas, true, typeof(Image));

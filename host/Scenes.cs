@@ -105,7 +105,9 @@ namespace Host
             }
 
             // The welcome page of the first launch: OK goes on to the start page.
-            Make("Text", welcome, typeof(Text)).GetComponent<Text>().text = text.GetLine("UI/Welcome");
+            void Label(string name, Transform parent, string line) =>
+                Make(name, parent, typeof(Text), typeof(TextFromDatabase)).GetComponent<TextFromDatabase>().TextLine = text.GetLineRaw(line);
+            Label("Text", welcome, "UI/Welcome");
             Back(welcome, "Ok");
 
             // The start page: continue the saved game, a new game from the first chapter, the chapters, the options, quit;
@@ -195,7 +197,8 @@ namespace Host
             var resolution = Picker(options, "Resolution", 0);
             var sizes = resolution.gameObject.AddComponent<OptionsScreenResolution>();
             resolution.onValueChanged.AddListener(_ => sizes.OnValueChanged());
-            Make("RebootNotice", options, typeof(Text), typeof(OptionRequireRebootText)).GetComponent<Text>().text = text.GetLine("UI/Options/Reboot");
+            Label("RebootNotice", options, "UI/Options/Reboot");
+            options.Find("RebootNotice").gameObject.AddComponent<OptionRequireRebootText>();
             Back(options, saveOptions: true).CheckDropDownsBeforeBack = new[] { quality, display, resolution };
 
             Make("InputManager").AddComponent<Util.InputManager>().IsMainMenu = true;

@@ -34,7 +34,6 @@ namespace Game.Tests.Characters
                 Host.Scenes.Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
                 Host.Scenes.Make("LRInput", null, typeof(LRInput));
                 Host.Scenes.Make("AudioManager", null, typeof(AudioManager));
-                Host.Scenes.Make("InputManager", null, typeof(Util.InputManager));
                 var floor = Host.Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);

@@ -65,7 +65,6 @@ namespace Game.Tests.Windows
                 Scenes.Make("LRInput", null, typeof(LRInput));
                 Scenes.Make("AudioManager").AddComponent<AudioManager>().MasterMixer = Mixer;
                 Scenes.Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));
-                Scenes.Make("InputManager", null, typeof(Util.InputManager));
                 Scenes.Make("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
                 var floor = Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
