@@ -29,21 +29,20 @@ namespace Host
 
             // Frames run at 60 a second, as the game's frame loop would.
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            int frame = 0;
             while (steps.Count > 0 && !Engine.QuitRequested)
             {
                 var step = steps.Dequeue();
                 if (int.TryParse(step, out var frames))
-                    for (int i = 0; i < frames && !Engine.QuitRequested; i++, frame++)
+                    for (int i = 0; i < frames && !Engine.QuitRequested; i++)
                     {
                         Engine.Frame();
-                        var wait = (frame + 1) * 1000 / 60 - clock.ElapsedMilliseconds;
+                        var wait = Time.frameCount * 1000L / 60 - clock.ElapsedMilliseconds;
                         if (wait > 0) System.Threading.Thread.Sleep((int)wait);
                     }
                 else if (steps.Count == 0) Console.WriteLine($"'{step}' needs a value");
                 else Console.WriteLine(Do(step, steps));
             }
-            Console.WriteLine($"Ran {frame} frames ({Time.time:0.00} s of game time){(Engine.QuitRequested ? ", the game quit" : "")}.");
+            Console.WriteLine($"Ran {Time.frameCount} frames ({Time.time:0.00} s of game time){(Engine.QuitRequested ? ", the game quit" : "")}.");
             Scenes.Report();
             return Engine.Exceptions.Count == 0 ? 0 : 1;
         }

@@ -1,13 +1,13 @@
 // What the first scenes hold, as Unity would load them from the scene files: the objects, their components and
-// the values set on them in the inspector. The game's own classes do the rest once the engine runs them.
+// the values set on them in the inspector (buttons call what the inspector wires them to). The main menu has four
+// pages: the welcome of the first launch, the start page, the chapters and the options. The game's own classes do
+// the rest once the engine runs them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Director.Manuscript;
 using Director.Story;
 using Game;
-using Manuscriptor = Director.Manuscriptor;
-using SaveGameManager = SaveGame.SaveGameManager;
 using Game.Options;
 using Sound;
 using UI;
@@ -18,6 +18,8 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Manuscriptor = Director.Manuscriptor;
+using SaveGameManager = SaveGame.SaveGameManager;
 
 namespace Host
 {
@@ -74,7 +76,8 @@ namespace Host
             mainMenu.BackgroundImage = Make("BackgroundImage", menu.transform, typeof(Image)).transform;
             mainMenu.InputBlocker = Make("InputBlocker", menu.transform, typeof(Image), typeof(InputBlocker)).transform;
 
-            // Every button clicks; a page button hides the start page and shows its own; Back (or Cancel) closes a page.
+            // Every button clicks; a page button hides the start page and shows its own; Back (or Cancel) closes a page;
+            // a chapter's button loads the game through GameLoader; a label's text comes from the story database.
             Button Click(string name, Transform parent, UnityAction action = null)
             {
                 var button = Make(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
@@ -104,9 +107,10 @@ namespace Host
                 return open;
             }
 
-            // The welcome page of the first launch: OK goes on to the start page.
             void Label(string name, Transform parent, string line) =>
                 Make(name, parent, typeof(Text), typeof(TextFromDatabase)).GetComponent<TextFromDatabase>().TextLine = text.GetLineRaw(line);
+
+            // The welcome page of the first launch: OK goes on to the start page.
             Label("Text", welcome, "UI/Welcome");
             Back(welcome, "Ok");
 
@@ -133,8 +137,8 @@ namespace Host
             controller.StartButton = newGame.GetComponent<Button>();
 
             // The chapters page: a scrolled list of the chapters' start saves, each locked until the story unlocks it;
-            // up and down on a controller walk the list.
-            // Each chapter's button lies in a row of 60 units, from the top; the view shows five rows.
+            // up and down on a controller walk the list. Each button lies in a row of 60 units, from the top; the
+            // view shows five rows.
             var list = Make("List", chapters, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
             RectTransform Top(string name, Transform parent, float height)
             {
