@@ -127,8 +127,7 @@ namespace Game.House
 		private void Rotate()
 		{
 			_transformToMove.localRotation = Quaternion.RotateTowards(_transformToMove.localRotation, Quaternion.Euler(ObjectRotationAngles), Time.deltaTime * RotationSpeed);
-			// This compares Euler angle triples as vectors, not true rotation difference.
-			float rotationAngleDifference = Vector3.Angle(_transformToMove.localEulerAngles, ObjectRotationAngles);
+			float rotationAngleDifference = Quaternion.Angle(_transformToMove.localRotation, Quaternion.Euler(ObjectRotationAngles));
 			_rotated = rotationAngleDifference < MinRotationAngleSimilarity;
 		}
 

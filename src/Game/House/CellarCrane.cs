@@ -38,7 +38,7 @@ namespace Game.House
 		public string LowerDownAnimationName;
 		public string AlreadyUpAnimationName;
 
-		private CraneCratePosition _currentPosition;
+		private CraneCratePosition _currentPosition = CraneCratePosition.Middle;
 		private Animation _animation;
 		private bool _isUp;
 		private bool _goingLeft;
@@ -48,10 +48,8 @@ namespace Game.House
 
 		private void Start()
 		{
-			_isUp = false;
-			_currentPosition = CraneCratePosition.Middle;
 			_animation = GetComponent<Animation>();
-			// The crate starts low in the middle, so the cannon starts hidden.
+			// The crate starts low in the middle (unless Load put it elsewhere), so the cannon starts hidden.
 			CannonShooter.SetHasBox(_currentPosition == CraneCratePosition.Middle && !_isUp);
 		}
 		

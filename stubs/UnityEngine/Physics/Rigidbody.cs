@@ -74,7 +74,9 @@ namespace UnityEngine
 
         public void Sleep() { _velocity = _angularVelocity = Vector3.zero; sleeping = true; _stillTime = 0f; }
         public void WakeUp() => sleeping = false;
-        public bool IsSleeping() => sleeping;
+        // As in PhysX, a kinematic body is asleep unless it is driven to a target (MovePosition), which nothing here
+        // waits on.
+        public bool IsSleeping() => sleeping || _isKinematic;
 
         // One fixed step: gravity, drag, constraints, then the move.
         internal void Step(float dt)
