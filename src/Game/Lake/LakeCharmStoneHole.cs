@@ -471,14 +471,14 @@ namespace Game.Lake
         }
 
         /// <summary>
-        /// Shows the model of this hole's correct charm whatever was hung, used when state comes
-        /// from a save or is forced into rotating.
+        /// Shows the model of the given charm type: the one a save holds, or by default this hole's
+        /// correct charm, used when the puzzle is forced into rotating.
         /// </summary>
-        public void SetCorrectCharmInPlace()
+        public void SetCorrectCharmInPlace(LakeCharmStonePuzzle.BoneCharmType? charmType = null)
         {
             DeactivateCharms();
 
-            switch (CorrectCharmType)
+            switch (charmType ?? CorrectCharmType)
             {
                 case LakeCharmStonePuzzle.BoneCharmType.A:
                     BoneCharmAModel.SetActive(true);
@@ -538,11 +538,10 @@ namespace Game.Lake
             _isComplete = saveData.GetBool("LakeCharmStoneHole_IsComplete", _isComplete);
             _currenType = (LakeCharmStonePuzzle.BoneCharmType)saveData.GetInt("LakeCharmStoneHole_CurrenType", (int)_currenType);
 
-            // A saved charm is always shown as the correct one; only its type number is stored,
-            // not which model it was.
+            // A saved charm is shown by its saved type.
             if (_hasCharm && !_isComplete)
             {
-                SetCorrectCharmInPlace();
+                SetCorrectCharmInPlace(_currenType);
             }
             else
             {

@@ -140,11 +140,11 @@ namespace Game.Lake
 			if (!_isDone)
 			{
 				// Interactable when placing an item before the lantern is in, turning on a placed
-				// lantern, opening the bowl, or turning a lit lantern that is not already
+				// lantern, opening the closed bowl, or turning a lit lantern that is not already
 				// rotating.
 				if ((item != null && !_hasLantern) || 
 				    						(item == null && _hasLantern && !IsOn) ||
-				                            (item == null && !_hasBowl) ||
+				                            (item == null && _hasBowl) ||
 				                            (item == null && IsOn && !_isChanging))
 					return true;
 			}

@@ -27,6 +27,8 @@ namespace Game.TheEnd
 
     private int _previousStoneIndex;
 
+    private readonly List<int> _solvedIndeces = new List<int>();
+
     private int _solvedStones;
 
     private void Start()
@@ -55,6 +57,7 @@ namespace Game.TheEnd
       this._solvedStones = 0;
       this._currentStoneIndex = 0;
       this._previousStoneIndex = 0;
+      this._solvedIndeces.Clear();
       this._remainingIndeces.Clear();
 
       for (int i = 0; i < EndStones.Count; i++)
@@ -105,8 +108,8 @@ namespace Game.TheEnd
 
     public void OnSolved(EndStone endStone)
     {
-      // _previousStoneIndex now names the stone solved before this one, which is what
-      // ResetLastStone undoes.
+      // Solves are kept in order, so ResetLastStone undoes the latest one first.
+      this._solvedIndeces.Add(this._currentStoneIndex);
       this._remainingIndeces.Remove(this._currentStoneIndex);
       this._solvedStones++;
 
@@ -151,6 +154,8 @@ namespace Game.TheEnd
 
     private void ResetLastStone()
     {
+      this._previousStoneIndex = this._solvedIndeces[this._solvedIndeces.Count - 1];
+      this._solvedIndeces.RemoveAt(this._solvedIndeces.Count - 1);
       this.EndStones[this._previousStoneIndex].ResetPuzzle();
       this.EndStones[this._previousStoneIndex].Locked = true;
       this.EndStones[this._previousStoneIndex].HideStone();

@@ -61,8 +61,8 @@ namespace Game.TheEnd
         this._time += Time.deltaTime * this.SidewaysSpeed;
         var multiplier = Mathf.Sin(this._time);
 
-        // The sway adds up to SidewaysAmount per frame, so the offset grows with frame rate.
-        this.transform.position += transform.right * (multiplier * this.SidewaysAmount);
+        // The sway moves up to SidewaysAmount per second.
+        this.transform.position += transform.right * (multiplier * this.SidewaysAmount * Time.deltaTime);
         this.transform.position = Vector3.MoveTowards(this.transform.position, target, Time.deltaTime * this.Speed);
 
         this.transform.LookAt(target);
