@@ -47,9 +47,9 @@ namespace Game.CampFire
 					other.GetComponent<PlayerMovement>()._playerCamera.SetMovementState(PlayerMovementState.MovementState.FPS, gameObject);
 				}
 
-				// Cancels a pending switch if the player leaves within the delay; a pending
-				// _setState flag is not cleared here.
+				// Cancels a pending switch, whether the delay is still running or has set _setState.
 				StopCoroutine("WaitForMove");
+				_setState = false;
 			}
 		}
 

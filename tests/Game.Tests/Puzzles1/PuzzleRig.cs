@@ -37,15 +37,17 @@ namespace Game.Tests.Puzzles1
         protected static Inventory Bag => GameObject.Find("/Director").GetComponent<Inventory>();
 
         /// <summary>Adds the story: each named event sets the flag of its name.</summary>
-        protected static void Story(params string[] events)
+        protected static ManuscriptData Story(params string[] events)
         {
-            var chapter = Host.Scenes.Chapter("Chapter");
-            foreach (var e in events)
-                Host.Scenes.Connect(chapter, Host.Scenes.Node<OnSceneSelectNode>(n => n.EventName = e),
-                    Host.Scenes.Node<SetFlagsNode>(n => n.SetFlagNodes.Add(new SetFlagInfo { Flag = e, Set = true })));
+            var chapter = Host.Scenes.Chapter("Chapter1", Host.Scenes.Node<StartManuscriptNode>());
+            foreach (var e in events) Host.Scenes.Connect(chapter, On(e), Flag(e));
             Engine.Build(() => Host.Scenes.Director(PlayerRig.Eye, new[] { chapter }).name = "Story");
             Engine.Frame();
+            return chapter;
         }
+
+        protected static OnSceneSelectNode On(string e) => Host.Scenes.Node<OnSceneSelectNode>(n => n.EventName = e);
+        protected static SetFlagsNode Flag(string flag) => Host.Scenes.Node<SetFlagsNode>(n => n.SetFlagNodes.Add(new SetFlagInfo { Flag = flag, Set = true }));
 
         protected static bool Ran(string eventName) => Manuscriptor.GetFlag(eventName);
 
