@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Rigidbody (Unity engine): a plain body that keeps its velocity; forces change the
 // velocity, and each fixed step (see PhysicsWorld) moves it by its velocity, with gravity and drag; it stops at
-// static colliders and sleeps after 0.4 s at rest. No other solving.
+// static colliders and sleeps after 0.4 s at rest (a kinematic body is always asleep). No other solving.
 using System;
 
 namespace UnityEngine
@@ -74,8 +74,7 @@ namespace UnityEngine
 
         public void Sleep() { _velocity = _angularVelocity = Vector3.zero; sleeping = true; _stillTime = 0f; }
         public void WakeUp() => sleeping = false;
-        // As in PhysX, a kinematic body is asleep unless it is driven to a target (MovePosition), which nothing here
-        // waits on.
+        // As in PhysX, a kinematic body is asleep unless driven to a target (MovePosition), which no caller waits on.
         public bool IsSleeping() => sleeping || _isKinematic;
 
         // One fixed step: gravity, drag, constraints, then the move.
