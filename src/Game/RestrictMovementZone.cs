@@ -22,6 +22,9 @@ namespace Game
             }
         }
 
+        private void ChildTriggerEnter(Collider other) => OnTriggerEnter(other);
+        private void ChildTriggerExit(Collider other) => OnTriggerExit(other);
+
         private void OnTriggerExit(Collider other)
         {
             if (other.tag.Equals("Player"))

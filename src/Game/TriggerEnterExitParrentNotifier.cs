@@ -12,14 +12,15 @@ namespace Game
     {
         void OnTriggerEnter(Collider other)
         {
-            // Sent on any collider, so the parent gets a message for each enter and exit. The
-            // parent must exist.
-            transform.parent.SendMessage("ChildTriggerEnter");
+            // Sent on any collider, with the collider, so the parent gets a message for each enter
+            // and exit. The parent must exist; the zones (RestrictMovementZone, ForceCrouchZone,
+            // LightableArea) receive it as their own trigger.
+            transform.parent.SendMessage("ChildTriggerEnter", other);
         }
     
         void OnTriggerExit(Collider other)
         {
-            transform.parent.SendMessage("ChildTriggerExit");
+            transform.parent.SendMessage("ChildTriggerExit", other);
         }
 	
         public void OnDrawGizmosSelected()

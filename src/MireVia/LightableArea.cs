@@ -24,6 +24,9 @@ namespace MireVia
             }
         }
 
+        private void ChildTriggerEnter(Collider other) => OnTriggerEnter(other);
+        private void ChildTriggerExit(Collider other) => OnTriggerExit(other);
+
         private void OnTriggerExit(Collider other)
         {
             if (other.tag.Equals("Player"))

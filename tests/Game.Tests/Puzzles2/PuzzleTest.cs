@@ -1,0 +1,119 @@
+// The base of the puzzle tests: the player in the game scene (PlayerRig.World) with the story runner (/Director
+// from Host.Scenes.Director, a chapter whose events set a flag of the same name), and the helpers that build an
+// interactable as the scene holds it, hold an item, and take a state through the save game and back.
+using System;
+using System.Linq;
+using Characters.Player;
+using Director;
+using Director.Inventory;
+using Director.Manuscript.Actions;
+using Director.Manuscript.Events;
+using Fabric;
+using Game.Tests.Characters;
+using Host;
+using SaveGame;
+using Sound;
+using UnityEngine;
+
+namespace Game.Tests.Puzzles2
+{
+    public abstract class PuzzleTest : EngineTest
+    {
+        protected readonly GameObject Player;
+        readonly global::Director.Manuscript.ManuscriptData _chapter = Scenes.FirstChapter();
+
+        /// <summary>Builds the world; <paramref name="items"/> are the inventory's item assets (Resources/Items).</summary>
+        protected PuzzleTest(params ItemData[] items)
+        {
+            Manuscriptor.OverrideStartChapterName = null;
+            Manuscriptor.RunStartNode = true;
+            Manuscriptor.WasLoaded = false;
+            ToggableGameObject.Clear();
+            SceneLoader.ResetLoadedScenes();
+            SaveGameManager.ClearSave();
+            foreach (var item in items) Resources.Register("Items/" + item.name, item);
+            Player = PlayerRig.World();
+            Engine.Build(() => Scenes.Director(PlayerRig.Eye, new[] { _chapter }));
+            Engine.Frame();
+        }
+
+        protected static PlayerCamera Cam => PlayerCamera.Instance;
+        protected static Inventory Inventory => GameObject.Find("/Director").GetComponent<Inventory>();
+
+        /// <summary>Makes the story answer these events: each sets the flag of its name.</summary>
+        protected void Events(params string[] names)
+        {
+            foreach (var name in names)
+                _chapter.Connect(Scenes.Node<OnSceneSelectNode>(n => n.EventName = name),
+                    Scenes.Node<SetFlagsNode>(n => n.SetFlagNodes.Add(new SetFlagInfo { Flag = name, Set = true })));
+        }
+
+        /// <summary>Whether the story ran this event (see Events).</summary>
+        protected static bool Ran(string name) => Manuscriptor.GetFlag(name);
+
+        protected static ItemData Item(string name, params string[] tags)
+        {
+            var item = ScriptableObject.CreateInstance<ItemData>();
+            item.name = name;
+            item.Tags = tags;
+            item.InventorySprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+            return item;
+        }
+
+        /// <summary>Puts the item in the inventory and in the player's hand, as the inventory window does.</summary>
+        protected static void Hold(ItemData item)
+        {
+            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            Inventory.PickedUpItems.Add(item);
+            Cam.Crosshair.PickedUpItem = item;
+            Cam.HasItem = true;
+        }
+
+        /// <summary>Builds, as a scene file would, an object with T (and a box collider on the interact layer); set fills its fields.</summary>
+        protected static T Make<T>(Vector3 at, Action<T> set = null, float size = 0.3f, int layer = 8, string guid = null) where T : Component
+        {
+            T made = null;
+            Engine.Build(() =>
+            {
+                var g = Scenes.Make(typeof(T).Name);
+                g.transform.position = at;
+                g.layer = layer;
+                if (size > 0) g.AddComponent<BoxCollider>().size = Vector3.one * size;
+                made = g.AddComponent<T>();
+                set?.Invoke(made);
+                if (guid != null) g.AddComponent<Saveable>().Guid = guid;
+            });
+            return made;
+        }
+
+        protected static GameObject Child(Component parent, string name, Vector3 local = default, params Type[] types)
+        {
+            var g = Scenes.Make(name, parent.transform, types);
+            g.transform.localPosition = local;
+            return g;
+        }
+
+        /// <summary>Aims at the object and presses Interact.</summary>
+        protected static void Use(Component c) => PlayerRig.AimAndInteract(c.transform.position);
+
+        /// <summary>Takes the object out of the world (its Saveable hands its state to the save game) and builds it again.</summary>
+        protected static T Reload<T>(T old, Func<T> build) where T : Component
+        {
+            UnityEngine.Object.Destroy(old.gameObject);
+            Engine.Frame();
+            return build();
+        }
+
+        protected static int Posted(string name, EventAction action = EventAction.PlaySound) =>
+            EventManager.Instance.Posted.Count(e => e.EventName == name && e.EventAction == action);
+
+        protected static SoundEvent Sfx(string name) => new SoundEvent { EventName = name, EventID = 1 };
+
+        /// <summary>Walks the player to a place (the body is put there, as physics would carry it).</summary>
+        protected void Walk(Vector3 to)
+        {
+            Player.GetComponent<Rigidbody>().position = to;
+            Engine.Run(0.1f);
+        }
+    }
+}
