@@ -36,7 +36,7 @@ namespace Game
         private const int playerTriggerLayer = 11;
         private const int interactPhysicsLayer = 9;
         private const int ignoreRaycastLayer = 2;
-        private const int nonPlayerTriggerLayer = 15;
+        private const int nonPlayerTriggerLayer = 16;
         
         private const int movableBoxLayer = 17;
         

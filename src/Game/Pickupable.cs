@@ -111,7 +111,7 @@ namespace Game {
             if (UpdateParentPosition) {
                 // The parent is only created for this object when UpdateParentPosition is set, so
                 // it is removed along with it.
-                Destroy(transform.parent);
+                Destroy(transform.parent.gameObject);
             }
         }
 

@@ -235,7 +235,8 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj == null) return;
-            if (obj is Transform tr) obj = tr.gameObject;
+            // Unity refuses to destroy a Transform (it logs an error and the object stays).
+            if (obj is Transform) { Debug.LogError("Can't destroy Transform component of '" + obj.name + "'."); return; }
             if (obj is GameObject g)
             {
                 foreach (var child in g.transform.children.ToArray()) DestroyNow(child.gameObject);

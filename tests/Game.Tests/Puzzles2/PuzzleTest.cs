@@ -35,6 +35,8 @@ namespace Game.Tests.Puzzles2
             Player = PlayerRig.World();
             Engine.Build(() => Scenes.Director(PlayerRig.Eye, new[] { _chapter }));
             Engine.Frame();
+            // The cursor is locked at the middle of the screen, as in the game.
+            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         }
 
         protected static PlayerCamera Cam => PlayerCamera.Instance;
@@ -63,7 +65,6 @@ namespace Game.Tests.Puzzles2
         /// <summary>Puts the item in the inventory and in the player's hand, as the inventory window does.</summary>
         protected static void Hold(ItemData item)
         {
-            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             Inventory.PickedUpItems.Add(item);
             Cam.Crosshair.PickedUpItem = item;
             Cam.HasItem = true;
@@ -81,7 +82,7 @@ namespace Game.Tests.Puzzles2
                 if (size > 0) g.AddComponent<BoxCollider>().size = Vector3.one * size;
                 made = g.AddComponent<T>();
                 set?.Invoke(made);
-                if (guid != null) g.AddComponent<Saveable>().Guid = guid;
+                if (guid != null) (g.GetComponent<Saveable>() ?? g.AddComponent<Saveable>()).Guid = guid;
             });
             return made;
         }
