@@ -270,8 +270,6 @@ namespace MireVia {
             if (CanInteract(pickedUpItem)) {
 
                 PickUp(false);
-
-                StartCoroutine(MoveCandle());
                 
                 return true;
             }
