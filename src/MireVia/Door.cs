@@ -73,6 +73,7 @@ namespace MireVia
                 {
                     _doorCollider.enabled = false;
                 }
+                _isChanging = true;
                 StartCoroutine(OpenDoor());
             }
         }
@@ -85,6 +86,7 @@ namespace MireVia
                 {
                     _doorCollider.enabled = false;
                 }
+                _isChanging = true;
                 StartCoroutine(CloseDoor());
             }
         }

@@ -46,9 +46,9 @@ namespace MireVia
             if (other.tag.Equals("Pickupable"))
             {
                 Pickupable removedPickupable = other.gameObject.GetComponent<Pickupable>();
-                // Must resolve to the same object chosen on entry, otherwise Remove finds nothing
-                // and the entry stays in the list.
-                var gameObjectToRemove = removedPickupable.UpdateParentPosition ? removedPickupable.transform.parent.gameObject : other.gameObject;
+                // Must resolve to the same object chosen on entry (any IPickupable), otherwise
+                // Remove finds nothing and the entry stays in the list.
+                var gameObjectToRemove = removedPickupable != null && removedPickupable.UpdateParentPosition ? removedPickupable.transform.parent.gameObject : other.gameObject;
                 ObjectsInside.Remove(gameObjectToRemove);
             }
         }
