@@ -81,7 +81,7 @@ namespace MireVia {
             // This checks the shared index. It is the animation that ends after the last slot is
             // taken that finishes the puzzle.
             if (_currentPlacedIndex >= PlacedPlanks.Count) {
-                FinishPuzzle();
+                FinishPuzzle(true);
             }
         }
 
@@ -95,8 +95,11 @@ namespace MireVia {
             plankRigidbody.transform.localRotation = Quaternion.identity;
         }
 
-        private void FinishPuzzle() {
-            Manuscriptor.RunEvent(EndEvent);
+        private void FinishPuzzle(bool runEvent) {
+            // Only the last placement runs the end event; a load restores the state silently.
+            if (runEvent) {
+                Manuscriptor.RunEvent(EndEvent);
+            }
             foreach (var plankPile in PlankPiles) {
                 plankPile.PuzzleIsDone = true;
                 plankPile.enabled = false;
@@ -113,7 +116,7 @@ namespace MireVia {
         public void Load(SaveData saveData) {
             _isFinished = saveData.GetBool("PlankPlaceArea_IsFinished", _isFinished);
             if (_isFinished) {
-                FinishPuzzle();
+                FinishPuzzle(false);
                 // A loaded finished puzzle shows the single pre-placed plank instead of the
                 // individual slots.
                 PrePlacedPlank.SetActive(true);

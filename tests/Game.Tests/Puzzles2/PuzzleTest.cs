@@ -105,7 +105,7 @@ namespace Game.Tests.Puzzles2
             return build();
         }
 
-        protected static void Near(Vector3 expected, Vector3 actual) => Xunit.Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} != {actual}");
+        protected static void Near(Vector3 expected, Vector3 actual, float within = 0.01f) => Xunit.Assert.True(Vector3.Distance(expected, actual) < within, $"{expected} != {actual}");
         protected static void Near(Quaternion expected, Quaternion actual) => Xunit.Assert.True(Quaternion.Angle(expected, actual) < 0.1f, $"{expected.eulerAngles} != {actual.eulerAngles}");
 
         protected static int Posted(string name, EventAction action = EventAction.PlaySound) =>
