@@ -36,7 +36,6 @@ namespace Game.RootCellar
         // Private, not saved
         private List<CogWheel> _checkedCogs;
         private List<CogConnection> _connections;
-        private int _cogMultiplier = 1;
 
         /// <summary>
         /// Meshing range is 20% looser than overlap: radii 0.5 and 0.5 overlap at 1.0 or less and
@@ -87,13 +86,6 @@ namespace Game.RootCellar
         public PlayerCrosshair.InteractSymbol GetInteractSymbol(Vector3 rayStartPosition, Vector3 intersectPosition)
         {
             return PlayerCrosshair.InteractSymbol.Hand;
-        }
-
-        private void Rotate(CogWheel cogWheel)
-        {
-            cogWheel.StartRotating(_cogMultiplier);
-            // Alternates direction on each call so that neighbouring cogs turn opposite ways.
-            _cogMultiplier = -_cogMultiplier;
         }
 
         public void StopRotatingCogs()
@@ -164,18 +156,19 @@ namespace Game.RootCellar
             
             // A side effect of the walk is that it starts the cogs rotating, even when the chain
             // is incomplete.
-            CheckConnections(FirstCog, null, ref foundLast);
+            CheckConnections(FirstCog, null, 1, ref foundLast);
             
             PuzzleIsDone = foundLast;
             return foundLast;
         }
         
-        private void CheckConnections(CogWheel currentCog, CogWheel previousCog, ref bool foundLast)
+        private void CheckConnections(CogWheel currentCog, CogWheel previousCog, int direction, ref bool foundLast)
         {
             // The visited check guards against loops in the cog graph.
             if (_checkedCogs.Contains(currentCog)) return;
 
-            Rotate(currentCog);
+            // Each cog turns opposite to the one that drives it.
+            currentCog.StartRotating(direction);
             _checkedCogs.Add(currentCog);
             foreach (CogWheel connectedWheel in currentCog.ConnectedCogs)
             {
@@ -183,13 +176,10 @@ namespace Game.RootCellar
                 {
                     if (connectedWheel == LastCog)
                     {
-                        // LastCog is rotated here, then again when the walk reaches it, which
-                        // flips the direction counter twice.
-                        Rotate(connectedWheel);
                         foundLast = true;
                     }
 
-                    CheckConnections(connectedWheel, currentCog, ref foundLast);
+                    CheckConnections(connectedWheel, currentCog, -direction, ref foundLast);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Characters.Player;
 using Director;
 using Director.Inventory;
@@ -20,13 +21,13 @@ namespace Game.RootCellar
         public List<GameObject> CompleteCogs;
 
         private bool _doorIsOpen;
-        private Quaternion _originalRotation;
+        private readonly Dictionary<Transform, Quaternion> _originalRotations = new Dictionary<Transform, Quaternion>();
         private const float RotationSpeed = 200f;
 
         private void Start()
         {
             IsRotating = false;
-            _originalRotation = CrankModel.transform.localRotation;
+            foreach (var wheel in OtherCogs.Concat(CompleteCogs).Append(CrankModel)) _originalRotations[wheel.transform] = wheel.transform.localRotation;
         }
 
         public bool CanInteract(ItemData item)
@@ -125,10 +126,9 @@ namespace Game.RootCellar
 
         private IEnumerator ResetRotation(Transform transformToRotate, int rotateMultiplier)
         {
-            // Every wheel keeps turning until it is within 2 degrees of the crank's original
-            // rotation, then snaps to it, so cogs with a different rest pose end up matching the
-            // crank.
-            while (Quaternion.Angle(transformToRotate.localRotation, _originalRotation) > 2)
+            // Every wheel keeps turning until it is within 2 degrees of its own rest rotation, then
+            // snaps to it.
+            while (Quaternion.Angle(transformToRotate.localRotation, _originalRotations[transformToRotate]) > 2)
             {
                 transformToRotate.localRotation = Quaternion.RotateTowards(transformToRotate.localRotation,
                     transformToRotate.localRotation * Quaternion.Euler(0, 0, 180f * rotateMultiplier),
@@ -136,7 +136,7 @@ namespace Game.RootCellar
                 yield return null;
             }
 
-            transformToRotate.localRotation = _originalRotation;
+            transformToRotate.localRotation = _originalRotations[transformToRotate];
             // Each wheel that finishes resetting queues a stop for the big-cog sound.
             AudioManager.QueueEvent(CogPuzzle.RotatingBigCogsSound, EventAction.StopSound, CogPuzzle.BigCogSoundSource);
         }

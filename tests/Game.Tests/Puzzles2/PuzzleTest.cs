@@ -97,6 +97,18 @@ namespace Game.Tests.Puzzles2
         /// <summary>Aims at the object and presses Interact.</summary>
         protected static void Use(Component c) => PlayerRig.AimAndInteract(c.transform.position);
 
+        /// <summary>Moves the free cursor of a puzzle view onto this point of the world.</summary>
+        protected static void Point(Vector3 world) =>
+            Cam.Crosshair.AimIcon.transform.position = PlayerRig.Eye.GetComponent<Camera>().WorldToScreenPoint(world) - Cam.Crosshair.InteractRaycastOffset;
+
+        /// <summary>In a puzzle view: points the cursor at the point and presses Interact.</summary>
+        protected static void Click(Vector3 world)
+        {
+            Point(world);
+            Engine.Frame();
+            PlayerRig.Interact();
+        }
+
         /// <summary>Takes the object out of the world (its Saveable hands its state to the save game) and builds it again.</summary>
         protected static T Reload<T>(T old, Func<T> build) where T : Component
         {
