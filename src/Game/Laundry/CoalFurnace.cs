@@ -580,6 +580,8 @@ namespace Game.Laundry
 			this.IsBurning = saveData.GetBool("CoalFurnace_IsBurning", this.IsBurning);
 			this.CurrentEffectAmount = saveData.GetInt("CoalFurnace_CurrentEffectAmount", this.CurrentEffectAmount);
 			this._activeCoalPiles = saveData.GetInt("CoalFurnace_ActiveCoalPiles", this._activeCoalPiles);
+			// Start hid the piles; the restored ones are shown again.
+			for (var i = 0; i < this._activeCoalPiles; i++) this.CoalPiles[i].SetActive(true);
 
 			if (this.IsBurning)
 			{
