@@ -80,22 +80,23 @@ namespace UnityEngine
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => components.Where(c => Fits(c, type)).ToArray();
 
-        IEnumerable<GameObject> Descendants(bool includeInactive)
+        // Unity's GetComponentsInChildren always searches the object it is called on, active or not (self).
+        IEnumerable<GameObject> Descendants(bool includeInactive, bool self = false)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            if (!includeInactive && !activeInHierarchy && !self) yield break;
             yield return this;
             foreach (var child in transform.children.ToArray())
             foreach (var g in child.gameObject.Descendants(includeInactive)) yield return g;
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
-            Descendants(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
+            Descendants(includeInactive, true).SelectMany(g => g.GetComponents(type)).ToArray();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type).FirstOrDefault();
+        public T GetComponentInChildren<T>(bool includeInactive) => Descendants(includeInactive).SelectMany(g => g.GetComponents(typeof(T))).Cast<T>().FirstOrDefault();
+        public Component GetComponentInChildren(Type type) => Descendants(false).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var list = new List<T>();

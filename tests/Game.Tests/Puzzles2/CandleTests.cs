@@ -91,9 +91,9 @@ namespace Game.Tests.Puzzles2
             });
             Engine.Frame();
 
-            PlayerRig.RunNode(Host.Scenes.Node<SendMessageNode>(n => n.SendMessageNodes.Add(new SendMessageInfo { ObjectName = "/MazeLights", Method = "TurnOnExitLights" })));
+            Say("/MazeLights", "TurnOnExitLights");
             Assert.True(a.IsOn && b.IsOn);
-            PlayerRig.RunNode(Host.Scenes.Node<SendMessageNode>(n => n.SendMessageNodes.Add(new SendMessageInfo { ObjectName = "/GardenLights", Method = "LightGardenLanterns" })));
+            Say("/GardenLights", "LightGardenLanterns");
             Engine.Run(3.5f);
             Assert.True(c.IsOn);
             Assert.False(d.IsOn);

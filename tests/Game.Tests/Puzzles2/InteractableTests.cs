@@ -115,29 +115,6 @@ namespace Game.Tests.Puzzles2
             Assert.Equal(new[] { shell }, Inventory.PickedUpItems);
         }
 
-        // The note reader under /UI as the scene holds it.
-        static NoteData Note(string name)
-        {
-            var ui = GameObject.Find("/UI").GetComponent<GUIWindowHandler>();
-            var reader = ui.ReadNoteScreen;
-            reader.Text = Child(reader, "Text", default, typeof(Text)).GetComponent<Text>();
-            reader.LetterBackground = Child(reader, "Letter", default, typeof(Image)).GetComponent<Image>();
-            reader.PageImage = Child(reader, "Page", default, typeof(Image));
-            reader.ClearTextOverlay = Child(reader, "Overlay");
-            reader.ClearTextOverlayButton = Child(reader, "OverlayButton");
-            reader.NextPageButton = Child(reader, "Next", default, typeof(Button)).GetComponent<Button>();
-            reader.PreviousPageButton = Child(reader, "Previous", default, typeof(Button)).GetComponent<Button>();
-            ui.NoteScreen.NoteButtons = Child(ui.NoteScreen, "Buttons");
-            ui.NoteScreen.NoteCategoryButtons = Child(ui.NoteScreen, "Tabs");
-            ui.NoteScreen.NoEntriesText = Child(ui.NoteScreen, "None", default, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-            var note = ScriptableObject.CreateInstance<NoteData>();
-            note.name = name;
-            note.Name = new StoryLine { LinePath = "Notes/" + name };
-            note.StoryPages = new List<StoryLine> { new StoryLine() };
-            note.BackgroundImages = new List<Sprite>();
-            return note;
-        }
-
         [Fact]
         public void ANoteIsReadOnceAndGoesAwayWhileAFixedOneCanBeReread()
         {

@@ -81,9 +81,6 @@ namespace Game.Tests.Puzzles2
 
         static void Saved(Component c, string guid) => c.gameObject.AddComponent<Saveable>().Guid = guid;
 
-        static void Say(string target, string method) =>
-            PlayerRig.RunNode(Host.Scenes.Node<SendMessageNode>(n => n.SendMessageNodes.Add(new SendMessageInfo { ObjectName = target, Method = method })));
-
         void ThrowCoalIn()
         {
             PlayerRig.AimAt(_coal.transform.position);

@@ -6,6 +6,12 @@ using System.Linq;
 using Characters.Player;
 using Director;
 using Director.Inventory;
+using Director.Journal;
+using Director.Story;
+using UI;
+using UnityEngine.UI;
+using TMPro;
+using System.Collections.Generic;
 using Director.Manuscript.Actions;
 using Director.Manuscript.Events;
 using Fabric;
@@ -93,6 +99,33 @@ namespace Game.Tests.Puzzles2
             g.transform.localPosition = local;
             return g;
         }
+
+        // The note reader under /UI as the scene holds it.
+        protected static NoteData Note(string name)
+        {
+            var ui = GameObject.Find("/UI").GetComponent<GUIWindowHandler>();
+            var reader = ui.ReadNoteScreen;
+            reader.Text = Child(reader, "Text", default, typeof(Text)).GetComponent<Text>();
+            reader.LetterBackground = Child(reader, "Letter", default, typeof(Image)).GetComponent<Image>();
+            reader.PageImage = Child(reader, "Page", default, typeof(Image));
+            reader.ClearTextOverlay = Child(reader, "Overlay");
+            reader.ClearTextOverlayButton = Child(reader, "OverlayButton");
+            reader.NextPageButton = Child(reader, "Next", default, typeof(Button)).GetComponent<Button>();
+            reader.PreviousPageButton = Child(reader, "Previous", default, typeof(Button)).GetComponent<Button>();
+            ui.NoteScreen.NoteButtons = Child(ui.NoteScreen, "Buttons");
+            ui.NoteScreen.NoteCategoryButtons = Child(ui.NoteScreen, "Tabs");
+            ui.NoteScreen.NoEntriesText = Child(ui.NoteScreen, "None", default, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            var note = ScriptableObject.CreateInstance<NoteData>();
+            note.name = name;
+            note.Name = new StoryLine { LinePath = "Notes/" + name };
+            note.StoryPages = new List<StoryLine> { new StoryLine() };
+            note.BackgroundImages = new List<Sprite>();
+            return note;
+        }
+
+        /// <summary>Runs a story node that sends this message to the object at this path.</summary>
+        protected static void Say(string target, string method) =>
+            PlayerRig.RunNode(Scenes.Node<SendMessageNode>(n => n.SendMessageNodes.Add(new SendMessageInfo { ObjectName = target, Method = method })));
 
         /// <summary>Aims at the object and presses Interact.</summary>
         protected static void Use(Component c) => PlayerRig.AimAndInteract(c.transform.position);

@@ -182,7 +182,7 @@ namespace Game.Tests.Puzzles2
             Engine.Frame();
             Assert.False(Ran("Tile"));
 
-            PlayerRig.RunNode(Host.Scenes.Node<SendMessageNode>(n => n.SendMessageNodes.Add(new SendMessageInfo { ObjectName = "/LooseFloorTile", Method = "ActivateTile" })));
+            Say("/LooseFloorTile", "ActivateTile");
             Use(tile);
             Engine.Frame();
             Assert.True(Ran("Tile"));
