@@ -192,8 +192,8 @@ namespace Game.Well
 
 		/// <summary>
 		/// Follows every opening except the one the walk arrived through. An opening with no
-		/// connected neighbour clears isComplete, unless the cell is EndGrid or the opening is
-		/// opposite EndDirection.
+		/// connected neighbour clears isComplete, unless it is EndGrid's opening opposite
+		/// EndDirection.
 		/// </summary>
 		private void CheckGridConnection(ref bool isComplete, ref bool hasReachedEnd, PipePuzzleGrid currentGrid, PipePiece currentPipe, PipePiece.PipeDirections previousDirection)
 		{
@@ -217,7 +217,7 @@ namespace Game.Well
 					{
 						CheckGridConnection(ref isComplete, ref hasReachedEnd, nextGrid, nextGrid.CurrentPipePiece, direction);
 					}
-					else if (currentGrid != EndGrid && !IsOpposite(direction, EndDirection))
+					else if (!(currentGrid == EndGrid && IsOpposite(direction, EndDirection)))
 					{
 						isComplete = false;
 					}
