@@ -175,6 +175,10 @@ namespace UnityEngine
             SceneManager.ProcessPending();
             Time.Advance(deltaTime);
 
+            // Start runs before the frame's physics, as in Unity (so a script's first trigger message comes after its Start).
+            foreach (var b in Running())
+                if (!b.started && b.enabledCalled && !b.destroyed) { b.started = true; Call(b, "Start"); }
+
             _fixedAccumulator += Time.deltaTime;
             var frameDelta = Time.deltaTime;
             while (_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
@@ -187,8 +191,6 @@ namespace UnityEngine
             }
             Time.deltaTime = frameDelta;
 
-            foreach (var b in Running())
-                if (!b.started && b.enabledCalled && !b.destroyed) { b.started = true; Call(b, "Start"); }
             Each("Update", true);
             Resume(Phase.Update);
             RunInvokes();

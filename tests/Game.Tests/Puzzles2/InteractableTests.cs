@@ -189,14 +189,9 @@ namespace Game.Tests.Puzzles2
         [Fact]
         public void ZonesSlowTheWalkerForceACrouchAndCountLightableAreas()
         {
-            // The inventory screen, as the UI's Start found it, and an open window.
             var handler = GameObject.Find("/UI").GetComponent<GUIWindowHandler>();
+            WireInventoryScreen();
             var window = handler.EnterLockCodeWindow.gameObject;
-            GameObject screenObject = null;
-            Engine.Build(() => screenObject = Child(handler.InventoryWindow, "Screen", default, typeof(global::Director.Inventory.InventoryScreen)));
-            var screen = screenObject.GetComponent<global::Director.Inventory.InventoryScreen>();
-            screen.PlayerCrosshair = Cam.Crosshair;
-            typeof(GUIWindowHandler).GetField("_inventory", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(handler, screen);
             window.SetActive(true);
             var slow = Zone(new Vector3(10f, 1f, 0f), typeof(RestrictMovementZone));
             var restrict = slow.GetComponent<RestrictMovementZone>();

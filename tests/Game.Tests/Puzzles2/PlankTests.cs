@@ -25,6 +25,7 @@ namespace Game.Tests.Puzzles2
                 var holder = Host.Scenes.Make("Plank" + i);
                 holder.transform.position = PileAt + new Vector3(0.5f + i, 0f, 0f);
                 var plank = Child(holder.transform, "Board", default, typeof(BoxCollider), typeof(Rigidbody)).AddComponent<PickupablePlank>();
+                plank.GetComponent<BoxCollider>().size = new Vector3(0.3f, 0.05f, 0.3f);
                 plank.ParentObject = holder;
                 plank.Rigidbody = plank.GetComponent<Rigidbody>();
                 plank.PositionOffset = new Vector3(0f, -0.3f, 0.8f);

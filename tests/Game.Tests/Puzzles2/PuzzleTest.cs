@@ -123,12 +123,27 @@ namespace Game.Tests.Puzzles2
             return note;
         }
 
+        /// <summary>The inventory screen under the UI's inventory window, as the UI's Start finds it (closing the windows drops its item).</summary>
+        protected static void WireInventoryScreen()
+        {
+            var handler = GameObject.Find("/UI").GetComponent<GUIWindowHandler>();
+            GameObject screen = null;
+            Engine.Build(() => screen = Child(handler.InventoryWindow, "Screen", default, typeof(InventoryScreen)));
+            screen.GetComponent<InventoryScreen>().PlayerCrosshair = Cam.Crosshair;
+            typeof(GUIWindowHandler).GetField("_inventory", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(handler, screen.GetComponent<InventoryScreen>());
+        }
+
         /// <summary>Runs a story node that sends this message to the object at this path.</summary>
         protected static void Say(string target, string method) =>
             PlayerRig.RunNode(Scenes.Node<SendMessageNode>(n => n.SendMessageNodes.Add(new SendMessageInfo { ObjectName = target, Method = method })));
 
         /// <summary>Aims at the object and presses Interact.</summary>
-        protected static void Use(Component c) => PlayerRig.AimAndInteract(c.transform.position);
+        protected void Use(Component c)
+        {
+            Player.SendMessage("SetRotation", Quaternion.LookRotation(c.transform.position - PlayerRig.Eye.position));
+            PlayerRig.Interact();
+        }
 
         /// <summary>Moves the free cursor of a puzzle view onto this point of the world.</summary>
         protected static void Point(Vector3 world) =>
