@@ -116,6 +116,7 @@ namespace Game
                         Concat(LaundryScenes).
                         Concat(RootCellarScenes).
                         Concat(LakeScenes).
+                        Distinct().
                         ToArray();
                 case MainMenuOpenChapter.SceneToLoad.CarDrive:
                     return CarDriveScenes;
