@@ -1,13 +1,8 @@
-using System.Collections.Generic;
 using Director.Inventory;
-using Director.Journal;
-using Director.Story;
 using Game.Tests.Characters;
 using MireVia;
-using TMPro;
 using UI;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Puzzles2
