@@ -139,7 +139,13 @@ namespace Host
             // The dialogue options, the two code locks (their codes are the puzzles': set CorrectNumbers), the typey
             // conversation and the credits.
             var options = Part<DialogInput>("DialogOptions", canvas, false);
-            options.OptionText = Enumerable.Range(1, 6).Select(i => Part<Text>("Option" + i, options.transform)).ToArray();
+            // Each option is a button that chooses it (for a controller), as the inspector wires ChooseOption.
+            options.OptionText = Enumerable.Range(0, 6).Select(i =>
+            {
+                var text = Part<Text>("Option" + (i + 1), options.transform, true, typeof(Button));
+                text.GetComponent<Button>().onClick.AddListener(() => options.ChooseOption(i));
+                return text;
+            }).ToArray();
             options.ProgressImage = Part<Image>("Progress", options.transform);
             handler.DialogOptionsWindow = options.transform;
             handler.EnterLockCodeWindow = CodeLock("EnterLockCode", canvas);
@@ -168,6 +174,8 @@ namespace Host
             }
             var candle = Part<CandleHelpTextScreen>("CandleHelpText", canvas);
             candle.TextParent = Make("Lines", candle.transform);
+            Part<Text>("Line0", candle.TextParent.transform);
+            candle.Instructions.Add(new HelpTextScreen.InstructionAndButton { ButtonName = "Interact", InstructionLine = new Director.Story.StoryLine() });
             candle.ControllerHelpButton = Part<MultipleControllerHelpButton>("Button", candle.transform, true, typeof(Image)).gameObject;
             var screenText = Part<ScreenText>("ScreenText", canvas, true, typeof(Text));
             Part<MultipleControllerHelpButton>("Button", screenText.transform, true, typeof(Image));

@@ -122,19 +122,12 @@ public class CampFireTests : PuzzleTest
             Make("Wing", Vector3.zero, gateLock.GateObject.transform).transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
             gateLock.OtherLODs = new[] { Make("GateLod", Vector3.zero) }.ToList();
             Make("Wing", Vector3.zero, gateLock.OtherLODs[0].transform);
-            // The code screen on its (closed) window of the UI, and its button that counts the last digit down.
-            var window = GameObject.Find("/UI").GetComponent<GUIWindowHandler>().EnterLockCodeWindow.gameObject;
-            var code = window.AddComponent<EnterLockCodeScreen>();
-            code.TextNumbers = Enumerable.Range(0, 4).Select(i => Make("Digit" + i, Vector3.zero, window.transform, typeof(Text)).GetComponent<Text>()).ToList();
-            (code.CorrectNumbers, code.UnlockSoundEvent) = (new[] { 1, 2, 3, 4 }, Sound("Gate/Unlock"));
-            var button = Make("Down3", Vector3.zero, window.transform, typeof(Button)).GetComponent<Button>();
+            // The UI's code screen, and its button that counts the last digit down.
+            var code = GameObject.Find("/UI").GetComponent<GUIWindowHandler>().EnterLockCodeWindow.GetComponent<EnterLockCodeScreen>();
+            var button = Make("Down3", Vector3.zero, code.transform, typeof(Button)).GetComponent<Button>();
             button.onClick.AddListener(() => code.PreviousNumberOn(3));
             return (gateLock, code, button);
         });
-        // The UI finds its code screens when it starts: start it again now that the window holds one.
-        screen.gameObject.SetActive(true);
-        GameObject.Find("/UI").SendMessage("Start");
-        screen.gameObject.SetActive(false);
 
         Use(gate.gameObject);
         Assert.True(screen.gameObject.activeSelf);
@@ -145,7 +138,7 @@ public class CampFireTests : PuzzleTest
         Engine.Frame();
         Assert.False(screen.gameObject.activeSelf);
         Assert.True(Ran("GateOpened"));
-        Assert.Equal(1, Posted("Gate/Unlock"));
+        Assert.Equal(1, Posted("UI/CodeUnlock"));
         Run(0.6f);
         Assert.False(gate.gameObject.activeSelf);
         Assert.Equal(90f, gate.OtherLODs[0].transform.GetChild(0).localEulerAngles.y, 1);

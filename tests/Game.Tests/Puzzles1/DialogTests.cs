@@ -33,21 +33,11 @@ public class DialogTests : PuzzleTest
         var chapter = Story();
         Host.Scenes.Connect(chapter, On("Ask"), options);
         for (int i = 0; i < 6; i++) Host.Scenes.Connect(chapter, options, Flag("Option" + i), i);
-        (_input, _buttons) = Build(() =>
-        {
-            Make("EventSystem", Vector3.zero, null, typeof(EventSystem));
-            var window = GameObject.Find("/UI").GetComponent<GUIWindowHandler>().DialogOptionsWindow;
-            var input = window.gameObject.AddComponent<DialogInput>();
-            (input.MaxOptionTime, input.ProgressImage) = (1f, Make("Progress", Vector3.zero, window, typeof(Image)).GetComponent<Image>());
-            input.OptionText = Enumerable.Range(0, 6).Select(i => Make("Option" + i, Vector3.zero, window, typeof(Text), typeof(Button)).GetComponent<Text>()).ToArray();
-            var buttons = input.OptionText.Select(t => t.GetComponent<Button>()).ToArray();
-            for (int i = 0; i < 6; i++)
-            {
-                var option = i;
-                buttons[i].onClick.AddListener(() => input.ChooseOption(option));
-            }
-            return (input, buttons);
-        });
+        Build(() => Make("EventSystem", Vector3.zero, null, typeof(EventSystem)));
+        // The UI's options window: one button per option.
+        _input = GameObject.Find("/UI").GetComponent<GUIWindowHandler>().DialogOptionsWindow.GetComponent<DialogInput>();
+        _input.MaxOptionTime = 1f;
+        _buttons = _input.OptionText.Select(t => t.GetComponent<Button>()).ToArray();
     }
 
     [Fact]

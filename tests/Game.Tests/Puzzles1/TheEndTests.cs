@@ -304,7 +304,7 @@ public class TheEndTests : PuzzleTest
                 (edge.GetComponent<BoxCollider>().isTrigger, edge.GetComponent<BoxCollider>().size, edge.layer) = (true, new Vector3(20f, 4f, 1f), 2);
                 (edge.AddComponent<TeleportingBound>().OppositeBound, edge.GetComponent<TeleportingBound>().FadeTime) = (other, 0.3f);
             }
-            return Make("ScreenFade", Vector3.zero, GameObject.Find("/UI/Canvas").transform, typeof(Image)).AddComponent<FadeControl>();
+            return GameObject.Find("/UI/Canvas/ScreenFade").GetComponent<FadeControl>();
         });
         Walk(new Vector3(0f, 0f, 7.8f));
         Run(0.2f);
