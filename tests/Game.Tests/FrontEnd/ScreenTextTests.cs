@@ -72,12 +72,21 @@ namespace Game.Tests.FrontEnd
             Map(ControllerType.Keyboard).CreateElementMap("Rotate", "R", KeyCode.R);
             string[] Shown() => help.TextParent.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
 
+            Map(ControllerType.Joystick).CreateElementMap("Throw", "A");
+            var glyph = Sprite.Create(new Texture2D(8, 8), new Rect(0f, 0f, 8f, 8f), Vector2.zero);
+            foreach (var slot in help.GetComponentsInChildren<MultipleControllerHelpButton>(true))
+                slot.ControllerImages.Add(new MultipleControllerHelpButton.ControllerImage { Button = Game.LRInput.ControllerButtonType.XboxA, Image = glyph });
+
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.Pickupable, true);
             Assert.Equal(new[] { "Throw: Mouse 0", "Drop: G" }, Shown());
+            Assert.Empty(help.GetComponentsInChildren<MultipleControllerHelpButton>());
             ReInput.ConnectJoystick("Xbox Controller");
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.PuzzleMode, true);
             Assert.Equal(new[] { "Throw: Mouse 0", "Drop: G", "Rotate: R" }, Shown());
-            Assert.Equal(new[] { "Throw", "Drop", "Rotate" }, help.GetComponentsInChildren<MultipleControllerHelpButton>().Select(b => b.Action));
+            var slots = help.GetComponentsInChildren<MultipleControllerHelpButton>();
+            Assert.Equal(new[] { "Throw", "Drop", "Rotate" }, slots.Select(b => b.Action));
+            Assert.Equal(new[] { true, false, false }, slots.Select(b => b.GetComponent<Image>().enabled));
+            Assert.Same(glyph, slots[0].GetComponent<Image>().sprite);
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.PuzzleMode, false);
             Assert.Equal(new[] { "Throw: Mouse 0", "Drop: G" }, Shown());
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.Pickupable, false);
