@@ -1,6 +1,10 @@
-// The base of every test: a fresh stand-in engine, and a save folder of its own (GAME_DATA_PATH).
+// The base of every test: a fresh stand-in engine and game, and a save folder of its own (GAME_DATA_PATH).
 using System;
 using System.IO;
+using Characters.Player;
+using Director;
+using SaveGame;
+using Sound;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +22,18 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
             Debug.Enabled = false;
             Engine.Reset();
+            // What a fresh start of the program has: no save in memory, no chapter asked for, no scenes streamed in,
+            // no player yet, no dialogue, sound not muted.
+            SaveGameManager.ClearSave();
+            SceneLoader.ResetLoadedScenes();
+            ToggableGameObject.Clear();
+            Manuscriptor.OverrideStartChapterName = null;
+            Manuscriptor.WasLoaded = false;
+            Manuscriptor.RunStartNode = true;
+            AudioManager.Mute = false;
+            PlayerCamera.Instance = null;
+            foreach (DialogSpeaker speaker in Enum.GetValues(typeof(DialogSpeaker))) DialogManager.StopDialog(speaker);
+            DialogManager.UnPauseDialog();
         }
 
         public void Dispose()

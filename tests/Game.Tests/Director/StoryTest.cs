@@ -14,18 +14,6 @@ namespace Game.Tests.Director
 {
     public abstract class StoryTest : EngineTest
     {
-        protected StoryTest()
-        {
-            Manuscriptor.OverrideStartChapterName = null;
-            Manuscriptor.RunStartNode = true;
-            Manuscriptor.WasLoaded = false;
-            ToggableGameObject.Clear();
-            SceneLoader.ResetLoadedScenes();
-            SaveGameManager.ClearSave();
-            global::Characters.Player.PlayerCamera.Instance = null;
-            foreach (Sound.DialogSpeaker speaker in System.Enum.GetValues(typeof(Sound.DialogSpeaker))) Sound.DialogManager.StopDialog(speaker);
-        }
-
         /// <summary>Builds the save manager, a camera and the /Director with these chapters; runs one frame.</summary>
         protected static Manuscriptor Story(ManuscriptData[] chapters, WeatherTime[] weathers = null)
         {

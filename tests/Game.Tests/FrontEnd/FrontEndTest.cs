@@ -20,12 +20,6 @@ namespace Game.Tests.FrontEnd
 
         protected FrontEndTest()
         {
-            SaveGameManager.ClearSave();
-            SceneLoader.ResetLoadedScenes();
-            Manuscriptor.OverrideStartChapterName = null;
-            Manuscriptor.WasLoaded = false;
-            Manuscriptor.RunStartNode = true;
-            Sound.AudioManager.Mute = false;
             Debug.isDebugBuild = false;
         }
 

@@ -25,10 +25,6 @@ public abstract class PuzzleTest : EngineTest
 
     protected PuzzleTest()
     {
-        Manuscriptor.OverrideStartChapterName = null;
-        Manuscriptor.RunStartNode = true;
-        SaveGameManager.ClearSave();
-        PlayerCamera.Instance = null;
         Player = PlayerRig.World();
     }
 

@@ -22,12 +22,6 @@ namespace Game.Tests.Puzzles2
 
         public LoadingTests()
         {
-            SaveGameManager.ClearSave();
-            SceneLoader.ResetLoadedScenes();
-            ToggableGameObject.Clear();
-            Manuscriptor.OverrideStartChapterName = null;
-            Manuscriptor.WasLoaded = false;
-            Manuscriptor.RunStartNode = true;
             _chapter.Connect(Scenes.Node<OnSceneSelectNode>(n => n.EventName = "Died"), Scenes.Node<LoadGameStateFromDiskNode>());
             Scenes.Register();
             // The game scene as far as loading needs it: save game, save icon and the story (its /Director with the scene loader).

@@ -31,12 +31,6 @@ namespace Game.Tests.Puzzles2
         /// <summary>Builds the world; <paramref name="items"/> are the inventory's item assets (Resources/Items).</summary>
         protected PuzzleTest(params ItemData[] items)
         {
-            Manuscriptor.OverrideStartChapterName = null;
-            Manuscriptor.RunStartNode = true;
-            Manuscriptor.WasLoaded = false;
-            ToggableGameObject.Clear();
-            SceneLoader.ResetLoadedScenes();
-            SaveGameManager.ClearSave();
             foreach (var item in items) Resources.Register("Items/" + item.name, item);
             Player = PlayerRig.World();
             Engine.Build(() => Scenes.Director(PlayerRig.Eye, new[] { _chapter }));

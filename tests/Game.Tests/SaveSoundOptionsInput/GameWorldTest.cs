@@ -24,15 +24,6 @@ namespace Game.Tests.SaveSoundOptionsInput
 
         protected GameWorldTest()
         {
-            // What a fresh program start has: no save in memory, no chapter asked for, no scenes streamed in.
-            SaveGameManager.ClearSave();
-            SceneLoader.ResetLoadedScenes();
-            Manuscriptor.OverrideStartChapterName = null;
-            Manuscriptor.WasLoaded = false;
-            Manuscriptor.RunStartNode = true;
-            AudioManager.Mute = false;
-            foreach (DialogSpeaker speaker in System.Enum.GetValues(typeof(DialogSpeaker))) DialogManager.StopDialog(speaker);
-            DialogManager.UnPauseDialog();
             Chapter.name = "Chapter1";
             Node<StartManuscriptNode>();
         }
