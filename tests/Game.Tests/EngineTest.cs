@@ -42,7 +42,27 @@ namespace Game.Tests
             Directory.Delete(DataPath, true);
         }
 
-        /// <summary>Runs frames of 1/60 s until the given seconds of real time have passed.</summary>
+        /// <summary>Runs frames of 1/60 s until the given seconds of game time have passed.</summary>
         protected static void Run(float seconds) => Engine.Run(seconds);
+
+        /// <summary>Runs frames until the condition holds, for at most 10 s of real time (the save game writes its
+        /// file on a worker thread, which takes real time, not frames).</summary>
+        protected static void WaitFor(Func<bool> done)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 10000)
+            {
+                Engine.Frame();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>Runs a frame (a save node starts in it), then frames until the save that runs has been written.</summary>
+        protected static void WaitForSave()
+        {
+            Engine.Frame();
+            WaitFor(() => !(UnityEngine.Object.FindObjectOfType<SaveGameManager>()?.IsSaving ?? false));
+        }
     }
 }

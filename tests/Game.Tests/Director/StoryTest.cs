@@ -29,18 +29,6 @@ namespace Game.Tests.Director
 
         protected static Manuscriptor Story(params ManuscriptData[] chapters) => Story(chapters, null);
 
-        /// <summary>Runs frames until the condition holds (the save game writes its file on a worker thread).</summary>
-        protected static void WaitFor(System.Func<bool> done)
-        {
-            var until = System.DateTime.Now.AddSeconds(5);
-            while (!done() && System.DateTime.Now < until)
-            {
-                Engine.Frame();
-                System.Threading.Thread.Sleep(2);
-            }
-            Xunit.Assert.True(done());
-        }
-
         /// <summary>A collider named and tagged Player, with a body so that triggers see it.</summary>
         protected static GameObject Walker(Vector3 at)
         {

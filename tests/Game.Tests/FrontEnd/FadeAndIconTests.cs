@@ -92,8 +92,7 @@ namespace Game.Tests.FrontEnd
             Engine.Frame();
             Assert.False(notice.enabled);
             Assert.True(icon.isPlaying);
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (Object.FindObjectOfType<SaveGameManager>().IsSaving && watch.ElapsedMilliseconds < 5000) Engine.Frame();
+            WaitForSave();
             Assert.True(SaveGameManager.SaveFileExist);
         }
     }

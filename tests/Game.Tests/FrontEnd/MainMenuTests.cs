@@ -115,8 +115,7 @@ namespace Game.Tests.FrontEnd
             Manuscriptor.SetFlag("started", false);
             Manuscriptor.SetFlag("gateOpen", true);
             SaveGameManager.SaveGame();
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (Object.FindObjectOfType<SaveGameManager>().IsSaving && watch.ElapsedMilliseconds < 5000) Engine.Frame();
+            WaitForSave();
 
             Engine.Reset();
             SaveGameManager.ClearSave();

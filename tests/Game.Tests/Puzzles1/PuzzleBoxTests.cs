@@ -55,11 +55,7 @@ public class PuzzleBoxTests : PuzzleTest
         Leave();
         Assert.Equal(State.FPS, Mode);
         Assert.False(_box.gameObject.activeSelf);
-        for (int i = 0; i < 200 && !File.Exists(SaveGameManager.SavePath); i++)
-        {
-            Engine.Frame();
-            System.Threading.Thread.Sleep(5);
-        }
+        WaitFor(() => File.Exists(SaveGameManager.SavePath));
         Assert.Contains("\"PuzzleBox_IsDone\": true", File.ReadAllText(SaveGameManager.SavePath));
         Assert.Empty(Engine.Exceptions);
     }

@@ -66,8 +66,7 @@ namespace Game.Tests.Puzzles2
             var firstStory = Manuscriptor.Instance;
             ToggableGameObject.FindFirst("/Lamp").SetActive(false);
             SaveGameManager.SaveGame();
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            do Engine.Frame(); while (Object.FindObjectOfType<SaveGameManager>().IsSaving && watch.ElapsedMilliseconds < 10000);
+            WaitForSave();
             ToggableGameObject.FindFirst("Lamp").SetActive(true);
 
             Manuscriptor.RunEvent("Died");

@@ -152,14 +152,6 @@ namespace Game.Tests.SaveSoundOptionsInput
             Run(1f);
         }
 
-        /// <summary>Runs frames until the save's worker thread has written the file (it takes real time, not frames).</summary>
-        protected static void WaitForSave()
-        {
-            var manager = Object.FindObjectOfType<SaveGameManager>();
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            do Engine.Frame(); while (manager.IsSaving && watch.ElapsedMilliseconds < 10000);
-        }
-
         /// <summary>The player as the trigger volumes see it: a tagged capsule with a kinematic body.</summary>
         protected static Transform Player()
         {
