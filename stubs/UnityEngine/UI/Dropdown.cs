@@ -17,7 +17,6 @@ namespace UnityEngine.UI
             [SerializeField] Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
             public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get => m_Text; set => m_Text = value; }
             public Sprite image { get => m_Image; set => m_Image = value; }
@@ -37,19 +36,14 @@ namespace UnityEngine.UI
         [SerializeField] Text m_CaptionText;
         [SerializeField] Image m_CaptionImage;
         [SerializeField] Text m_ItemText;
-        [SerializeField] Image m_ItemImage;
         [SerializeField] int m_Value;
         [SerializeField] OptionDataList m_Options = new OptionDataList();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        [SerializeField] float m_AlphaFadeSpeed = 0.15f;
         GameObject m_List;
 
         public RectTransform template { get => m_Template; set { m_Template = value; RefreshShownValue(); } }
         public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get => m_CaptionImage; set { m_CaptionImage = value; RefreshShownValue(); } }
         public Text itemText { get => m_ItemText; set { m_ItemText = value; RefreshShownValue(); } }
-        public Image itemImage { get => m_ItemImage; set { m_ItemImage = value; RefreshShownValue(); } }
-        public float alphaFadeSpeed { get => m_AlphaFadeSpeed; set => m_AlphaFadeSpeed = value; }
         public DropdownEvent onValueChanged { get => UnityEventBase.Own(ref m_OnValueChanged, this); set => m_OnValueChanged = value; }
 
         // Instantiate copies the fields as they are: a clone takes its own copy of the options.
@@ -71,7 +65,6 @@ namespace UnityEngine.UI
         }
 
         public int value { get => m_Value; set => Set(value); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
 
         void Set(int input, bool sendCallback = true)
         {
@@ -94,12 +87,8 @@ namespace UnityEngine.UI
             }
         }
 
-        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-
-        public bool IsExpanded => m_List != null;
 
         public void Show()
         {

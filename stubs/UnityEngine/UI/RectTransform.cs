@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
+        public enum Edge { Left, Right, Top }
         public enum Axis { Horizontal, Vertical }
 
         Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f);
@@ -17,11 +17,6 @@ namespace UnityEngine
 
         // A GameObject starts with a plain Transform: adding a RectTransform swaps it in (GameObject.AddComponent).
         internal static RectTransform Ensure(GameObject g) => (RectTransform)g.AddComponent(typeof(RectTransform));
-
-        internal void CopyLayout(RectTransform from)
-        {
-            _anchorMin = from._anchorMin; _anchorMax = from._anchorMax; _pivot = from._pivot; _sizeDelta = from._sizeDelta;
-        }
 
         Vector2 ParentSize => parent is RectTransform p ? p.rect.size : Vector2.zero;
 
@@ -78,11 +73,6 @@ namespace UnityEngine
             get { var me = this; return (Vector2)me.localPosition - me.AnchorReference; }
             set { var me = this; var r = me.AnchorReference; me.localPosition = new Vector3(r.x + value.x, r.y + value.y, me.localPosition.z); }
         }
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = value; var me = this; me.localPosition = new Vector3(me.localPosition.x, me.localPosition.y, value.z); }
-        }
 
         public Rect rect
         {
@@ -92,47 +82,6 @@ namespace UnityEngine
                 if (!me.ScreenCanvas(out var size)) size = Vector2.Scale(me.ParentSize, me._anchorMax - me._anchorMin) + me._sizeDelta;
                 return new Rect(-Vector2.Scale(me._pivot, size), size);
             }
-        }
-
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-            set
-            {
-                var me = this;
-                var d = value - me.offsetMin;
-                me.ChangeKeepingPosition(() => me._sizeDelta -= d);
-                me.anchoredPosition += Vector2.Scale(d, Vector2.one - me._pivot);
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
-            set
-            {
-                var me = this;
-                var d = value - me.offsetMax;
-                me.ChangeKeepingPosition(() => me._sizeDelta += d);
-                me.anchoredPosition += Vector2.Scale(d, me._pivot);
-            }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            var d = sizeDelta;
-            d[i] = size - ParentSize[i] * (anchorMax[i] - anchorMin[i]);
-            sizeDelta = d;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int i = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            var min = anchorMin; min[i] = end ? 1 : 0; anchorMin = min;
-            var max = anchorMax; max[i] = end ? 1 : 0; anchorMax = max;
-            var sd = sizeDelta; sd[i] = size; sizeDelta = sd;
-            var ap = anchoredPosition; ap[i] = end ? -inset - size * (1 - pivot[i]) : inset + size * pivot[i]; anchoredPosition = ap;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)
@@ -152,7 +101,5 @@ namespace UnityEngine
             var me = this;
             for (int i = 0; i < 4; i++) fourCornersArray[i] = me.TransformPoint(fourCornersArray[i]);
         }
-
-        public void ForceUpdateRectTransforms() { }
     }
 }

@@ -9,8 +9,7 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour, IScrollHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
+        public enum MovementType { Unrestricted, Elastic }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] RectTransform m_Content;
@@ -18,7 +17,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         [SerializeField] MovementType m_MovementType = MovementType.Elastic;
-        [SerializeField] float m_Elasticity = 0.1f;
         [SerializeField] bool m_Inertia = true;
         [SerializeField] float m_DecelerationRate = 0.135f;
         [SerializeField] float m_ScrollSensitivity = 1f;
@@ -30,26 +28,9 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
-        public float elasticity { get => m_Elasticity; set => m_Elasticity = value; }
-        public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
-        public Scrollbar horizontalScrollbar { get => m_HorizontalScrollbar; set { Link(m_HorizontalScrollbar, value, SetHorizontalNormalizedPosition); m_HorizontalScrollbar = value; } }
-        public Scrollbar verticalScrollbar { get => m_VerticalScrollbar; set { Link(m_VerticalScrollbar, value, SetVerticalNormalizedPosition); m_VerticalScrollbar = value; } }
         public ScrollRectEvent onValueChanged { get => UnityEventBase.Own(ref m_OnValueChanged, this); set => m_OnValueChanged = value; }
-        public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
         protected RectTransform viewRect => m_Viewport != null ? m_Viewport : RectTransform.Ensure(gameObject);
-
-        void Link(Scrollbar old, Scrollbar now, UnityAction<float> call)
-        {
-            if (!isActiveAndEnabled) return;
-            if (old != null) old.onValueChanged.RemoveListener(call);
-            if (now != null) now.onValueChanged.AddListener(call);
-        }
 
         // The content's and the viewport's rectangles in the viewport's own space.
         Rect ViewBounds => viewRect.rect;
@@ -120,8 +101,6 @@ namespace UnityEngine.UI
             }
             return offset;
         }
-
-        public virtual void StopMovement() => m_Velocity = Vector2.zero;
 
         public virtual void OnScroll(PointerEventData data)
         {

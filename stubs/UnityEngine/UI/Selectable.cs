@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Selectable and its settings (Navigation, ColorBlock, SpriteState,
-// AnimationTriggers) (Unity UI): interactable, selection through the EventSystem, pointer and selection
+// Stand-in for UnityEngine.UI.Selectable and its settings (Navigation, ColorBlock, SpriteState)
+// (Unity UI): interactable, selection through the EventSystem, pointer and selection
 // states with their colour-tint or sprite-swap transition, and navigation to the nearest selectable.
 using System;
 using System.Collections.Generic;
@@ -63,16 +63,6 @@ namespace UnityEngine.UI
         public Sprite disabledSprite { get; set; }
     }
 
-    [Serializable]
-    public class AnimationTriggers
-    {
-        public string normalTrigger { get; set; } = "Normal";
-        public string highlightedTrigger { get; set; } = "Highlighted";
-        public string pressedTrigger { get; set; } = "Pressed";
-        public string selectedTrigger { get; set; } = "Selected";
-        public string disabledTrigger { get; set; } = "Disabled";
-    }
-
     [DisallowMultipleComponent]
     public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
@@ -80,29 +70,17 @@ namespace UnityEngine.UI
         protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
         static readonly List<Selectable> s_Selectables = new List<Selectable>();
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-        public static int allSelectableCount => s_Selectables.Count;
-        public static int AllSelectablesNoAlloc(Selectable[] selectables)
-        {
-            int n = Mathf.Min(selectables.Length, s_Selectables.Count);
-            for (int i = 0; i < n; i++) selectables[i] = s_Selectables[i];
-            return n;
-        }
 
         [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] Transition m_Transition = Transition.ColorTint;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] SpriteState m_SpriteState;
-        [SerializeField] AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
         bool isPointerInside, isPointerDown, hasSelection;
 
         public Navigation navigation { get => m_Navigation; set { m_Navigation = value; OnSetProperty(); } }
-        public Transition transition { get => m_Transition; set { m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get => m_Colors; set { m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get => m_SpriteState; set { m_SpriteState = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get => m_AnimationTriggers; set { m_AnimationTriggers = value; OnSetProperty(); } }
         public Graphic targetGraphic { get => m_TargetGraphic; set { m_TargetGraphic = value; OnSetProperty(); } }
         public Image image { get => m_TargetGraphic as Image; set => targetGraphic = value; }
         public bool interactable
@@ -123,8 +101,6 @@ namespace UnityEngine.UI
         protected SelectionState currentSelectionState =>
             !IsInteractable() ? SelectionState.Disabled : isPointerDown ? SelectionState.Pressed : hasSelection ? SelectionState.Selected :
             isPointerInside ? SelectionState.Highlighted : SelectionState.Normal;
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-        protected bool IsPressed() => IsActive() && IsInteractable() && isPointerDown;
 
         protected override void Awake()
         {

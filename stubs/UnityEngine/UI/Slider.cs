@@ -9,7 +9,7 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, RightToLeft, TopToBottom = 3 }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] RectTransform m_FillRect;
@@ -21,16 +21,12 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public RectTransform fillRect { get => m_FillRect; set { m_FillRect = value; UpdateVisuals(); } }
-        public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
-        public Direction direction { get => m_Direction; set { m_Direction = value; UpdateVisuals(); } }
         public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); UpdateVisuals(); } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); UpdateVisuals(); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); UpdateVisuals(); } }
         public SliderEvent onValueChanged { get => UnityEventBase.Own(ref m_OnValueChanged, this); set => m_OnValueChanged = value; }
 
         public virtual float value { get => wholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
         public float normalizedValue
         {
             get => Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value);
@@ -78,8 +74,6 @@ namespace UnityEngine.UI
 
         float StepSize => wholeNumbers ? 1f : (maxValue - minValue) * 0.1f;
 
-        public void SetDirection(Direction direction, bool includeRectLayouts) => this.direction = direction;
-
         public override void OnMove(AxisEventData eventData)
         {
             if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
@@ -100,7 +94,7 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, RightToLeft, TopToBottom = 3 }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] RectTransform m_HandleRect;
@@ -110,10 +104,7 @@ namespace UnityEngine.UI
         [SerializeField] int m_NumberOfSteps;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
-        public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
-        public Direction direction { get => m_Direction; set { m_Direction = value; UpdateVisuals(); } }
         public float size { get => m_Size; set { m_Size = Mathf.Clamp01(value); UpdateVisuals(); } }
-        public int numberOfSteps { get => m_NumberOfSteps; set { m_NumberOfSteps = value; Set(m_Value); UpdateVisuals(); } }
         public ScrollEvent onValueChanged { get => UnityEventBase.Own(ref m_OnValueChanged, this); set => m_OnValueChanged = value; }
 
         public float value
@@ -150,8 +141,6 @@ namespace UnityEngine.UI
             m_HandleRect.anchorMin = min;
             m_HandleRect.anchorMax = max;
         }
-
-        public void SetDirection(Direction direction, bool includeRectLayouts) => this.direction = direction;
 
         float StepSize => m_NumberOfSteps > 1 ? 1f / (m_NumberOfSteps - 1) : 0.1f;
 
