@@ -12,16 +12,6 @@ namespace UnityEngine.EventSystems
         public abstract Camera eventCamera { get; }
         public virtual int sortOrderPriority => int.MinValue;
         public virtual int renderOrderPriority => int.MinValue;
-        public BaseRaycaster rootRaycaster
-        {
-            get
-            {
-                BaseRaycaster root = this;
-                for (var t = transform.parent; t != null; t = t.parent)
-                    foreach (var r in t.gameObject.GetComponents<BaseRaycaster>()) root = r;
-                return root;
-            }
-        }
 
         protected override void OnEnable() { base.OnEnable(); if (!all.Contains(this)) all.Add(this); }
         protected override void OnDisable() { all.Remove(this); base.OnDisable(); }

@@ -22,17 +22,14 @@ namespace UnityEngine.EventSystems
 
         [SerializeField] GameObject m_FirstSelected;
         [SerializeField] bool m_sendNavigationEvents = true;
-        [SerializeField] int m_DragThreshold = 10;
         GameObject m_CurrentSelected;
         List<BaseInputModule> m_SystemInputModules = new List<BaseInputModule>();
 
         public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public bool sendNavigationEvents { get => m_sendNavigationEvents; set => m_sendNavigationEvents = value; }
-        public int pixelDragThreshold { get => m_DragThreshold; set => m_DragThreshold = value; }
         public GameObject currentSelectedGameObject => m_CurrentSelected;
         public BaseInputModule currentInputModule { get; private set; }
         public bool alreadySelecting { get; private set; }
-        public bool isFocused => Application.isFocused;
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
@@ -52,9 +49,6 @@ namespace UnityEngine.EventSystems
             }
             finally { alreadySelecting = false; }
         }
-
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-        public bool IsPointerOverGameObject(int pointerId) => currentInputModule != null && currentInputModule.IsPointerOverGameObject(pointerId);
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {

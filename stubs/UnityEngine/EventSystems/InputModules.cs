@@ -20,7 +20,6 @@ namespace UnityEngine.EventSystems
         public virtual void DeactivateModule() { }
         public virtual void UpdateModule() { }
         public virtual bool IsModuleSupported() => true;
-        public virtual bool IsPointerOverGameObject(int pointerId) => false;
 
         protected static RaycastResult FindFirstRaycast(List<RaycastResult> candidates)
         {
@@ -70,8 +69,6 @@ namespace UnityEngine.EventSystems
     public abstract class PointerInputModule : BaseInputModule
     {
         public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
         protected readonly Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
 
         protected bool GetPointerData(int id, out PointerEventData data, bool create)
@@ -81,9 +78,6 @@ namespace UnityEngine.EventSystems
             m_PointerData[id] = data;
             return true;
         }
-
-        public override bool IsPointerOverGameObject(int pointerId) =>
-            m_PointerData.TryGetValue(pointerId, out var data) && data.pointerEnter != null;
     }
 
     public class StandaloneInputModule : PointerInputModule
@@ -94,18 +88,9 @@ namespace UnityEngine.EventSystems
         [SerializeField] string m_CancelButton = "Cancel";
         [SerializeField] float m_InputActionsPerSecond = 10;
         [SerializeField] float m_RepeatDelay = 0.5f;
-        [SerializeField] bool m_ForceModuleActive;
         int m_ConsecutiveMoveCount;
         float m_PrevActionTime;
         Vector2 m_LastMoveVector;
-
-        public string horizontalAxis { get => m_HorizontalAxis; set => m_HorizontalAxis = value; }
-        public string verticalAxis { get => m_VerticalAxis; set => m_VerticalAxis = value; }
-        public string submitButton { get => m_SubmitButton; set => m_SubmitButton = value; }
-        public string cancelButton { get => m_CancelButton; set => m_CancelButton = value; }
-        public float inputActionsPerSecond { get => m_InputActionsPerSecond; set => m_InputActionsPerSecond = value; }
-        public float repeatDelay { get => m_RepeatDelay; set => m_RepeatDelay = value; }
-        public bool forceModuleActive { get => m_ForceModuleActive; set => m_ForceModuleActive = value; }
 
         public override void ActivateModule()
         {
