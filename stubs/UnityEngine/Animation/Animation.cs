@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
     public class Animation : Behaviour, IEnumerable
     {
@@ -43,7 +43,6 @@ namespace UnityEngine
         }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
 
         // playAutomatically: the default clip starts when the component first runs (and again after the object
         // or the component was switched off and on), before anything else touches the component.
@@ -59,7 +58,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { Auto(); return Find(name); } }
         public IEnumerator GetEnumerator() { Auto(); return D.states.ToArray().GetEnumerator(); }
-        public int GetClipCount() => D.states.Count;
         public AnimationClip GetClip(string name) => Find(name)?.clip;
 
         public void AddClip(AnimationClip clip, string newName)
@@ -68,8 +66,6 @@ namespace UnityEngine
             if (s != null) s.clip = clip;
             else D.states.Add(new AnimationState(this, clip, newName));
         }
-        public void RemoveClip(string clipName) => D.states.RemoveAll(s => s.name == clipName);
-        public void RemoveClip(AnimationClip clip) => D.states.RemoveAll(s => s.clip == clip);
 
         public bool isPlaying { get { Auto(); return D.states.Any(s => s.enabled); } }
         public bool IsPlaying(string name) { Auto(); return Find(name)?.enabled == true; }
@@ -98,9 +94,6 @@ namespace UnityEngine
         // No blending here: a cross-fade switches at once.
         public bool CrossFade(string animation, float fadeLength = 0.3f) => Play(animation);
         public void Stop() { Auto(); foreach (var s in D.states) s.Stop(); }
-        public void Stop(string name) { Auto(); Find(name)?.Stop(); }
-        public void Rewind() { foreach (var s in D.states) s.time = 0f; }
-        public void Rewind(string name) { var s = Find(name); if (s != null) s.time = 0f; }
         // Nothing is drawn, so sampling the pose has no effect here.
         public void Sample() => Auto();
 
@@ -160,7 +153,6 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public float speed { get; set; } = 1f;
         public float weight { get; set; }
-        public int layer { get; set; }
         public float length => clip != null ? clip.length : 0f;
         public float time { get => _time; set { _time = value; _fromStart = true; } }
         public float normalizedTime { get => length > 0 ? _time / length : 0f; set => time = value * length; }
@@ -213,10 +205,8 @@ namespace UnityEngine
 
         // Unity computes the length from the clip's curves; here the host gives it.
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
-        public bool empty => length <= 0f;
         public AnimationEvent[] events
         {
             get => (AnimationEvent[])_events.Clone();

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo and StateMachineBehaviour (Unity engine): the Animator
-// keeps its parameters and, per layer, a current state that Play/CrossFade set (no controller asset, so no
+// keeps its parameters and, per layer, a current state that Play sets (no controller asset, so no
 // transitions), whose time advances each frame; the state machine behaviours a host adds get their calls.
 using System;
 using System.Collections.Generic;
@@ -64,10 +64,7 @@ namespace UnityEngine
         Data D => _data != null && ReferenceEquals(_data.owner, this) ? _data : (_data = new Data(this, _data));
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
         public bool isInitialized => isActiveAndEnabled;
-        public int layerCount => Math.Max(1, D.layers.Count);
-        public string GetLayerName(int layerIndex) => L(layerIndex).name;
 
         public static int StringToHash(string name)
         {
@@ -80,17 +77,9 @@ namespace UnityEngine
 
         // ---- host set-up (what the controller asset says in Unity) ----
 
-        public int AddLayer(string name)
-        {
-            L(0);
-            D.layers.Add(new Layer { name = name });
-            return D.layers.Count - 1;
-        }
         public void SetStateLength(string stateName, float seconds) => D.lengths[stateName] = seconds;
         // A behaviour on one state (by its short name), or on every state of the layer when stateName is null.
         public void AddBehaviour(StateMachineBehaviour behaviour, string stateName = null) => D.behaviours.Add((behaviour, stateName));
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => D.behaviours.Select(b => b.behaviour).OfType<T>().FirstOrDefault();
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => D.behaviours.Select(b => b.behaviour).OfType<T>().ToArray();
 
         // ---- parameters ----
 
@@ -100,18 +89,13 @@ namespace UnityEngine
         public bool GetBool(int id) => D.bools.TryGetValue(id, out var v) && v;
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => D.floats[id] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) => SetFloat(id, value);
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => D.floats.TryGetValue(id, out var v) ? v : 0f;
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => D.ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => D.ints.TryGetValue(id, out var v) ? v : 0;
         // With no controller nothing consumes a trigger: it stays set until ResetTrigger.
         public void SetTrigger(string name) => SetBool(name, true);
         public void SetTrigger(int id) => SetBool(id, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
         public void ResetTrigger(int id) => SetBool(id, false);
 
         // ---- states ----
@@ -134,9 +118,6 @@ namespace UnityEngine
             l.pendingHash = stateNameHash;
             l.pendingTime = normalizedTime;
         }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateName, layer, normalizedTimeOffset);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateHashName, layer, normalizedTimeOffset);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateName, layer, 0f);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -147,13 +128,6 @@ namespace UnityEngine
         }
 
         float Length(string state) => state != null && D.lengths.TryGetValue(state, out var s) && s > 0 ? s : 1f;
-
-        public void Rebind()
-        {
-            var d = D;
-            d.bools.Clear(); d.floats.Clear(); d.ints.Clear();
-            foreach (var l in d.layers) { l.hasState = l.pending = false; l.state = null; l.shortHash = l.fullHash = 0; l.time = 0; }
-        }
 
         public void Update(float deltaTime) => Advance(deltaTime * speed);
 
@@ -222,12 +196,7 @@ namespace UnityEngine
             return h != 0 && (h == m_FullPath || h == m_Name);
         }
         public int fullPathHash => m_FullPath;
-        public int shortNameHash => m_Name;
-        public int nameHash => m_FullPath;
         public float normalizedTime => m_NormalizedTime;
-        public float length => m_Length;
-        public float speed => m_Speed;
-        public float speedMultiplier => 1f;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
