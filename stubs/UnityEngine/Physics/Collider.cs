@@ -10,18 +10,7 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
         public PhysicMaterial sharedMaterial { get; set; }
-        public PhysicMaterial material
-        {
-            get
-            {
-                if (sharedMaterial != null && !sharedMaterial.instanced)
-                    sharedMaterial = new PhysicMaterial(sharedMaterial.name + " (Instance)") { instanced = true, dynamicFriction = sharedMaterial.dynamicFriction, staticFriction = sharedMaterial.staticFriction, bounciness = sharedMaterial.bounciness };
-                return sharedMaterial ??= new PhysicMaterial("Default (Instance)") { instanced = true };
-            }
-            set => sharedMaterial = value;
-        }
         public Rigidbody attachedRigidbody => go == null ? null : go.GetComponentInParent<Rigidbody>();
 
         internal bool live => !destroyed && enabled && go != null && go.activeInHierarchy;
@@ -41,15 +30,6 @@ namespace UnityEngine
                 Math.Abs(m.m10) * half.x + Math.Abs(m.m11) * half.y + Math.Abs(m.m12) * half.z,
                 Math.Abs(m.m20) * half.x + Math.Abs(m.m21) * half.y + Math.Abs(m.m22) * half.z);
             return new Bounds(c, e * 2f);
-        }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
-        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            return live && PhysicsWorld.Cast(this, WorldBounds(), ray.origin, ray.direction, Vector3.zero, maxDistance, false, ref hitInfo);
         }
     }
 
@@ -89,11 +69,9 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        internal bool instanced;
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
         public float dynamicFriction { get; set; } = 0.6f;
         public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
     }
 }

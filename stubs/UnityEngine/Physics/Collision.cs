@@ -32,10 +32,7 @@ namespace UnityEngine
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
         public Vector3 relativeVelocity { get; }
-        public Vector3 impulse => Vector3.zero;
         public ContactPoint[] contacts { get; }
-        public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
 
         static ContactPoint Contact(Collider self, Collider other)
         {

@@ -35,28 +35,14 @@ namespace UnityEngine
             get => _velocity;
             set { _velocity = value; if (value != Vector3.zero) sleeping = false; }
         }
-        public Vector3 angularVelocity
-        {
-            get => _angularVelocity;
-            set { _angularVelocity = value; if (value != Vector3.zero) sleeping = false; }
-        }
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         public void MovePosition(Vector3 p) => position = p;
-        public void MoveRotation(Quaternion r) => rotation = r;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (_isKinematic) return;
             velocity = _velocity + Change(force, mode);
-            sleeping = false;
-        }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (_isKinematic) return;
-            angularVelocity = _angularVelocity + Change(torque, mode);
             sleeping = false;
         }
 
@@ -106,14 +92,12 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112,
-        FreezeAll = 126
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16,
+        FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
     }
 }
