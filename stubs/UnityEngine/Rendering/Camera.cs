@@ -8,11 +8,10 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3 }
     [System.Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
-    public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
+    public enum DepthTextureMode { None = 0, Depth = 1 }
+    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1 }
 
     public class Camera : Behaviour
     {
@@ -20,7 +19,6 @@ namespace UnityEngine
         int _listOwner;
         float? _aspect;
         Matrix4x4? _projection, _worldToCamera;
-        float[] _layerCullDistances = new float[32];
 
         List<(CameraEvent evt, CommandBuffer buffer)> Buffers
         {
@@ -34,7 +32,6 @@ namespace UnityEngine
         public static Camera current { get; private set; }
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
         public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
@@ -43,32 +40,19 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
-        public int targetDisplay { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public DepthTextureMode depthTextureMode { get; set; }
         public bool useOcclusionCulling { get; set; } = true;
         public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
-        public RenderingPath actualRenderingPath => renderingPath == RenderingPath.UsePlayerSettings ? RenderingPath.Forward : renderingPath;
-        public OpaqueSortMode opaqueSortMode { get; set; }
-        public TransparencySortMode transparencySortMode { get; set; }
-        public bool layerCullSpherical { get; set; }
-        public float[] layerCullDistances
-        {
-            get => (float[])_layerCullDistances.Clone();
-            set { var a = new float[32]; if (value != null) System.Array.Copy(value, a, System.Math.Min(32, value.Length)); _layerCullDistances = a; }
-        }
         public Shader replacementShader { get; private set; }
         public string replacementTag { get; private set; }
         public int renderCount { get; private set; }
 
         public void SetReplacementShader(Shader shader, string replacementTag) { replacementShader = shader; this.replacementTag = replacementTag; }
-        public void ResetReplacementShader() { replacementShader = null; replacementTag = null; }
 
         Vector2 TargetSize => targetTexture != null ? new Vector2(targetTexture.width, targetTexture.height) : new Vector2(Screen.width, Screen.height);
         public Rect pixelRect
@@ -78,11 +62,8 @@ namespace UnityEngine
         }
         public int pixelWidth => Mathf.RoundToInt(pixelRect.width);
         public int pixelHeight => Mathf.RoundToInt(pixelRect.height);
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
 
         public float aspect { get => _aspect ?? (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); set => _aspect = value; }
-        public void ResetAspect() => _aspect = null;
 
         public Matrix4x4 projectionMatrix
         {
@@ -95,13 +76,11 @@ namespace UnityEngine
             }
             set => _projection = value;
         }
-        public void ResetProjectionMatrix() => _projection = null;
         public Matrix4x4 worldToCameraMatrix
         {
             get => _worldToCamera ?? Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
             set => _worldToCamera = value;
         }
-        public void ResetWorldToCameraMatrix() => _worldToCamera = null;
         public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Vector3 WorldToViewportPoint(Vector3 position)
@@ -132,7 +111,6 @@ namespace UnityEngine
             return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -148,8 +126,6 @@ namespace UnityEngine
 
         public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) => Buffers.Add((evt, buffer));
         public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer) => Buffers.RemoveAll(b => b.evt == evt && b.buffer == buffer);
-        public void RemoveCommandBuffers(CameraEvent evt) => Buffers.RemoveAll(b => b.evt == evt);
-        public void RemoveAllCommandBuffers() => Buffers.Clear();
         public CommandBuffer[] GetCommandBuffers(CameraEvent evt) => Buffers.Where(b => b.evt == evt).Select(b => b.buffer).ToArray();
         public int commandBufferCount => Buffers.Count;
 
@@ -211,18 +187,6 @@ namespace UnityEngine
             try { Render(); }
             finally { targetTexture = target; }
             return true;
-        }
-        public bool RenderToCubemap(Cubemap cubemap, int faceMask = 63) { Render(); return true; }
-
-        public void CopyFrom(Camera other)
-        {
-            fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
-            orthographic = other.orthographic; orthographicSize = other.orthographicSize; depth = other.depth;
-            cullingMask = other.cullingMask; clearFlags = other.clearFlags; backgroundColor = other.backgroundColor;
-            targetTexture = other.targetTexture; rect = other.rect; depthTextureMode = other.depthTextureMode;
-            useOcclusionCulling = other.useOcclusionCulling; allowHDR = other.allowHDR; allowMSAA = other.allowMSAA;
-            renderingPath = other.renderingPath; _aspect = other._aspect; _projection = other._projection;
-            transform.SetPositionAndRotation(other.transform.position, other.transform.rotation);
         }
     }
 

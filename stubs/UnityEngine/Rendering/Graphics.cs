@@ -14,15 +14,13 @@ namespace UnityEngine
             if (mat != null) { mat.SetTexture("_MainTex", source); mat.SetPass(Math.Max(pass, 0)); }
             RenderTexture.active = dest;
         }
-        public static void Blit(Texture source, Material mat, int pass = -1) => Blit(source, null, mat, pass);
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
         public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
-        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix) { }
     }
 
     public static class GL
     {
-        public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1, LINE_STRIP = 2;
+        public const int QUADS = 7;
         static readonly Stack<(Matrix4x4 model, Matrix4x4 proj)> _stack = new Stack<(Matrix4x4, Matrix4x4)>();
 
         public static Matrix4x4 modelview { get; set; } = Matrix4x4.identity;
@@ -33,16 +31,10 @@ namespace UnityEngine
         public static void PushMatrix() => _stack.Push((modelview, projection));
         public static void PopMatrix() { if (_stack.Count > 0) (modelview, projection) = _stack.Pop(); }
         public static void LoadOrtho() { modelview = Matrix4x4.identity; projection = Matrix4x4.Ortho(0, 1, 0, 1, -1, 100); }
-        public static void LoadIdentity() => modelview = Matrix4x4.identity;
-        public static void LoadProjectionMatrix(Matrix4x4 mat) => projection = mat;
         public static void Begin(int mode) { inBegin = true; vertexCount = 0; }
         public static void End() => inBegin = false;
         public static void Vertex3(float x, float y, float z) => vertexCount++;
-        public static void Vertex(Vector3 v) => vertexCount++;
-        public static void TexCoord2(float x, float y) { }
         public static void MultiTexCoord2(int unit, float x, float y) { }
-        public static void Color(Color c) { }
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
         public static Matrix4x4 GetGPUProjectionMatrix(Matrix4x4 proj, bool renderIntoTexture) => proj;
     }
 
@@ -53,16 +45,13 @@ namespace UnityEngine
 
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawRay(Ray r) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawIcon(Vector3 center, string name) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
         public static void DrawFrustum(Vector3 center, float fov, float maxRange, float minRange, float aspect) { }
         public static void DrawMesh(Mesh mesh, Vector3 position = default, Quaternion rotation = default, Vector3 scale = default) { }
-        public static void DrawWireMesh(Mesh mesh, Vector3 position = default, Quaternion rotation = default, Vector3 scale = default) { }
     }
 
     public class Display
@@ -79,20 +68,11 @@ namespace UnityEngine
         public int renderingWidth => _renderingWidth ?? (this == main ? Screen.width : systemWidth);
         public int renderingHeight => _renderingHeight ?? (this == main ? Screen.height : systemHeight);
         public bool active { get; private set; }
-
-        public void Activate() => active = true;
-        public void Activate(int width, int height, int refreshRate) { active = true; SetRenderingResolution(width, height); }
-        public void SetRenderingResolution(int w, int h) { _renderingWidth = w; _renderingHeight = h; }
     }
 }
 
 namespace UnityEngine.Profiling
 {
-    public static class Profiler
-    {
-        public static bool enabled { get; set; }
-        public static void BeginSample(string name) { }
-        public static void BeginSample(string name, Object targetObject) { }
-        public static void EndSample() { }
-    }
+    // No member: src only names this namespace in a using directive.
+    public static class Profiler { }
 }

@@ -1,16 +1,12 @@
-// Stand-in for UnityEngine.ReflectionProbe (Unity engine): a plain component that keeps its settings and textures;
-// RenderProbe hands out an id whose rendering counts as finished at once. Nothing is rendered.
+// Stand-in for UnityEngine.ReflectionProbe (Unity engine): a plain component that keeps its settings and textures.
+// Nothing is rendered.
 using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
     public sealed class ReflectionProbe : Behaviour
     {
-        static int _nextRenderId;
-
         public ReflectionProbeMode mode { get; set; } = ReflectionProbeMode.Baked;
-        public ReflectionProbeRefreshMode refreshMode { get; set; } = ReflectionProbeRefreshMode.OnAwake;
-        public ReflectionProbeTimeSlicingMode timeSlicingMode { get; set; } = ReflectionProbeTimeSlicingMode.AllFacesAtOnce;
         public ReflectionProbeClearFlags clearFlags { get; set; } = ReflectionProbeClearFlags.Skybox;
         public Texture customBakedTexture { get; set; }
         public Texture bakedTexture { get; set; }
@@ -20,7 +16,6 @@ namespace UnityEngine
         public float intensity { get; set; } = 1f;
         public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
         public Vector3 center { get; set; }
-        public Bounds bounds => new Bounds(transform.position + center, size);
         public int resolution { get; set; } = 128;
         public bool boxProjection { get; set; }
         public float blendDistance { get; set; } = 1f;
@@ -30,15 +25,7 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public int lastRenderId { get; private set; }
 
-        public int RenderProbe() => RenderProbe(null);
-        public int RenderProbe(RenderTexture targetTexture)
-        {
-            if (targetTexture != null) realtimeTexture = targetTexture;
-            return lastRenderId = ++_nextRenderId;
-        }
-        public bool IsFinishedRendering(int renderId) => true;
         public void Reset() { }
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.Terrain and TerrainData (Unity engine): a terrain keeps its settings and data; heights
-// set on the data are sampled for real (SampleHeight). Nothing is drawn.
-using System.Linq;
+// Stand-in for UnityEngine.Terrain and TerrainData (Unity engine): a terrain keeps its settings and data; the
+// data's heights are sampled for real (SampleHeight). Nothing is drawn.
 
 namespace UnityEngine
 {
@@ -16,17 +15,6 @@ namespace UnityEngine
         }
         public Vector3 size { get; set; } = new Vector3(1000f, 600f, 1000f);
 
-        public float[,] GetHeights(int xBase, int yBase, int width, int height)
-        {
-            var h = new float[height, width];
-            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) h[y, x] = _heights[yBase + y, xBase + x];
-            return h;
-        }
-        public void SetHeights(int xBase, int yBase, float[,] heights)
-        {
-            if (_heightsOwner != GetInstanceID()) { _heights = (float[,])_heights.Clone(); _heightsOwner = GetInstanceID(); }
-            for (int y = 0; y < heights.GetLength(0); y++) for (int x = 0; x < heights.GetLength(1); x++) _heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
-        }
         public float GetHeight(int x, int y)
         {
             int r = heightmapResolution - 1;
@@ -48,19 +36,7 @@ namespace UnityEngine
     {
         public TerrainData terrainData { get; set; }
         public Material materialTemplate { get; set; }
-        public bool drawTreesAndFoliage { get; set; } = true;
-        public bool drawHeightmap { get; set; } = true;
-        public float detailObjectDistance { get; set; } = 80f;
-        public float detailObjectDensity { get; set; } = 1f;
-        public float treeDistance { get; set; } = 5000f;
-        public float treeBillboardDistance { get; set; } = 50f;
-        public float basemapDistance { get; set; } = 1000f;
-        public float heightmapPixelError { get; set; } = 5f;
 
-        public static Terrain activeTerrain => activeTerrains.FirstOrDefault();
-        public static Terrain[] activeTerrains => FindObjectsOfType<Terrain>().Where(t => t.enabled).ToArray();
-
-        public Vector3 GetPosition() => transform.position;
         public float SampleHeight(Vector3 worldPosition)
         {
             if (terrainData == null) return 0f;
@@ -68,6 +44,5 @@ namespace UnityEngine
             var s = terrainData.size;
             return terrainData.GetInterpolatedHeight(s.x == 0 ? 0 : local.x / s.x, s.z == 0 ? 0 : local.z / s.z);
         }
-        public void Flush() { }
     }
 }

@@ -1,36 +1,21 @@
-// Stand-in for UnityEngine.Texture, Texture2D, Texture3D, Cubemap, RenderTexture and Sprite (Unity engine): plain
+// Stand-in for UnityEngine.Texture, Texture2D, Cubemap, RenderTexture and Sprite (Unity engine): plain
 // objects that keep their size, settings and (for Texture2D) their pixels; nothing is uploaded or drawn.
 using System;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat
-    {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12,
-        RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
-        BC4 = 26, BC5 = 27, BC6H = 24, BC7 = 25, R8 = 63
-    }
-    public enum RenderTextureFormat
-    {
-        ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7,
-        ARGB2101010 = 8, DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15,
-        R8 = 16, ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20, RGB111110Float = 22, RG32 = 23, RGBAUShort = 24, RG16 = 25
-    }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
+    public enum RenderTextureFormat { ARGB32 = 0, Shadowmap = 3, Default = 7, RFloat = 14 }
+    public enum RenderTextureReadWrite { Default }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
         public virtual TextureDimension dimension { get; set; } = TextureDimension.Tex2D;
-        public Vector2 texelSize => new Vector2(width == 0 ? 0 : 1f / width, height == 0 ? 0 : 1f / height);
     }
 
     public class Texture2D : Texture
@@ -74,47 +59,13 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) => _pixels.Length == 0 ? default : _pixels[Index(x, y)];
-        public void SetPixel(int x, int y, Color color) { if (_pixels.Length > 0) Writable()[Index(x, y)] = color; }
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != _pixels.Length) throw new ArgumentException("Array size must be at least width*height");
             Array.Copy(colors, Writable(), colors.Length);
         }
-        public Color GetPixelBilinear(float u, float v)
-        {
-            float fx = u * width - 0.5f, fy = v * height - 0.5f;
-            int x0 = Mathf.FloorToInt(fx), y0 = Mathf.FloorToInt(fy);
-            float tx = fx - x0, ty = fy - y0;
-            var bottom = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
-            var top = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
-            return Color.Lerp(bottom, top, ty);
-        }
-        public void Apply() => Apply(true, false);
         public void Apply(bool updateMipmaps) => Apply(updateMipmaps, false);
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) => appliedCount++;
-
-        static Texture2D Filled(string name, Color c)
-        {
-            var t = new Texture2D(4, 4) { name = name };
-            for (int i = 0; i < t._pixels.Length; i++) t._pixels[i] = c;
-            return t;
-        }
-        static Texture2D _white, _black;
-        public static Texture2D whiteTexture => _white ??= Filled("UnityWhite", Color.white);
-        public static Texture2D blackTexture => _black ??= Filled("UnityBlack", new Color(0, 0, 0, 0));
-    }
-
-    public class Texture3D : Texture
-    {
-        Texture3D() { }
-        public Texture3D(int width, int height, int depth, TextureFormat format, bool mipChain)
-        {
-            base.width = width; base.height = height; this.depth = depth; this.format = format;
-            dimension = TextureDimension.Tex3D;
-        }
-        public int depth { get; private set; }
-        public TextureFormat format { get; private set; }
     }
 
     public class Cubemap : Texture
@@ -131,7 +82,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         RenderTexture() { }
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         {
@@ -141,17 +91,12 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
         public int antiAliasing { get; set; } = 1;
-        public int volumeDepth { get; set; } = 1;
-        public bool enableRandomWrite { get; set; }
-        public bool IsCreated() => created;
         internal bool created;
         internal bool temporary;
 
         public bool Create() { created = true; return true; }
         public void Release() => created = false;
-        public void DiscardContents() { }
 
         public static RenderTexture active { get; set; }
 
@@ -174,11 +119,9 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
-        public Bounds bounds => new Bounds((new Vector2(rect.width / 2f, rect.height / 2f) - pivot) / pixelsPerUnit, new Vector3(rect.width, rect.height, 0) / pixelsPerUnit);
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude = 0,
