@@ -14,23 +14,11 @@ namespace TMPro
 
     // Horizontal flags (Left 1, Center 2, Right 4, Justified 8, Flush 16, Geometry 32) combined with vertical
     // ones (Top 256, Middle 512, Bottom 1024, Baseline 2048, Midline 4096, Capline 8192).
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, Left = 513, Center = 514, Right = 516
-    }
-
-    public enum TextOverflowModes { Page = 5 }
-
-    public class TMP_FontAsset : ScriptableObject
-    {
-        public Material material;
-    }
+    public enum TextAlignmentOptions { TopLeft = 257, Center = 514 }
 
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = string.Empty;
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected Material m_sharedMaterial;
         [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
         [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
@@ -43,12 +31,10 @@ namespace TMPro
         void Changed() { havePropertiesChanged = true; SetVerticesDirty(); SetLayoutDirty(); }
 
         public virtual string text { get => m_text; set { var v = value ?? string.Empty; if (m_text == v) return; m_text = v; Changed(); } }
-        public Material fontSharedMaterial { get => m_sharedMaterial ?? m_fontAsset?.material; set { m_sharedMaterial = value; Changed(); } }
         public float fontSize { get => m_fontSize; set { if (m_fontSize == value) return; m_fontSize = value; Changed(); } }
         public FontStyles fontStyle { get => m_fontStyle; set { if (m_fontStyle == value) return; m_fontStyle = value; Changed(); } }
         public TextAlignmentOptions alignment { get => m_textAlignment; set { if (m_textAlignment == value) return; m_textAlignment = value; Changed(); } }
         public override Color color { get => base.color; set { if (base.color == value) return; base.color = value; havePropertiesChanged = true; } }
-        public override Texture mainTexture => fontSharedMaterial != null ? fontSharedMaterial.mainTexture : null;
 
         float WrapWidth
         {

@@ -3,9 +3,6 @@
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Custom = 2 }
-    public enum AudioReverbPreset { Off, Room = 3, Cave = 9, Forest = 16 }
-
     public sealed class AudioSource : Behaviour
     {
     }

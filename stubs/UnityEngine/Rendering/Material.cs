@@ -73,8 +73,6 @@ namespace UnityEngine
         public int passCount { get; set; } = 1;
         public int lastPass { get; private set; } = -1;
 
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-
         public void DisableKeyword(string keyword) => _keywords = _keywords.Remove(keyword);
 
         public bool HasProperty(string name) => _props.Has(name);

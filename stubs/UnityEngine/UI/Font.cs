@@ -7,7 +7,5 @@ namespace UnityEngine
     public sealed class Font : Object
     {
         public Font() { }
-
-        public Material material { get; set; }
     }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None }
-
         [SerializeField] bool m_IgnoreReversedGraphics = true;
 
         Canvas canvas => GetComponent<Canvas>();

@@ -9,9 +9,6 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top }
-        public enum Axis { Horizontal, Vertical }
-
         Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f);
         Vector2 _pivot = new Vector2(0.5f, 0.5f), _sizeDelta = new Vector2(100f, 100f);
 

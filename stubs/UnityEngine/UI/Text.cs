@@ -18,7 +18,6 @@ namespace UnityEngine.UI
         public int fontSize { get => m_FontSize; set { if (m_FontSize == value) return; m_FontSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
         public TextAnchor alignment { get => m_Alignment; set { if (m_Alignment == value) return; m_Alignment = value; SetVerticesDirty(); } }
 
-        public override Texture mainTexture => font != null && font.material != null ? font.material.mainTexture : null;
         public virtual float preferredWidth => TextLayout.Measure(m_Text, m_FontSize, m_LineSpacing, m_RichText, 0f).x;
     }
 
