@@ -1,5 +1,5 @@
 // Stand-in for TextMesh Pro (TMPro plug-in): TMP_Text / TextMeshProUGUI keep their text and settings; with no
-// glyph data, the preferred size and text bounds are measured with fixed proportions of the font size.
+// glyph data, the text bounds are measured with fixed proportions of the font size.
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Font and the text enums (Unity engine, text rendering module): a font is a named
-// asset that keeps its values; there is no glyph data.
+// Stand-in for UnityEngine.Font and TextAnchor (Unity engine, text rendering module): a font is a named asset;
+// there is no glyph data.
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, MiddleCenter = 4 }
