@@ -34,7 +34,6 @@ namespace Rewired
             internal readonly List<Joystick> joysticksList = new List<Joystick>();
 
             public int joystickCount => joysticksList.Count;
-            public IList<Joystick> Joysticks => joysticksList.AsReadOnly();
             public MapHelper maps { get; }
 
             internal ControllerHelper(Player player) { maps = new MapHelper(player); }
