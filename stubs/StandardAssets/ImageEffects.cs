@@ -37,8 +37,8 @@ namespace UnityStandardAssets.ImageEffects
 
     public class SunShafts : PostEffectsBase
     {
-        public enum SunShaftsResolution { Low, Normal, High }
-        public enum ShaftsScreenBlendMode { Screen, Add }
+        public enum SunShaftsResolution { Low, Normal }
+        public enum ShaftsScreenBlendMode { Screen }
 
         public SunShaftsResolution resolution;
         public ShaftsScreenBlendMode screenBlendMode;
