@@ -18,7 +18,6 @@ namespace Steamworks
         internal static bool Initialized { get; private set; }
 
         public static bool Init() => Initialized = ClientRunning;
-        public static bool IsSteamRunning() => ClientRunning;
         public static void Shutdown() => Initialized = false;
 
         /// <summary>Raises a callback from the client (the host's or a test's event); RunCallbacks delivers it.</summary>
@@ -56,10 +55,8 @@ namespace Steamworks
         static SteamUserStats() => Engine.Resetting += () => { lock (_achieved) _achieved.Clear(); };
 
         public static SteamAPICall_t RequestUserStats(CSteamID steamIDUser) => SteamAPICall_t.Invalid;
-        public static bool RequestCurrentStats() => false;
 
         public static bool SetAchievement(string pchName) { lock (_achieved) _achieved.Add(pchName); return true; }
-        public static bool ClearAchievement(string pchName) { _achieved.Remove(pchName); return true; }
         public static bool GetAchievement(string pchName, out bool pbAchieved) { lock (_achieved) pbAchieved = _achieved.Contains(pchName); return true; }
         public static bool StoreStats() => false;
     }
@@ -83,8 +80,6 @@ namespace Steamworks
             lock (_registered) _registered.Add(new WeakReference<Callback<T>>(callback));
             return callback;
         }
-
-        public void Unregister() { lock (_registered) _registered.RemoveAll(r => !r.TryGetTarget(out var c) || c == this); }
 
         internal static void Dispatch(T param)
         {
