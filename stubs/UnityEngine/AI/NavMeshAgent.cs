@@ -15,19 +15,11 @@ namespace UnityEngine.AI
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
-        public bool autoBraking { get; set; } = true;
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public Vector3 velocity { get; set; }
         public bool hasPath { get; private set; }
-        public bool pathPending => false;
-        public bool isOnNavMesh => isActiveAndEnabled;
-        public Vector3 nextPosition { get => transform.position; set => transform.position = value; }
         public bool isStopped
         {
             get => _isStopped;
@@ -38,19 +30,11 @@ namespace UnityEngine.AI
             get => hasPath ? _destination : transform.position;
             set => SetDestination(value);
         }
-        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, _destination) : 0f;
 
         public bool SetDestination(Vector3 target)
         {
             _destination = target;
             hasPath = true;
-            return true;
-        }
-        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            ResetPath();
             return true;
         }
 
