@@ -5,22 +5,12 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13, WindowsEditor = 7 }
-    public enum SystemLanguage { English = 10, Swedish = 35, Unknown = 42 }
-
     public static class Application
     {
         public static bool isPlaying => true;
         public static bool isEditor => false;
         public static bool isFocused => true;
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static string version => "1.0";
-        public static string productName => "Game";
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         public static string persistentDataPath
         {
@@ -35,6 +25,5 @@ namespace UnityEngine
         }
 
         public static void Quit() => Engine.QuitRequested = true;
-        public static void OpenURL(string url) { }
     }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public Scene scene => transform.parent != null ? transform.root.gameObject.sceneRef : sceneRef;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -74,10 +73,7 @@ namespace UnityEngine
         static bool Fits(Component c, Type t) => !c.destroyed && t.IsInstanceOfType(c);
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => Fits(c, type));
-        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => Fits(c, typeof(T))).Cast<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => components.Where(c => Fits(c, type)).ToArray();
 
         // Unity's GetComponentsInChildren always searches the object it is called on, active or not (self).
@@ -93,10 +89,8 @@ namespace UnityEngine
             Descendants(includeInactive, true).SelectMany(g => g.GetComponents(type)).ToArray();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => Descendants(includeInactive).SelectMany(g => g.GetComponents(typeof(T))).Cast<T>().FirstOrDefault();
-        public Component GetComponentInChildren(Type type) => Descendants(false).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -108,7 +102,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Engine.Find(name);
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.All().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);

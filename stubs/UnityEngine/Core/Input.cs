@@ -13,9 +13,7 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta { get; set; }
         public static bool mousePresent { get; set; } = true;
         public static string inputString { get; set; } = "";
-        public static bool anyKey => _held.Count > 0;
         public static bool anyKeyDown => _down.Count > 0;
-        public static bool ActiveOutput { get; set; }
 
         static void Set(string id, bool pressed)
         {
@@ -33,7 +31,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => _up.Contains("key:" + key);
         public static bool GetButton(string buttonName) => _held.Contains("button:" + buttonName);
         public static bool GetButtonDown(string buttonName) => _down.Contains("button:" + buttonName);
-        public static bool GetButtonUp(string buttonName) => _up.Contains("button:" + buttonName);
         public static bool GetMouseButton(int button) => _held.Contains("key:Mouse" + button);
         public static bool GetMouseButtonDown(int button) => _down.Contains("key:Mouse" + button);
         public static bool GetMouseButtonUp(int button) => _up.Contains("key:Mouse" + button);

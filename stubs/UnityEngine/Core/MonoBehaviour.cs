@@ -12,9 +12,6 @@ namespace UnityEngine
         internal readonly List<Engine.Invocation> invokes = new List<Engine.Invocation>();
         internal bool awoken, started, enabledCalled;
 
-        public bool useGUILayout { get; set; } = true;
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");

@@ -14,7 +14,6 @@ namespace UnityEngine
         /// <summary>Registers an asset under a Resources path, as the project's asset folders would hold it.</summary>
         public static void Register(string path, Object asset) => _registered[path] = asset;
 
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type type)
         {
@@ -25,7 +24,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             var prefix = path.Length == 0 ? "" : path.TrimEnd('/') + "/";
@@ -37,9 +35,6 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object =>
             _registered.Values.OfType<T>().Concat(Engine.All().SelectMany(g => g.components.Prepend<Object>(g)).OfType<T>()).Distinct().ToArray();
-
-        public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
 
         static IEnumerable<string> Files(string folder)
         {
@@ -68,7 +63,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public override string ToString() => text;
     }
 }

@@ -12,11 +12,8 @@ namespace UnityEngine.SceneManagement
     public struct Scene : IEquatable<Scene>
     {
         internal int handleValue;
-        public int handle => handleValue;
         public string name => SceneManager.Data(this)?.name;
-        public string path => name;
         public bool isLoaded => SceneManager.Data(this)?.loaded ?? false;
-        public int buildIndex => isLoaded ? SceneManager.IndexOf(this) : -1;
         public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => SceneManager.Data(this) != null;
         public GameObject[] GetRootGameObjects()
@@ -43,12 +40,10 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         internal static Scene? Building;
         internal static Scene DontDestroyOnLoadScene => new Scene { handleValue = -1 };
         internal static SceneData Data(Scene s) => s.handleValue == -1 ? _keep : _scenes.FirstOrDefault(d => d.handle == s.handleValue);
-        internal static int IndexOf(Scene s) => _scenes.FindIndex(d => d.handle == s.handleValue);
         internal static void RegisterBuilder(string name, Action build) => _builders[name] = build;
 
         public static int sceneCount => _scenes.Count(d => d.loaded);
@@ -65,20 +60,10 @@ namespace UnityEngine.SceneManagement
             }
             return new Scene { handleValue = _active };
         }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            _active = scene.handleValue;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.transform.root.gameObject.sceneRef = scene;
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(_scenes[sceneBuildIndex].name, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var data = new SceneData { name = sceneName, handle = _nextHandle++ };

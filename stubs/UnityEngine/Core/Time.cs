@@ -9,10 +9,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad => time - levelLoadTime;
-        public static float smoothDeltaTime => deltaTime;
         public static int frameCount { get; private set; }
         internal static float levelLoadTime;
 
