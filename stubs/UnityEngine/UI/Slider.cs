@@ -76,14 +76,18 @@ namespace UnityEngine.UI
 
         public override void OnMove(AxisEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
-            int sign = 0;
+            int sign = IsActive() && IsInteractable() ? MoveSign(eventData, Axis, Reversed) : 0;
+            if (sign == 0) base.OnMove(eventData);
+            else Set(value + sign * StepSize);
+        }
+
+        // +1 or -1 for a move along the control's axis (Right/Up count up, unless reversed), 0 for any other move.
+        internal static int MoveSign(AxisEventData eventData, int axis, bool reversed)
+        {
             var d = eventData.moveDir;
-            if (Axis == 0 && (d == MoveDirection.Left || d == MoveDirection.Right)) sign = d == MoveDirection.Right ? 1 : -1;
-            else if (Axis == 1 && (d == MoveDirection.Up || d == MoveDirection.Down)) sign = d == MoveDirection.Up ? 1 : -1;
-            if (sign == 0) { base.OnMove(eventData); return; }
-            if (Reversed) sign = -sign;
-            Set(value + sign * StepSize);
+            int sign = axis == 0 && (d == MoveDirection.Left || d == MoveDirection.Right) ? (d == MoveDirection.Right ? 1 : -1)
+                : axis == 1 && (d == MoveDirection.Up || d == MoveDirection.Down) ? (d == MoveDirection.Up ? 1 : -1) : 0;
+            return reversed ? -sign : sign;
         }
 
         public override Selectable FindSelectableOnLeft() => navigation.mode == Navigation.Mode.Automatic && Axis == 0 ? null : base.FindSelectableOnLeft();
@@ -146,14 +150,9 @@ namespace UnityEngine.UI
 
         public override void OnMove(AxisEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
-            int sign = 0;
-            var d = eventData.moveDir;
-            if (Axis == 0 && (d == MoveDirection.Left || d == MoveDirection.Right)) sign = d == MoveDirection.Right ? 1 : -1;
-            else if (Axis == 1 && (d == MoveDirection.Up || d == MoveDirection.Down)) sign = d == MoveDirection.Up ? 1 : -1;
-            if (sign == 0) { base.OnMove(eventData); return; }
-            if (Reversed) sign = -sign;
-            Set(value + sign * StepSize);
+            int sign = IsActive() && IsInteractable() ? Slider.MoveSign(eventData, Axis, Reversed) : 0;
+            if (sign == 0) base.OnMove(eventData);
+            else Set(value + sign * StepSize);
         }
     }
 }
