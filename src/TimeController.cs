@@ -87,12 +87,16 @@ public class TimeController : MonoBehaviour
         }
 
         CheckActivated();
-        // A weather change is pushed only when the weather kind differs, but the time of day is
-        // copied every frame.
+        // A weather change is pushed only when the weather kind differs. The time of day is the
+        // weather's hour from each change of weather on, or what a Set Time node gave it since.
         if (_firstFrame || (int) Manuscriptor.GetCurrentWeather().Weather != _uniStorm.weatherForecaster) {
             UpdateWeather(Manuscriptor.GetCurrentWeather(), false);
         }
-        _uniStorm.startTime = Manuscriptor.GetCurrentWeather().Time / 24.0f;
+        if (lastWeather != Manuscriptor.GetCurrentWeather()) {
+            lastWeather = Manuscriptor.GetCurrentWeather();
+            time = lastWeather.Time / 24.0f;
+        }
+        _uniStorm.startTime = time;
         EditorUpdateUniStorm();
 
         _firstFrame = false;

@@ -1,3 +1,4 @@
+using System.Linq;
 using Characters.Player;
 using Game;
 using SaveGame;
@@ -82,8 +83,9 @@ namespace UI
             ExitButton.SetActive(false);
             _timeSinceLastLetter = 0;
             var text = storyLine.Text;
-            // Delays cover only the new line; _delayIndex restarts at zero, so appended text uses
-            // these delays.
+            // Delays cover the new line; appended, they follow those of the text before it, so the
+            // letters still to type keep theirs.
+            var previousDelays = _delayTimes;
             _delayTimes = new float[text.Length];
 
             //Sum times to have a total
@@ -109,6 +111,7 @@ namespace UI
             // When appending, _textIndex keeps its place, so typing continues after the existing
             // text.
             _fullText = cleanPrevious ? storyLine.Text : _fullText + storyLine.Text;
+            if (!cleanPrevious && previousDelays != null) _delayTimes = previousDelays.Concat(_delayTimes).ToArray();
 
             if (cleanPrevious)
             {
@@ -116,7 +119,7 @@ namespace UI
                 _textIndex = 0;
             }
 
-            _delayIndex = 0;
+            _delayIndex = _textIndex;
             IsWriting = true;
         }
 

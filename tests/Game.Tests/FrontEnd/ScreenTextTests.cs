@@ -153,17 +153,7 @@ namespace Game.Tests.FrontEnd
             var more = Scenes.Node<WriteTypeyTextNode>(n => { n.Text = Line("Typey/2"); n.Time = 10f; });
             var chapter = Chapter().Connect(On("Talk"), write).Connect(write, SetFlag("typed"), 1).Connect(write, Scenes.Node<EndTypeyTextNode>(), 1)
                 .Connect(On("More"), more);
-            NewGame(chapter);
-            Engine.Build(() =>
-            {
-                var typey = Scenes.Make("Typey", null, typeof(MeshRenderer), typeof(MeshFilter), typeof(BoxCollider), typeof(TypeyInteraction));
-                typey.layer = LayerMask.NameToLayer("PlayerInteract");
-                typey.transform.position = new Vector3(0f, 1.6f, 1.5f);
-                typey.GetComponent<TypeyInteraction>().TypeyConversationEvent = "Talk";
-            });
-            Run(1f);
-            PlayerRig.AimAndInteract(new Vector3(0f, 1.6f, 1.5f));
-            var text = At<TypeyConversationScreen>("/UI/Canvas/TypeyConversation").Text;
+            var text = TalkToTypey(chapter);
             Run(0.3f);
             Assert.InRange(text.text.Length, 1, Db.GetLine("Typey/1").Length - 1);
             Assert.False(Active("/UI/Canvas/TypeyConversation/Exit"));
@@ -178,6 +168,37 @@ namespace Game.Tests.FrontEnd
             Do("press", "Jump");
             Assert.Equal(Db.GetLine("Typey/1") + Db.GetLine("Typey/2"), text.text);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ALineWrittenWhileTheLastStillTypesFollowsItInItsOwnTime()
+        {
+            var first = Scenes.Node<WriteTypeyTextNode>(n => { n.Text = Line("Typey/1"); n.Time = 1f; n.CleanPrevious = true; });
+            var pause = Scenes.Node<DelayNode>(n => n.Delay = 0.5f);
+            var second = Scenes.Node<WriteTypeyTextNode>(n => { n.Text = Line("Typey/2"); n.Time = 1f; });
+            var text = TalkToTypey(Chapter().Connect(On("Talk"), first).Connect(first, pause).Connect(pause, second).Connect(second, SetFlag("typed"), 1));
+            Run(1.2f);
+            Assert.InRange(text.text.Length, Db.GetLine("Typey/1").Length + 1, Db.GetLine("Typey/1").Length + Db.GetLine("Typey/2").Length - 1);
+            Run(0.6f);
+            Assert.Equal(Db.GetLine("Typey/1") + Db.GetLine("Typey/2"), text.text);
+            Assert.True(Manuscriptor.GetFlag("typed"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        /// <summary>A new game with this chapter, whose "Talk" event the player starts at Typey; the conversation's text.</summary>
+        static Text TalkToTypey(global::Director.Manuscript.ManuscriptData chapter)
+        {
+            NewGame(chapter);
+            Engine.Build(() =>
+            {
+                var typey = Scenes.Make("Typey", null, typeof(MeshRenderer), typeof(MeshFilter), typeof(BoxCollider), typeof(TypeyInteraction));
+                typey.layer = LayerMask.NameToLayer("PlayerInteract");
+                typey.transform.position = new Vector3(0f, 1.6f, 1.5f);
+                typey.GetComponent<TypeyInteraction>().TypeyConversationEvent = "Talk";
+            });
+            Run(1f);
+            PlayerRig.AimAndInteract(new Vector3(0f, 1.6f, 1.5f));
+            return At<TypeyConversationScreen>("/UI/Canvas/TypeyConversation").Text;
         }
 
         [Fact]

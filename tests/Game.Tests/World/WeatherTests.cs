@@ -1,5 +1,6 @@
 using Assets.Scripts.Director.Manuscript.Actions;
 using Director;
+using Director.Manuscript.Actions;
 using Director.Activator;
 using Rendering;
 using UnityEngine;
@@ -91,6 +92,23 @@ namespace Game.Tests.World
             Assert.Same(_storm.FogProfile, Fog.profile);
             Assert.Equal(4f, Fog.distance);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void SetTimeNodeKeepsItsHourUntilTheWeatherChanges()
+        {
+            var setTime = ScriptableObject.CreateInstance<SetTimeNode>();
+            setTime.TimeOfDay = 6;
+            var setWeather = ScriptableObject.CreateInstance<SetWeather>();
+            setWeather.Weather = _storm;
+            Engine.Build(() => _director = WorldRig.Director(_sunny, new[] { _sunny, _storm }, Chapter(("Dawn", setTime), ("Storm", setWeather))));
+            Engine.Run(0.5f);
+            Manuscriptor.RunEvent("Dawn");
+            Engine.Run(0.5f);
+            Assert.Equal(0.25f, UniStorm.startTime);
+            Manuscriptor.RunEvent("Storm");
+            Engine.Frame();
+            Assert.Equal(0.75f, UniStorm.startTime);
         }
 
         [Fact]

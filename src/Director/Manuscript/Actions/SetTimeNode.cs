@@ -24,10 +24,6 @@ namespace Director.Manuscript.Actions
 			}
 		}
 
-		/// <summary>
-		/// The TimeController is looked up but never used, so TimeOfDay has no effect. The node
-		/// only advances the flow.
-		/// </summary>
 		public override void Process(ManuscriptHandler manuscriptHandler, ManuscriptData currentManuscript)
 		{
             GameObject weather = GameObject.Find("/UniStorm");
@@ -36,6 +32,7 @@ namespace Director.Manuscript.Actions
                 var controller = weather.GetComponent<TimeController>();
                 if (controller != null)
                 {
+                    controller.time = TimeOfDay / 24.0f;
                 }
             }
 
