@@ -19,7 +19,12 @@ namespace UnityEngine
             return c;
         }).ToArray();
 
-        static Animator() => Engine.AfterUpdate += UpdateAll;
+        static Animator()
+        {
+            Engine.AfterUpdate += UpdateAll;
+            // A fresh engine is a fresh start of the program: no name has been hashed yet.
+            Engine.Resetting += () => { lock (_names) _names.Clear(); };
+        }
         public Animator() => _all.Add(this);
 
         sealed class Layer
@@ -77,7 +82,13 @@ namespace UnityEngine
 
         // ---- host set-up (what the controller asset says in Unity) ----
 
-        public void SetStateLength(string stateName, float seconds) => D.lengths[stateName] = seconds;
+        // The controller asset knows its states' names, short and full: a state restored by its hash alone is known.
+        public void SetStateLength(string stateName, float seconds)
+        {
+            D.lengths[stateName] = seconds;
+            StringToHash(stateName);
+            StringToHash("Base Layer." + stateName);
+        }
         // A behaviour on one state (by its short name), or on every state of the layer when stateName is null.
         public void AddBehaviour(StateMachineBehaviour behaviour, string stateName = null) => D.behaviours.Add((behaviour, stateName));
 

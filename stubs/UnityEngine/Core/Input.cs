@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Input (Unity engine, legacy input): keys, buttons, axes and the mouse read a state
-// that the host or a test sets (SetKey, SetButton, SetAxis, mousePosition); "down" and "up" last one frame.
+// that the host or a test sets (SetKey, SetButton, SetAxis, mousePosition); "down" and "up" last one frame. A locked
+// cursor reports the centre of the screen.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,7 +10,13 @@ namespace UnityEngine
         static readonly HashSet<string> _held = new HashSet<string>(), _down = new HashSet<string>(), _up = new HashSet<string>();
         static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 
-        public static Vector3 mousePosition { get; set; }
+        static Vector3 _mousePosition;
+        /// <summary>The mouse in screen pixels; a locked cursor stays at the centre of the view, as Unity reports it.</summary>
+        public static Vector3 mousePosition
+        {
+            get => Cursor.lockState == CursorLockMode.Locked ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f) : _mousePosition;
+            set => _mousePosition = value;
+        }
         public static Vector2 mouseScrollDelta { get; set; }
         public static bool mousePresent { get; set; } = true;
         public static string inputString { get; set; } = "";
@@ -39,7 +46,7 @@ namespace UnityEngine
         public static string[] GetJoystickNames() => new string[0];
 
         internal static void EndFrame() { _down.Clear(); _up.Clear(); inputString = ""; }
-        internal static void Reset() { _held.Clear(); EndFrame(); _axes.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { _held.Clear(); EndFrame(); _axes.Clear(); mousePosition = Vector3.zero; Cursor.lockState = CursorLockMode.None; }
     }
 
     public enum CursorLockMode { None, Locked, Confined }

@@ -145,11 +145,10 @@ namespace Game.Tests.Characters
 
             var shell = Item("Shell");
             HoldInHand(shell);
-            Input.mousePosition = new Vector3(300f, 200f, 0f);
             Engine.Frame();
             Assert.True(Crosshair.AimIcon.activeSelf);
             Assert.Same(shell.InventorySprite, Icon.overrideSprite);
-            Assert.Equal(new Vector3(300f, 200f, 0f), Crosshair.AimIcon.transform.position);
+            Assert.Equal(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f), Crosshair.AimIcon.transform.position); // the locked mouse
             Assert.False(Cursor.visible);
 
             PlayerRig.Press("Back"); // puts the item back

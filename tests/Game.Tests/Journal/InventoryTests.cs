@@ -65,8 +65,7 @@ namespace Game.Tests.Windows
             ExecuteEvents.Execute(buttons[1].gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);
             Assert.Equal("", InventoryScreen.DescriptionText.text);
 
-            // The held item's icon follows the mouse, and the interaction ray goes through it.
-            Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            // The held item's icon follows the mouse, locked at the centre of the view, and the interaction ray goes through it.
             buttons[1].onClick.Invoke();
             Engine.Frame();
             Assert.Same(key, Crosshair.PickedUpItem);
