@@ -64,6 +64,7 @@ namespace Host
                     Input.SetKey(Enum.Parse<KeyCode>(argument), true);
                     return $"Holding {argument}";
             }
+            var value = step == "set" && steps.Count > 0 ? steps.Dequeue() : null;
             var target = GameObject.Find(argument);
             if (target == null) return $"{step}: nothing active at {argument}";
             var control = target.GetComponent<Selectable>();
@@ -73,8 +74,7 @@ namespace Host
                 ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
                 return $"Clicked {argument}{state}";
             }
-            if (step != "set" || steps.Count == 0) return $"Unknown step '{step}'";
-            var value = steps.Dequeue();
+            if (step != "set" || value == null) return $"Unknown step '{step}'";
             if (control is Slider slider) slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
             else if (control is Dropdown dropdown) dropdown.value = int.Parse(value);
             else if (control is Toggle toggle) toggle.isOn = bool.Parse(value);

@@ -32,7 +32,9 @@ namespace Host
             var manuscriptor = director.AddComponent<Manuscriptor>();
             manuscriptor.PlayerCamera = playerCamera;
             manuscriptor.TimeController = uniStorm.AddComponent<TimeController>();
-            manuscriptor.ImageEffect = playerCamera.GetComponent<ImageEffectActivator>() ?? playerCamera.gameObject.AddComponent<ImageEffectActivator>();
+            var effects = manuscriptor.ImageEffect = playerCamera.GetComponent<ImageEffectActivator>() ?? playerCamera.gameObject.AddComponent<ImageEffectActivator>();
+            effects.SunShaftsShader = Shader.Find("Hidden/SunShaftsComposite");
+            effects.SunShaftsClearShader = Shader.Find("Hidden/SimpleClear");
             var handler = new ManuscriptHandler { _manuscripts = chapters ?? new[] { FirstChapter() }, _allWeatherTimes = weathers, StartWeather = weathers[0] };
             typeof(Manuscriptor).GetField("_manuscriptHandler", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manuscriptor, handler);
             director.AddComponent<SceneLoader>();

@@ -3,7 +3,6 @@
 // back, the player, the /Director (the Manuscriptor with the game's chapters and its scene loader; the UI gives it the
 // inventory) and the in-game /UI with its windows, texts, fades and icons.
 using Director.Manuscript;
-using Director.Story;
 using SaveGame;
 using UI;
 using UnityEngine;
@@ -18,10 +17,10 @@ namespace Host
         /// <summary>
         /// Builds the game scene's objects (inside a scene builder or Engine.Build) with these chapters (null: the
         /// game's first chapter stands in), the player where it starts and the prefabs of the objects that the save
-        /// game can bring back; the UI's lines come from <paramref name="text"/>. Returns the player.
+        /// game can bring back. Returns the player.
         /// </summary>
         public static GameObject MainScene(ManuscriptData[] chapters, Vector3 playerAt = default, Quaternion? facing = null,
-            StoryDatabase text = null, params PersitantGameObject[] persistent)
+            params PersitantGameObject[] persistent)
         {
             Options();
             Make("InputManager", null, typeof(Util.InputManager));
@@ -29,7 +28,7 @@ namespace Host
             var player = Player(playerAt, facing, saveGuid: "Player");
             Director(player.GetComponentInChildren<Camera>().transform, chapters);
             // The UI gives the Director its inventory; on the UI's canvas, the icon that turns while scenes stream in.
-            var ui = GameUI(text: text);
+            var ui = GameUI();
             Make("LoadingIcon", ui.Canvas.transform, typeof(Image), typeof(Animator), typeof(LoadingIcon));
             return player;
         }

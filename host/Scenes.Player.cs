@@ -1,6 +1,6 @@
 // The player as the game scene holds it: the "Player" object (tag "Player", layer 11) with its body, capsule,
 // PlayerMovement (and the PlayerCamera with every movement state it drives), crosshair, sounds and death
-// animation; the child "Waist" that turns with the view, its child "PlayerCamera" (the Camera) and the
+// animation; the child "Waist" that turns with the view, its child "Camera" (the Camera) and the
 // flashlight with its cone. The crosshair's icon lies on the UI's canvas, at the middle of the screen.
 using System;
 using Characters.Player;
@@ -47,7 +47,7 @@ namespace Host
             var waist = Make("Waist", player.transform);
             waist.transform.localPosition = new Vector3(0f, 0.9f, 0f);
             waist.transform.localRotation = Quaternion.Euler(0f, (rotation ?? Quaternion.identity).eulerAngles.y, 0f);
-            var eye = Make("PlayerCamera", waist.transform, typeof(AudioListener));
+            var eye = Make("Camera", waist.transform, typeof(AudioListener));
             eye.tag = "MainCamera";
             eye.layer = 10;
             eye.transform.localPosition = new Vector3(0f, 0.85f, 0f);

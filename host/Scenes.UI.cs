@@ -13,6 +13,7 @@ using Director;
 using Director.Inventory;
 using Director.Journal;
 using Director.Story;
+using Game;
 using Game.CampFire;
 using Game.Dialog;
 using SaveGame;
@@ -31,12 +32,13 @@ namespace Host
         /// Builds /UI and the GuiSaveSyncronizer (inside the Engine.Build of the game scene, after the /Director and the
         /// SaveGameManager). The inventory window lists the /Director's Inventory (added to it when it has none) and
         /// hands the clicked item to <paramref name="crosshair"/>, else to the player's crosshair if the player is built
-        /// (a player built later: set the InventoryScreen's PlayerCrosshair). Every text line of the UI comes from
-        /// <paramref name="text"/> under "UI/..." paths; the objectives read their lines from it too.
+        /// (a player built later: set the InventoryScreen's PlayerCrosshair). Every text line of the UI comes from the
+        /// story database (Text) under "UI/..." paths; the objectives read their lines from it too.
         /// </summary>
-        public static GUIWindowHandler GameUI(PlayerCrosshair crosshair = null, StoryDatabase text = null)
+        public static GUIWindowHandler GameUI(PlayerCrosshair crosshair = null)
         {
-            StoryLine Line(string path) => new StoryLine { StoryDB = text, LinePath = "UI/" + path };
+            var text = Text;
+            StoryLine Line(string path) => text.GetLineRaw("UI/" + path);
             var director = GameObject.Find("/Director");
             var inventory = director?.GetComponent<Inventory>();
             if (director != null && inventory == null)
@@ -164,7 +166,7 @@ namespace Host
             credits.CloseOnQuit = true;
             handler.CreditsWindow = credits.transform;
 
-            // The texts and fades on the canvas.
+            // The texts and fades on the canvas. The help lines name the buttons that each state reads.
             var help = Part<HelpTextScreen>("HelpText", canvas);
             help.TextParent = Make("Lines", help.transform);
             for (int i = 0; i < 6; i++)
@@ -172,6 +174,17 @@ namespace Host
                 Part<Text>("Line" + i, help.TextParent.transform);
                 Part<MultipleControllerHelpButton>("Button" + i, help.transform, true, typeof(Image));
             }
+            List<HelpTextScreen.InstructionAndButton> Help(params (string button, string line)[] lines) =>
+                lines.Select(l => new HelpTextScreen.InstructionAndButton { ButtonName = l.button, InstructionLine = Line("Help/" + l.line) }).ToList();
+            help.CogInstructions = Help(("Interact", "PickUpCog"), ("Back", "Leave"));
+            help.CogPlaceInstructions = Help(("Interact", "PlaceCog"), ("Back", "PutBack"));
+            help.PipeInstructions = Help(("Interact", "PickUpPipe"), ("Back", "Leave"));
+            help.PipePlaceInstructions = Help(("Interact", "PlacePipe"), ("RotateReset", "TurnPipe"), ("Back", "PutBack"));
+            help.CanonInstructions = Help(("Interact", "Shoot"), ("Back", "Leave"));
+            help.PuzzleModeInstructions = Help(("Interact", "Use"), ("Back", "Leave"));
+            help.PickupablesInstructions = Help(("Interact", "Throw"), ("Back", "Rotate"));
+            help.PlankInstructions = Help(("Interact", "Place"), ("Back", "Drop"));
+            help.PuzzleBoxInstructions = Help(("Interact", "Use"), ("RotateReset", "Reset"), ("Back", "Leave"));
             var candle = Part<CandleHelpTextScreen>("CandleHelpText", canvas);
             candle.TextParent = Make("Lines", candle.transform);
             Part<Text>("Line0", candle.TextParent.transform);
@@ -184,6 +197,8 @@ namespace Host
             Part<PuzzleBoxSubtitles>("PuzzleBoxSubtitles", canvas, true, typeof(Text));
             Part<RetrospectSubtitles>("RetrospectSubtitles", canvas, true, typeof(Text));
             Part<FadeControl>("ScreenFade", canvas, true, typeof(Image));
+            // The aim that the story's camera nodes show (hidden until one does).
+            Part<ToggableGameObject>("AimIcon", canvas, true, typeof(Image)).EnableOnStart = false;
             Part<BlackScreenFader>("BlackScreen", canvas, true, typeof(Image));
             var saveIcon = Part<Animation>("SaveIcon", canvas);
             saveIcon.playAutomatically = false;
@@ -261,10 +276,17 @@ namespace Host
             return reader;
         }
 
+        // A code lock: each number with the buttons that count it up and down.
         static Transform CodeLock(string name, Transform canvas)
         {
             var screen = Part<EnterLockCodeScreen>(name, canvas, false);
-            screen.TextNumbers = Enumerable.Range(0, screen.Size).Select(i => Part<Text>("Number" + i, screen.transform)).ToList();
+            screen.TextNumbers = Enumerable.Range(0, screen.Size).Select(i =>
+            {
+                var number = Part<Text>("Number" + i, screen.transform);
+                Press("Up", number.transform, () => screen.NextNumberOn(i));
+                Press("Down", number.transform, () => screen.PreviousNumberOn(i));
+                return number;
+            }).ToList();
             screen.CorrectNumbers = new[] { 1, 2, 3, 4 };
             screen.ClickSoundEvent = UiSound("UI/CodeClick");
             screen.UnlockSoundEvent = UiSound("UI/CodeUnlock");

@@ -9,6 +9,7 @@ using Director.Manuscript;
 using Director.Story;
 using Game;
 using Game.Options;
+using Rewired;
 using Sound;
 using UI;
 using UI.Options;
@@ -63,7 +64,7 @@ namespace Host
         static void MainMenu()
         {
             Options();
-            var text = MenuText();
+            var text = Text;
             var menu = Make("MainMenu", null, typeof(Canvas), typeof(GraphicRaycaster), typeof(AudioListener));
             var raycaster = menu.GetComponent<GraphicRaycaster>();
             var mainMenu = menu.AddComponent<UI.MainMenu>();
@@ -168,6 +169,7 @@ namespace Host
             // the reboot notice; leaving it saves the options.
             foreach (OptionsManager.Options option in Enum.GetValues(typeof(OptionsManager.Options)))
             {
+                if (option == OptionsManager.Options.Hidden) continue;
                 if (OptionsManager.GetFloatField(option) is CachedFloatField real)
                 {
                     var slider = Ranged(options, option, real.Min, real.Max, false);
@@ -229,22 +231,60 @@ namespace Host
             return dropdown;
         }
 
-        // The menu's lines, as the story database holds them.
-        static StoryDatabase MenuText()
+        /// <summary>
+        /// The story database asset that the menu's and the game's scenes share (kept with the host's assets, so it lasts
+        /// across loads): the lines that the scenes wire. The chapters' own lines are not part of the project.
+        /// </summary>
+        public static StoryDatabase Text
         {
-            var text = ScriptableObject.CreateInstance<StoryDatabase>();
-            text.Lines = new List<StoryDatabase.TextValue>();
-            foreach (var (key, line) in new[] { ("UI/Version", "Version {0}"), ("UI/Welcome", "Welcome"), ("UI/Options/Low", "Low"),
-                ("UI/Options/Medium", "Medium"), ("UI/Options/High", "High"), ("UI/Options/Custom", "Custom"), ("UI/Options/Reboot", "Restart the game to apply") })
-                text.AddLocale("en-us", key, line);
-            return text;
+            get
+            {
+                var text = Resources.Load<StoryDatabase>("StoryDatabase");
+                if (text != null) return text;
+                text = ScriptableObject.CreateInstance<StoryDatabase>();
+                text.Lines = new List<StoryDatabase.TextValue>();
+                foreach (var (key, line) in new[] { ("UI/Version", "Version {0}"), ("UI/Welcome", "Welcome"), ("UI/Options/Low", "Low"),
+                    ("UI/Options/Medium", "Medium"), ("UI/Options/High", "High"), ("UI/Options/Custom", "Custom"), ("UI/Options/Reboot", "Restart the game to apply"),
+                    ("UI/Unassigned", "Unassigned"), ("UI/NewItem", "New item "), ("UI/Notes/NewNote", "New note "), ("UI/Notes/NoEntries", "No entries yet"),
+                    ("UI/Notes/Campfire", "Campfire"), ("UI/Notes/Maze", "Maze"), ("UI/Notes/Garden", "Garden"), ("UI/Notes/Estate", "Estate"),
+                    ("UI/Notes/Courtyard", "Courtyard"), ("UI/Notes/Rootcellar", "Root cellar"), ("UI/Notes/Basement", "Basement"), ("UI/Notes/Attic", "Attic"),
+                    ("UI/Notes/Lake", "Lake"), ("UI/Notes/Laundry", "Laundry"), ("UI/Notes/PuzzleBox", "Puzzle box"), ("UI/Notes/TypeyMystery", "Typey mystery"),
+                    ("UI/Notes/KidsDrawings", "Kids' drawings"), ("UI/Hints/Location", "Location"), ("UI/Hints/NoHintsHere", "No hints here"),
+                    ("UI/Hints/Reveal", "Reveal a hint"), ("UI/Objectives/Objective", "Objectives"), ("UI/Journal/NewEntry", "New journal entry"),
+                    ("UI/Journal/ClearText", "Clear text"), ("UI/Journal/Handwriting", "Handwriting"), ("UI/Journal/NextPage", "Next page"),
+                    ("UI/Journal/PreviousPage", "Previous page"), ("UI/Journal/Show", "Show"), ("UI/Candle/Light", "Light"), ("UI/Help/Throw", "Hold to throw"),
+                    ("UI/Help/Rotate", "Hold to rotate"), ("UI/Help/Leave", "Leave"), ("UI/Help/Use", "Use"), ("UI/Help/PutBack", "Put back"),
+                    ("UI/Help/PickUpCog", "Pick up a cog"), ("UI/Help/PlaceCog", "Place the cog"), ("UI/Help/PickUpPipe", "Pick up a pipe"),
+                    ("UI/Help/PlacePipe", "Place the pipe"), ("UI/Help/TurnPipe", "Turn the pipe"), ("UI/Help/Shoot", "Shoot"), ("UI/Help/Drop", "Drop"),
+                    ("UI/Help/Place", "Place"), ("UI/Help/Reset", "Start over") })
+                    text.AddLocale("en-us", key, line);
+                Resources.Register("StoryDatabase", text);
+                return text;
+            }
         }
 
-        static void EventSystemScene()
+        /// <summary>The "eventSystem" scene: the UI's event system, Rewired's input manager with its data, and LRInput.</summary>
+        public static void EventSystemScene()
         {
             Make("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
-            Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
-            Make("LRInput", null, typeof(LRInput));
+            // Player 0's default keyboard and mouse maps, as the input manager's data holds them (a key's pole drives an axis).
+            var input = Make("Rewired Input Manager", null, typeof(Rewired.InputManager)).GetComponent<Rewired.InputManager>();
+            foreach (var (action, key, name, pole) in new[]
+            {
+                ("Interact", KeyCode.E, "E", Pole.Positive), ("Jump", KeyCode.Space, "Space", Pole.Positive), ("Sprint", KeyCode.LeftShift, "Left Shift", Pole.Positive),
+                ("Crouch", KeyCode.LeftControl, "Left Control", Pole.Positive), ("Light", KeyCode.F, "F", Pole.Positive), ("Inventory", KeyCode.I, "I", Pole.Positive),
+                ("Notes", KeyCode.N, "N", Pole.Positive), ("Hints", KeyCode.H, "H", Pole.Positive), ("Objectives", KeyCode.O, "O", Pole.Positive),
+                ("Cancel", KeyCode.Escape, "Escape", Pole.Positive), ("Back", KeyCode.Q, "Q", Pole.Positive), ("NextPage", KeyCode.RightArrow, "Right Arrow", Pole.Positive),
+                ("PreviousPage", KeyCode.LeftArrow, "Left Arrow", Pole.Positive), ("ClearText", KeyCode.T, "T", Pole.Positive), ("RotateReset", KeyCode.R, "R", Pole.Positive),
+                ("UIInteract", KeyCode.Return, "Return", Pole.Positive), ("Vertical", KeyCode.W, "W", Pole.Positive), ("Vertical", KeyCode.S, "S", Pole.Negative),
+                ("Horizontal", KeyCode.D, "D", Pole.Positive), ("Horizontal", KeyCode.A, "A", Pole.Negative), ("UIVertical", KeyCode.UpArrow, "Up Arrow", Pole.Positive),
+                ("UIVertical", KeyCode.DownArrow, "Down Arrow", Pole.Negative), ("UIHorizontal", KeyCode.RightArrow, "Right Arrow", Pole.Positive),
+                ("UIHorizontal", KeyCode.LeftArrow, "Left Arrow", Pole.Negative),
+            })
+                input.userData.AddDefaultElementMap(ControllerType.Keyboard, action, name, key, pole);
+            input.userData.AddDefaultElementMap(ControllerType.Mouse, "Interact", "Left Mouse Button", KeyCode.Mouse0);
+            input.userData.AddDefaultElementMap(ControllerType.Mouse, "Back", "Right Mouse Button", KeyCode.Mouse1);
+            Make("LRInput", null, typeof(LRInput)).GetComponent<LRInput>().UnassignedText = Text.GetLineRaw("UI/Unassigned");
         }
 
         static void SoundEngines()

@@ -1,5 +1,6 @@
 // Stand-in for Rewired's controllers and maps (Guavaman Enterprises): a joystick is a plain named device; a player's
-// ControllerMap per controller type binds actions to elements (by name, and for keys also by KeyCode).
+// ControllerMap per controller type binds actions to elements (by name, and for keys also by KeyCode, with the
+// pole that a key gives an axis action).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,9 +29,10 @@ namespace Rewired
 
         internal ControllerMap(ControllerType controllerType) { this.controllerType = controllerType; }
 
-        public ActionElementMap CreateElementMap(string actionName, string elementIdentifierName, KeyCode keyCode = KeyCode.None)
+        public ActionElementMap CreateElementMap(string actionName, string elementIdentifierName, KeyCode keyCode = KeyCode.None,
+            Pole axisContribution = Pole.Positive)
         {
-            var element = new ActionElementMap(this, ReInput.ActionId(actionName), actionName, elementIdentifierName, keyCode);
+            var element = new ActionElementMap(this, ReInput.ActionId(actionName), actionName, elementIdentifierName, keyCode, axisContribution);
             _elements.Add(element);
             return element;
         }
@@ -45,10 +47,14 @@ namespace Rewired
         public string actionName { get; }
         public string elementIdentifierName { get; }
         public KeyCode keyCode { get; }
+        public Pole axisContribution { get; }
 
-        internal ActionElementMap(ControllerMap map, int actionId, string actionName, string elementIdentifierName, KeyCode keyCode)
+        internal ActionElementMap(ControllerMap map, int actionId, string actionName, string elementIdentifierName, KeyCode keyCode, Pole axisContribution)
         {
             controllerMap = map; this.actionId = actionId; this.actionName = actionName; this.elementIdentifierName = elementIdentifierName; this.keyCode = keyCode;
+            this.axisContribution = axisContribution;
         }
     }
+
+    public enum Pole { Positive, Negative }
 }

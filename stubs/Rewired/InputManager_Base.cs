@@ -1,6 +1,7 @@
 // Stand-in for Rewired's InputManager_Base (Guavaman Enterprises): the MonoBehaviour that a scene holds to start
-// Rewired. On Awake it asks the derived class for the platform and the external tools, loads the saved user data
-// (the bindings that userDataStore.Save wrote) and marks ReInput ready; on destroy ReInput is no longer ready.
+// Rewired. On Awake it asks the derived class for the platform and the external tools, gives player 0 the default
+// maps of its data (userData, set in the scene), loads the saved user data over them (the bindings that
+// userDataStore.Save wrote) and marks ReInput ready; on destroy ReInput is no longer ready.
 using UnityEngine;
 
 namespace Rewired
@@ -12,6 +13,7 @@ namespace Rewired
         protected Platforms.WebplayerPlatform webplayerPlatform;
         protected bool isEditor;
         Utils.Interfaces.IExternalTools _externalTools;
+        public Data.UserData userData = new Data.UserData();
 
         protected abstract void DetectPlatform();
         protected abstract void CheckRecompile();
@@ -21,6 +23,7 @@ namespace Rewired
         {
             DetectPlatform();
             _externalTools = GetExternalTools();
+            userData.LoadDefaultMaps();
             ReInput.userDataStore.Load();
             ReInput.isReady = true;
         }

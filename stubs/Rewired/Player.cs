@@ -1,5 +1,6 @@
 // Stand-in for Rewired.Player (Guavaman Enterprises): reads the input state set on ReInput by action name, and the
-// keys of its enabled keyboard and mouse maps through UnityEngine.Input (nothing while not isPlaying); holds its
+// keys of its enabled keyboard and mouse maps through UnityEngine.Input (a key gives an axis its pole; nothing while
+// not isPlaying); holds its
 // joysticks and controller maps.
 using System.Collections.Generic;
 using System.Linq;
@@ -22,12 +23,16 @@ namespace Rewired
         public bool GetButton(string actionName) => isPlaying && (ReInput.Held(actionName) || Keys(actionName).Any(Input.GetKey));
         public bool GetButtonDown(string actionName) => isPlaying && (ReInput.Down(actionName) || Keys(actionName).Any(Input.GetKeyDown));
         public bool GetButtonUp(string actionName) => isPlaying && (ReInput.Up(actionName) || Keys(actionName).Any(Input.GetKeyUp));
-        public float GetAxis(string actionName) => isPlaying ? ReInput.Axis(actionName) : 0f;
+        // A held key adds its pole to the axis.
+        public float GetAxis(string actionName) => isPlaying
+            ? ReInput.Axis(actionName) + KeyMaps(actionName).Where(m => Input.GetKey(m.keyCode)).Sum(m => m.axisContribution == Pole.Positive ? 1f : -1f)
+            : 0f;
 
-        IEnumerable<KeyCode> Keys(string actionName) =>
+        IEnumerable<KeyCode> Keys(string actionName) => KeyMaps(actionName).Select(m => m.keyCode);
+
+        IEnumerable<ActionElementMap> KeyMaps(string actionName) =>
             controllers.maps.ElementMapsWithAction(actionName, true)
-                .Where(m => m.controllerMap.controllerType != ControllerType.Joystick && m.keyCode != KeyCode.None)
-                .Select(m => m.keyCode);
+                .Where(m => m.controllerMap.controllerType != ControllerType.Joystick && m.keyCode != KeyCode.None);
 
         public sealed class ControllerHelper
         {

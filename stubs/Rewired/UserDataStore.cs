@@ -18,7 +18,7 @@ namespace Rewired
                 foreach (var map in player.controllers.maps.All)
                 {
                     text.Append($"{player.id}\t{map.controllerType}\t{map.enabled}\n");
-                    foreach (var e in map.AllMaps) text.Append($"{player.id}\t{map.controllerType}\t{map.enabled}\t{e.actionName}\t{e.elementIdentifierName}\t{e.keyCode}\n");
+                    foreach (var e in map.AllMaps) text.Append($"{player.id}\t{map.controllerType}\t{map.enabled}\t{e.actionName}\t{e.elementIdentifierName}\t{e.keyCode}\t{e.axisContribution}\n");
                 }
             PlayerPrefs.SetString(Key, text.ToString());
             PlayerPrefs.Save();
@@ -34,9 +34,9 @@ namespace Rewired
                 map.ClearElementMaps();
                 map.enabled = bool.Parse(f[2]);
             }
-            foreach (var f in lines.Where(f => f.Length == 6))
+            foreach (var f in lines.Where(f => f.Length == 7))
                 ReInput.players.GetPlayer(int.Parse(f[0])).controllers.maps.GetMap(Enum.Parse<ControllerType>(f[1]))
-                    .CreateElementMap(f[3], f[4], Enum.Parse<KeyCode>(f[5]));
+                    .CreateElementMap(f[3], f[4], Enum.Parse<KeyCode>(f[5]), Enum.Parse<Pole>(f[6]));
         }
     }
 }

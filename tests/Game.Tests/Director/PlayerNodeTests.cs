@@ -1,9 +1,9 @@
-// The nodes that act on the player, and the click that runs an event. The player's scene builder is not merged yet:
-// the player here is the least these need (body, capsule, Waist, Camera, PlayerMovement with its movement states,
-// crosshair, flashlight), beside a /UI whose GUIWindowHandler only answers HasWindowOpen.
+// The nodes that act on the player, and the click that runs an event, in a new game started from the menu: the
+// host's game scene with its player (Waist, Camera, flashlight, crosshair) and UI.
 using Characters.Player;
 using Characters.Player.MovementState;
 using Director;
+using Director.Manuscript;
 using Director.Manuscript.Actions;
 using Fabric;
 using Host;
@@ -17,32 +17,12 @@ namespace Game.Tests.Director
 {
     public class PlayerNodeTests : StoryTest
     {
-        static GameObject Player()
+        /// <summary>A new game from the menu with this chapter (the host's game scene and player), then these objects.</summary>
+        static void NewGame(ManuscriptData chapter, System.Action build)
         {
-            var ui = Scenes.Make("UI").AddComponent<GUIWindowHandler>();
-            ui.enabled = false;
-            GUIWindowHandler.Instance = ui;
-            Scenes.Make("InputManager", null, typeof(Util.InputManager));
-            Scenes.Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
-            Scenes.Make("LRInput", null, typeof(LRInput));
-            var player = Scenes.Make("Player", null, typeof(Rigidbody), typeof(CapsuleCollider));
-            player.tag = "Player";
-            player.GetComponent<Rigidbody>().useGravity = false;
-            var camera = Scenes.Make("Camera", Scenes.Make("Waist", player.transform).transform, typeof(Camera));
-            var light = Scenes.Make("FlashLight", camera.transform, typeof(Light));
-            light.AddComponent<FlashLight>().ConeCollider = light.AddComponent<BoxCollider>();
-            player.AddComponent<PlayerMovement>()._playerCamera = new PlayerCamera
-            {
-                PlayerFPSMovement = new PlayerFPSMovement { Sprint = new PlayerSprint(), Crouch = new PlayerCrouch() },
-                PlayerBalanceMovement = new PlayerBalanceMovement(), PlayerCutsceneMovement = new PlayerCutsceneMovement(),
-                PlayerCrawlMovement = new PlayerCrawlMovement(), PlayerShootMovement = new PlayerShootMovement(),
-                PlayerLadderMovement = new PlayerLadderMovement(), PlayerScreenshotMovement = new PlayerScreenshotMovement(),
-                PlayerInMenuState = new PlayerInMenuState(), PlayerPickupableCandleData = new PlayerPickupableCandleData(),
-            };
-            var aim = Scenes.Make("AimIcon", Scenes.Make("Canvas", ui.transform, typeof(Canvas)).transform, typeof(Image));
-            aim.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
-            player.AddComponent<PlayerCrosshair>().AimIcon = aim;
-            return player;
+            FrontEnd.FrontEndTest.NewGame(chapter);
+            Engine.Build(build);
+            Engine.Frame();
         }
 
         [Fact]
@@ -50,7 +30,7 @@ namespace Game.Tests.Director
         {
             var teleport = Node<TeleportPlayerNode>(n => n.DesitnationName = "/Spot");
             var place = Node<SetPlayerTransformNode>(n => { n.TargetName = "/Mark"; n.MovementSpeed = 10; n.RotationSpeed = 720; n.SetCutsceneState = true; });
-            var chapter = Scenes.Chapter("One")
+            var chapter = Scenes.Chapter("Chapter1")
                 .Connect(On("Jump"), teleport).Connect(teleport, SetFlag("Teleported"))
                 .Connect(On("Walk"), place).Connect(place, SetFlag("Placed"), 1)
                 .Connect(On("Control"), Node<PauseInputNode>(n => n.Seconds = 0.5f))
@@ -62,19 +42,13 @@ namespace Game.Tests.Director
                 .Connect(On("Lantern"), Node<ChangeLanternNode>(n => n.ChangeTo = ChangeLanternMode.Pickup))
                 .Connect(On("Drop"), Node<ChangeLanternNode>(n => n.ChangeTo = ChangeLanternMode.Drop))
                 .Connect(On("Cut"), Node<SetPlayerMovementStateNode>(n => n.MovementState = PlayerMovementState.MovementState.Cutscene));
-            Story(chapter);
-            GameObject player = null, box = null;
-            Engine.Build(() =>
+            GameObject box = null;
+            NewGame(chapter, () =>
             {
-                Scenes.Make("AudioManager", null, typeof(AudioManager));
-                player = Player();
                 Scenes.Make("Spot").transform.position = new Vector3(5, 0, 5);
                 var mark = Scenes.Make("Mark");
                 mark.transform.position = new Vector3(1, 0, 0);
                 mark.transform.rotation = Quaternion.Euler(0, 90, 0);
-                var help = Scenes.Make("HelpText").AddComponent<HelpTextScreen>();
-                help.TextParent = help.gameObject;
-                help.PickupablesInstructions = new System.Collections.Generic.List<HelpTextScreen.InstructionAndButton>();
                 var lantern = Scenes.Make("Lantern").AddComponent<MireVia.PickupableCandle>();
                 lantern.ParentObject = lantern.gameObject;
                 lantern.FlameOld = Scenes.Make("Flame", lantern.transform, typeof(Light)).GetComponent<Light>();
@@ -82,7 +56,7 @@ namespace Game.Tests.Director
                 box = Scenes.Make("Box", null, typeof(Rigidbody));
                 box.AddComponent<Pickupable>();
             });
-            Engine.Frame();
+            var player = GameObject.Find("/Player");
             var camera = PlayerCamera.Instance;
 
             Manuscriptor.RunEvent("Jump");
@@ -90,7 +64,7 @@ namespace Game.Tests.Director
             Assert.False(Manuscriptor.GetFlag("Teleported"));
             Run(0.2f);
             Assert.True(Manuscriptor.GetFlag("Teleported"));
-            Assert.Equal(new Vector3(5, 0, 5), player.transform.position);
+            Assert.True(Vector3.Distance(new Vector3(5, 0, 5), player.transform.position) < 0.01f);
 
             Manuscriptor.RunEvent("Walk");
             Run(0.1f);
@@ -137,12 +111,10 @@ namespace Game.Tests.Director
         [Fact]
         public void ClickingAnObjectWithAnEmptyHandRunsItsEvent()
         {
-            var chapter = Scenes.Chapter("One").Connect(On("Ring"), Node<RunOnce>(n => n.Flag = "Rung")).Connect(On("Ring"), SetFlag("RingCount"));
-            Story(chapter);
+            var chapter = Scenes.Chapter("Chapter1").Connect(On("Ring"), Node<RunOnce>(n => n.Flag = "Rung")).Connect(On("Ring"), SetFlag("RingCount"));
             ManuscriptEventOnMouseClicked bell = null;
-            Engine.Build(() =>
+            NewGame(chapter, () =>
             {
-                Player();
                 var target = Scenes.Make("Bell", null, typeof(BoxCollider));
                 target.layer = 8;
                 target.transform.position = GameObject.Find("Camera").transform.position + Vector3.forward;
@@ -150,7 +122,6 @@ namespace Game.Tests.Director
                 bell.TriggerEvent = "Ring";
                 bell.TriggerOnce = true;
             });
-            Engine.Frame();
             Assert.True(bell.CanInteract(null));
             Rewired.ReInput.SetButton("Interact", true);
             Engine.Frame();

@@ -116,8 +116,7 @@ namespace Game.Tests.Director
                 lamp = Toggable("Lamp", house.transform, true);
                 cut = Toggable("CutCam", house.transform, false);
                 first = Toggable("FirstCam", null, true);
-                ui = Scenes.Make("UI");
-                aim = Toggable("AimIcon", Scenes.Make("Canvas", ui.transform).transform, false);
+                ui = Scenes.GameUI().gameObject;
                 Scenes.Make("UICamera");
                 shed = Scenes.Make("Shed");
                 var hide = Zone<SetVisibility>(Vector3.zero).GetComponent<SetVisibility>();
@@ -127,6 +126,8 @@ namespace Game.Tests.Director
                 shed.SetActive(false);
                 show.Enable = true;
             });
+            aim = ui.transform.Find("Canvas/AimIcon").gameObject;
+            Assert.False(aim.activeSelf);
             var walker = Walker(new Vector3(10, 0, 0));
             walker.transform.position = Vector3.zero;
             Run(0.1f);

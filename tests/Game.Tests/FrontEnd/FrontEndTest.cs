@@ -30,7 +30,7 @@ namespace Game.Tests.FrontEnd
         }
 
         /// <summary>Starts the program and runs 0.6 s; past the welcome page of a first launch unless asked to stay.</summary>
-        protected static void Launch(bool stayOnWelcome = false)
+        public static void Launch(bool stayOnWelcome = false)
         {
             Scenes.Register();
             SceneManager.LoadScene("mainMenu");
@@ -39,7 +39,7 @@ namespace Game.Tests.FrontEnd
         }
 
         /// <summary>Launches, clicks New Game with this chapter as the game's first (its name is "Chapter1") and runs 1 s.</summary>
-        protected static void NewGame(ManuscriptData chapter = null)
+        public static void NewGame(ManuscriptData chapter = null)
         {
             Launch();
             if (chapter != null) Engine.RegisterScene("mainScene", () => Scenes.MainScene(new[] { chapter }));

@@ -99,10 +99,19 @@ namespace Game.Tests.FrontEnd
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Active("/MainMenu"));
             Assert.NotNull(GameObject.FindWithTag("Player"));
+            Assert.Equal("Hidden/SunShaftsComposite", At<UnityStandardAssets.ImageEffects.SunShafts>("/Player/Waist/Camera").sunShaftsShader.name);
             Assert.Equal("Chapter1", Manuscriptor.CurrentChapterName);
             Assert.True(Manuscriptor.GetFlag("started"));
             Assert.Equal("", SaveGameManager.GetGlobalString("SaveInfo", "Chapter"));
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AStepsValueIsTakenEvenWhereItsPathFindsNothing()
+        {
+            Assert.Equal(0, Program.Main(new[] { "30", "set", OptionsPage + "MasterVolume", "0.5", "click", "/MainMenu/WelcomeMenu/Ok", "10" }));
+            Assert.True(Active("/MainMenu/StartInMenu"));
+            Assert.False(Active("/MainMenu/WelcomeMenu"));
         }
 
         [Fact]

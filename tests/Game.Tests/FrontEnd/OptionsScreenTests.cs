@@ -23,6 +23,7 @@ namespace Game.Tests.FrontEnd
             Assert.Equal((0f, 1f, 1f), (master.minValue, master.maxValue, master.value));
             Assert.False(At<Toggle>(OptionsPage + "InvertMouse").isOn);
             Assert.False(At<Text>(OptionsPage + "RebootNotice").enabled);
+            Assert.False(Active(OptionsPage + "Hidden")); // the hidden options have no control
 
             Do("set", OptionsPage + "MasterVolume", "0.5");
             Do("set", OptionsPage + "ViewDistance", "2.4");

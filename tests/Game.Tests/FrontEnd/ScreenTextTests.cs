@@ -30,7 +30,6 @@ namespace Game.Tests.FrontEnd
         {
             Db.Lines = new List<StoryDatabase.TextValue>();
             foreach (var (key, line) in new[] { ("Marie/1", "Where am I?"), ("Speaky/1", "Over here."), ("Box/1", "Open me."), ("Old/1", "Long ago."),
-                ("Help/Throw", "Throw"), ("Help/Drop", "Drop"), ("Help/Rotate", "Rotate"),
                 ("Typey/1", "HELLO MARIE. I HAVE WAITED A LONG TIME, SO LONG.\nCOME CLOSER."), ("Typey/2", " ARE YOU THERE?") })
                 Db.AddLocale("en-us", key, line);
         }
@@ -48,7 +47,7 @@ namespace Game.Tests.FrontEnd
             Manuscriptor.RunEvent("Give");
             Run(0.15f);
             var line = Text("ScreenText");
-            Assert.Equal("[I]", line.text);
+            Assert.Equal("New item [I]", line.text);
             Assert.InRange(line.color.a, 0.3f, 0.7f);
             Assert.True(Active("/UI/Canvas/ScreenText/Button"));
             Run(2f);
@@ -64,31 +63,27 @@ namespace Game.Tests.FrontEnd
         {
             NewGame();
             var help = At<HelpTextScreen>("/UI/Canvas/HelpText");
-            HelpTextScreen.InstructionAndButton Instruction(string line, string button) => new HelpTextScreen.InstructionAndButton { InstructionLine = Line(line), ButtonName = button };
-            help.PickupablesInstructions = new List<HelpTextScreen.InstructionAndButton> { Instruction("Help/Throw", "Throw"), Instruction("Help/Drop", "Drop") };
-            help.PuzzleModeInstructions = new List<HelpTextScreen.InstructionAndButton> { Instruction("Help/Drop", "Drop"), Instruction("Help/Rotate", "Rotate") };
-            Map(ControllerType.Keyboard).CreateElementMap("Throw", "Mouse 0", KeyCode.Mouse0);
-            Map(ControllerType.Keyboard).CreateElementMap("Drop", "G", KeyCode.G);
-            Map(ControllerType.Keyboard).CreateElementMap("Rotate", "R", KeyCode.R);
             string[] Shown() => help.TextParent.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-
-            Map(ControllerType.Joystick).CreateElementMap("Throw", "A");
+            Map(ControllerType.Joystick).CreateElementMap("Interact", "A");
             var glyph = Sprite.Create(new Texture2D(8, 8), new Rect(0f, 0f, 8f, 8f), Vector2.zero);
             foreach (var slot in help.GetComponentsInChildren<MultipleControllerHelpButton>(true))
                 slot.ControllerImages.Add(new MultipleControllerHelpButton.ControllerImage { Button = Game.LRInput.ControllerButtonType.XboxA, Image = glyph });
 
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.Pickupable, true);
-            Assert.Equal(new[] { "Throw: Mouse 0", "Drop: G" }, Shown());
+            string[] carrying = { "Hold to throw: E/Left Mouse Button", "Hold to rotate: Q/Right Mouse Button" };
+            Assert.Equal(carrying, Shown());
             Assert.Empty(help.GetComponentsInChildren<MultipleControllerHelpButton>());
             ReInput.ConnectJoystick("Xbox Controller");
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.PuzzleMode, true);
-            Assert.Equal(new[] { "Throw: Mouse 0", "Drop: G", "Rotate: R" }, Shown());
+            HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.PuzzleBox, true); // its Use and Leave lines are shown already
+            Assert.Equal(carrying.Concat(new[] { "Use: E/Left Mouse Button", "Leave: Q/Right Mouse Button", "Start over: R" }), Shown());
             var slots = help.GetComponentsInChildren<MultipleControllerHelpButton>();
-            Assert.Equal(new[] { "Throw", "Drop", "Rotate" }, slots.Select(b => b.Action));
-            Assert.Equal(new[] { true, false, false }, slots.Select(b => b.GetComponent<Image>().enabled));
+            Assert.Equal(new[] { "Interact", "Back", "Interact", "Back", "RotateReset" }, slots.Select(b => b.Action));
+            Assert.Equal(new[] { true, false, true, false, false }, slots.Select(b => b.GetComponent<Image>().enabled));
             Assert.Same(glyph, slots[0].GetComponent<Image>().sprite);
+            HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.PuzzleBox, false);
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.PuzzleMode, false);
-            Assert.Equal(new[] { "Throw: Mouse 0", "Drop: G" }, Shown());
+            Assert.Equal(carrying, Shown());
             HelpTextScreen.SetText(HelpTextScreen.ScreenHelpTextType.Pickupable, false);
             Assert.Empty(Shown());
         }
@@ -97,13 +92,12 @@ namespace Game.Tests.FrontEnd
         public void TheCandlesHelpFadesInStaysItsTimeAndFadesOutOrLeavesEarlyWhenTheCandleIsDropped()
         {
             NewGame();
-            Map(ControllerType.Keyboard).CreateElementMap("Light", "F", KeyCode.F);
             var line = At<Text>("/UI/Canvas/CandleHelpText/Lines/Line0");
             Assert.Equal(0f, line.color.a);
             CandleHelpTextScreen.ShowText();
             Run(0.25f);
             Assert.Equal(1f, line.color.a, 3);
-            Assert.EndsWith(": F", line.text);
+            Assert.Equal("Light: F", line.text);
             Assert.True(Active("/UI/Canvas/CandleHelpText/Button"));
             Run(10.2f);
             Assert.Equal(0f, line.color.a);

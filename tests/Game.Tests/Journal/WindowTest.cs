@@ -1,5 +1,6 @@
 // The base of the inventory, journal and window tests: the game scene from Scenes.MainScene (options, save game, the
-// player, the /Director with a chapter and the /UI from Scenes.GameUI, with the UI's lines in a story database) and
+// player, the /Director with a chapter and the /UI from Scenes.GameUI, whose lines and the chapters' are in the game's
+// story database) and
 // what the other scenes give around it (input, sound, event system, a floor). Window keys work once GUIWindowHandler
 // has waited for the loading (1.5 s).
 using System.Collections.Generic;
@@ -25,29 +26,22 @@ namespace Game.Tests.Windows
 {
     public abstract class WindowTest : Game.Tests.Director.StoryTest
     {
-        protected static readonly StoryDatabase Db = ScriptableObject.CreateInstance<StoryDatabase>();
+        /// <summary>The game's story database (the host's), which holds the chapters' lines too.</summary>
+        protected static StoryDatabase Db => Scenes.Text;
+        static readonly (string key, string value)[] ChapterLines =
+        {
+            ("Items/Key", "A rusty key"), ("Notes/Letter", "Letter"), ("Notes/Letter/1", "Dear Marie,"), ("Notes/Letter/2", "Yours."),
+            ("Notes/Diary", "Diary"), ("Notes/Diary/1", "Day one"), ("Hints/Garden", "Garden"), ("Hints/Lake", "Lake"), ("Hints/Garden/1", "Look up."),
+            ("Hints/Garden/2", "Climb the tree."), ("Obj/Key", "Find the key"), ("Obj/Gate", "Open the gate"), ("Obj/Door", "Open the door"), ("Area/Garden", "Garden"),
+            ("Journal/1", "I woke up."), ("Journal/2", "The lake."), ("Journal/3", "The house."),
+        };
         protected static AudioMixer Mixer => Scenes.Mixer;
         protected GUIWindowHandler Ui;
         protected GameObject PlayerObject;
 
-        static WindowTest()
-        {
-            Db.Lines = new List<StoryDatabase.TextValue>();
-            foreach (var (key, value) in new[]
-            {
-                ("UI/NewItem", "New item "), ("UI/Notes/NewNote", "New note "), ("UI/Notes/Garden", "Garden"), ("UI/Notes/Lake", "Lake"),
-                ("UI/Hints/Location", "Location"), ("UI/Hints/NoHintsHere", "No hints here"), ("UI/Objectives/Objective", "Objectives"),
-                ("Items/Key", "A rusty key"), ("Notes/Letter", "Letter"), ("Notes/Letter/1", "Dear Marie,"), ("Notes/Letter/2", "Yours."),
-                ("Notes/Diary", "Diary"), ("Notes/Diary/1", "Day one"), ("Hints/Garden", "Garden"), ("Hints/Lake", "Lake"), ("Hints/Garden/1", "Look up."),
-                ("Hints/Garden/2", "Climb the tree."), ("Obj/Key", "Find the key"), ("Obj/Gate", "Open the gate"), ("Obj/Door", "Open the door"), ("Area/Garden", "Garden"),
-                ("Journal/1", "I woke up."), ("Journal/2", "The lake."), ("Journal/3", "The house."),
-            })
-                Db.Lines.Add(new StoryDatabase.TextValue { Key = key, Value = new List<string> { value } });
-        }
-
         protected WindowTest() => AudioManager.Mute = false;
 
-        protected static StoryLine Line(string path) => new StoryLine { StoryDB = Db, LinePath = path };
+        protected static StoryLine Line(string path) => Db.GetLineRaw(path);
 
         /// <summary>Builds the game scene with these chapters and runs until the window keys work.</summary>
         protected void World(params ManuscriptData[] chapters)
@@ -58,6 +52,7 @@ namespace Game.Tests.Windows
 
         protected void Build(params ManuscriptData[] chapters)
         {
+            foreach (var (key, value) in ChapterLines) Db.AddLocale("en-us", key, value);
             Engine.RegisterScene("mainMenu", () => Scenes.Make("MainMenu"));
             Engine.Build(() =>
             {
@@ -69,7 +64,7 @@ namespace Game.Tests.Windows
                 var floor = Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);
-                PlayerObject = Scenes.MainScene(chapters.Length > 0 ? chapters : null, text: Db);
+                PlayerObject = Scenes.MainScene(chapters.Length > 0 ? chapters : null);
                 Ui = Object.FindObjectOfType<GUIWindowHandler>();
             });
         }

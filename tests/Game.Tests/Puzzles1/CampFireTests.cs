@@ -124,9 +124,7 @@ public class CampFireTests : PuzzleTest
             Make("Wing", Vector3.zero, gateLock.OtherLODs[0].transform);
             // The UI's code screen, and its button that counts the last digit down.
             var code = GameObject.Find("/UI").GetComponent<GUIWindowHandler>().EnterLockCodeWindow.GetComponent<EnterLockCodeScreen>();
-            var button = Make("Down3", Vector3.zero, code.transform, typeof(Button)).GetComponent<Button>();
-            button.onClick.AddListener(() => code.PreviousNumberOn(3));
-            return (gateLock, code, button);
+            return (gateLock, code, code.transform.Find("Number3/Down").GetComponent<Button>());
         });
 
         Use(gate.gameObject);

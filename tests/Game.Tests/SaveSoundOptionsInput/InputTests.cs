@@ -14,16 +14,6 @@ namespace Game.Tests.SaveSoundOptionsInput
 {
     public class InputTests : GameWorldTest
     {
-        /// <summary>The event-system scene: Rewired's bootstrap, the UI event system and LRInput with its "unassigned" text.</summary>
-        static void EventSystemScene()
-        {
-            Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
-            Make("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
-            var db = ScriptableObject.CreateInstance<StoryDatabase>();
-            db.Lines = new List<StoryDatabase.TextValue> { new StoryDatabase.TextValue { Key = "UI/Unassigned", Value = new List<string> { "Unassigned" } } };
-            Make("LRInput").AddComponent<LRInput>().UnassignedText = db.GetLineRaw("UI/Unassigned");
-        }
-
         static ControllerMap Map(ControllerType type) => ReInput.players.GetPlayer(0).controllers.maps.GetMap(type);
 
         [Fact]
@@ -32,8 +22,6 @@ namespace Game.Tests.SaveSoundOptionsInput
             Assert.False(ReInput.isReady);
             Engine.Build(EventSystemScene);
             Assert.True(ReInput.isReady);
-            Map(ControllerType.Keyboard).CreateElementMap("Interact", "E", KeyCode.E);
-            Map(ControllerType.Mouse).CreateElementMap("Interact", "Left Mouse Button");
 
             ReInput.SetButton("Interact", true);
             ReInput.SetAxis("MoveHorizontal", 0.5f);
@@ -47,10 +35,13 @@ namespace Game.Tests.SaveSoundOptionsInput
             Engine.Frame();
             Assert.True(LRInput.GetButtonUp("Interact"));
 
+            // The input manager's default maps: keys for the actions, and a key's pole for an axis.
             Input.SetKey(KeyCode.E, true);
             Assert.True(LRInput.GetButton("Interact"));
+            Input.SetKey(KeyCode.S, true);
+            Assert.Equal(-1f, LRInput.GetAxis("Vertical"));
             Assert.Equal("E/Left Mouse Button", LRInput.GetAssignButtonTo("Interact"));
-            Assert.Equal("Unassigned", LRInput.GetAssignButtonTo("Jump"));
+            Assert.Equal("Unassigned", LRInput.GetAssignButtonTo("ControllerBack"));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -63,7 +54,6 @@ namespace Game.Tests.SaveSoundOptionsInput
         public void ControllerGlyphIsTheFirstKnownJoystickBinding(LRInput.ControllerButtonType expected, string unknown, params string[] elements)
         {
             Engine.Build(EventSystemScene);
-            Map(ControllerType.Keyboard).CreateElementMap("Interact", "E", KeyCode.E);
             foreach (var element in elements) Map(ControllerType.Joystick).CreateElementMap("Interact", element);
             Assert.Equal(LRInput.ControllerButtonType.None, LRInput.GetAssignControllerButtonTo("Interact", out _));
 
@@ -76,14 +66,17 @@ namespace Game.Tests.SaveSoundOptionsInput
         public void KeyBindingsSavedWithTheOptionsComeBackOnTheNextLaunch()
         {
             Engine.Build(() => { EventSystemScene(); Make("OptionsManager").AddComponent<OptionsManager>().MasterVolumeMixer = Mixer; });
-            Map(ControllerType.Keyboard).CreateElementMap("Jump", "Space", KeyCode.Space);
+            Map(ControllerType.Keyboard).ClearElementMaps();
+            Map(ControllerType.Keyboard).CreateElementMap("Jump", "J", KeyCode.J);
             OptionsManager.SaveStatic();
 
             Engine.Reset();
             Engine.Build(EventSystemScene);
             Input.SetKey(KeyCode.Space, true);
+            Assert.False(LRInput.GetButton("Jump")); // the saved binding wins over the default one
+            Input.SetKey(KeyCode.J, true);
             Assert.True(LRInput.GetButton("Jump"));
-            Assert.Equal("Space", LRInput.GetAssignButtonTo("Jump"));
+            Assert.Equal("J", LRInput.GetAssignButtonTo("Jump"));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using Director;
 using Director.Manuscript;
 using Director.Manuscript.Events;
 using Host;
+using Rendering;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using VolumetricFogAndMist;
@@ -61,7 +62,13 @@ namespace Game.Tests.World
             director.PlayerCamera = camera.transform;
             var handler = new ManuscriptHandler { _manuscripts = new[] { chapter }, _allWeatherTimes = all, StartWeather = start };
             typeof(Manuscriptor).GetField("_manuscriptHandler", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(director, handler);
-            Scenes.WeatherSystem(director, camera.GetComponent<Camera>());
+            // The weather system that TimeController drives, and the image effects on the camera (their shaders set as
+            // the game scene's are).
+            director.TimeController = Scenes.Make("UniStorm", null, typeof(UniStormWeatherSystem_C)).AddComponent<TimeController>();
+            var effects = camera.AddComponent<ImageEffectActivator>();
+            effects.SunShaftsShader = Shader.Find("Hidden/SunShaftsComposite");
+            effects.SunShaftsClearShader = Shader.Find("Hidden/SimpleClear");
+            director.ImageEffect = effects;
             return director;
         }
 
