@@ -1,7 +1,6 @@
 // Stand-in for Rewired.Player (Guavaman Enterprises): reads the input state set on ReInput by action name, and the
 // keys of its enabled keyboard and mouse maps through UnityEngine.Input (a key gives an axis its pole; nothing while
-// not isPlaying); holds its
-// joysticks and controller maps.
+// not isPlaying); holds its joysticks and controller maps.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
