@@ -54,7 +54,7 @@ namespace UI
             // flag is cleared so a later disable does not repeat it.
             if (_isNewNote)
             {
-                UI.ScreenText.ShowText(TextOnNewNote.Text + "["+ LRInput.GetAssignButtonTo("notes")+ "]", TextOnNewNoteOffset, TextOnNewNoteTime, TextAnchor.MiddleCenter, "notes");
+                UI.ScreenText.ShowText(TextOnNewNote.Text + "["+ LRInput.GetAssignButtonTo("Notes")+ "]", TextOnNewNoteOffset, TextOnNewNoteTime, TextAnchor.MiddleCenter, "Notes");
                 _isNewNote = false;
             }
 

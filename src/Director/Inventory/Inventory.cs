@@ -67,7 +67,7 @@ namespace Director.Inventory
             // screen shows.
             PickedUpItems.Add(item);
             AudioManager.QueueEvent(OnNewItemSound);
-            ScreenText.ShowText(TextOnPickup.Text + "[" + Game.LRInput.GetAssignButtonTo("inventory") + "]", TextOnPickupOffset, TextOnPickupTime, TextAnchor.MiddleCenter, "inventory");
+            ScreenText.ShowText(TextOnPickup.Text + "[" + Game.LRInput.GetAssignButtonTo("Inventory") + "]", TextOnPickupOffset, TextOnPickupTime, TextAnchor.MiddleCenter, "Inventory");
         }
 
         /// <summary>

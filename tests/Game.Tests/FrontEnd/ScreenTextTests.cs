@@ -43,7 +43,6 @@ namespace Game.Tests.FrontEnd
         {
             var chapter = Chapter().Connect(On("Give"), Scenes.Node<AddItemNode>(n => n.Item = ScriptableObject.CreateInstance<ItemData>()));
             NewGame(chapter);
-            Map(ControllerType.Keyboard).CreateElementMap("inventory", "I", KeyCode.I);
             Manuscriptor.RunEvent("Give");
             Run(0.15f);
             var line = Text("ScreenText");

@@ -33,7 +33,7 @@ namespace Game.Tests.Windows
             Assert.Equal(new[] { key }, Inventory.PickedUpItems);
             Assert.False(pickup.activeSelf);
             Assert.True(Posted("UI/NewItem"));
-            Assert.StartsWith("New item [", TextOf(UiPart("ScreenText")));
+            Assert.Equal("New item [I]", TextOf(UiPart("ScreenText")));
 
             Manuscriptor.RunEvent("Give");
             Manuscriptor.RunEvent("Take");

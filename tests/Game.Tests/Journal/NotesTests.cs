@@ -51,7 +51,7 @@ namespace Game.Tests.Windows
 
             Tap("Cancel");
             Assert.False(Open("ReadNote") || Ui.IsInMenu());
-            Assert.StartsWith("New note [", TextOf(UiPart("ScreenText")));
+            Assert.Equal("New note [N]", TextOf(UiPart("ScreenText")));
             Assert.True(Manuscriptor.GetFlag("closed"));
             WaitFor(() => System.IO.File.Exists(SaveGame.SaveGameManager.SavePath));
             Assert.Empty(Engine.Exceptions);

@@ -56,11 +56,9 @@ namespace Game.Tests.Windows
             Engine.RegisterScene("mainMenu", () => Scenes.Make("MainMenu"));
             Engine.Build(() =>
             {
-                Scenes.Make("Rewired Input Manager", null, typeof(Rewired.InputManager));
-                Scenes.Make("LRInput", null, typeof(LRInput));
+                Scenes.EventSystemScene();
                 Scenes.Make("AudioManager").AddComponent<AudioManager>().MasterMixer = Mixer;
                 Scenes.Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));
-                Scenes.Make("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
                 var floor = Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);
