@@ -287,7 +287,7 @@ namespace Host
             Make("LRInput", null, typeof(LRInput)).GetComponent<LRInput>().UnassignedText = Text.GetLineRaw("UI/Unassigned");
         }
 
-        static void SoundEngines()
+        public static void SoundEngines()
         {
             Make("AudioManager").AddComponent<AudioManager>().MasterMixer = Mixer;
             Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));

@@ -57,8 +57,7 @@ namespace Game.Tests.Windows
             Engine.Build(() =>
             {
                 Scenes.EventSystemScene();
-                Scenes.Make("AudioManager").AddComponent<AudioManager>().MasterMixer = Mixer;
-                Scenes.Make("MusicManager", null, typeof(Assets.Scripts.Sound.MusicManager));
+                Scenes.SoundEngines();
                 var floor = Scenes.Make("Floor", null, typeof(BoxCollider));
                 floor.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
                 floor.transform.position = new Vector3(0f, -0.5f, 0f);
