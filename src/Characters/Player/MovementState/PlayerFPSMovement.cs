@@ -389,6 +389,7 @@ namespace Characters.Player.MovementState
 		private bool UpdateJump()
 		{
 			// Only jump if we can
+			_canJump = CanJump();
 			if (!_canJump && !_isJumping)
 				return false;
 
