@@ -278,8 +278,8 @@ namespace Characters.Player
             _currentStepRadius = Mathf.MoveTowards(_currentStepRadius, desiredStepRadius,
                 Time.deltaTime * _radiusChangeSpeed);
 
-            // Monsters hear the full target radius right away, not the eased _currentStepRadius.
-            AIManager.AIManager.MakeSoundToMonsters(transform.position, desiredStepRadius);
+            // Monsters hear the eased _currentStepRadius, not the full target radius.
+            AIManager.AIManager.MakeSoundToMonsters(transform.position, _currentStepRadius);
 
             PlaySound(PlayerCamera.CurrentState);
 

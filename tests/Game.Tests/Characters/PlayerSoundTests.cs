@@ -23,13 +23,14 @@ namespace Game.Tests.Characters
         {
             GameObject.Find("Floor").GetComponent<Collider>().sharedMaterial = Steps.TerrainPhysicsMaterial0.PhysicMaterial;
             MonsterRig.Manager();
-            var near = MonsterRig.Monster(new Vector3(0f, 0f, -8f), Vector3.back);
-            var far = MonsterRig.Monster(new Vector3(0f, 0f, -13f), Vector3.back);
+            var near = MonsterRig.Monster(new Vector3(0f, 0f, -4f), Vector3.back);
+            var far = MonsterRig.Monster(new Vector3(0f, 0f, -9f), Vector3.back);
             Run(0.1f);
 
             ReInput.SetAxis("Vertical", 1f);
             Run(2f);
-            // Every half second, a walk step of radius 5 that a monster hears within its 5 m range beyond that.
+            // Walk steps come ever closer to every half second, their radius easing in towards 5 from 0;
+            // a monster hears one within its 5 m range beyond that radius.
             Assert.InRange(Played("Footsteps/Grass/Walk"), 3, 5);
             Assert.True(Alert(near) > 0.5f);
             Assert.Equal(0f, Alert(far));
@@ -61,9 +62,12 @@ namespace Game.Tests.Characters
         [Fact]
         public void TurningOnTheSpotMakesASoftStep()
         {
+            MonsterRig.Manager();
+            var monster = MonsterRig.Monster(new Vector3(0f, 0f, -8f), Vector3.back);
             ReInput.SetAxis("Mouse X", 60f);
             Run(0.5f);
             Assert.True(Played("Footsteps/Default/Walk") >= 1);
+            Assert.Equal(0f, Alert(monster));
         }
 
         [Fact]
