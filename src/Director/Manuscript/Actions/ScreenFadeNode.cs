@@ -47,8 +47,8 @@ namespace Director.Manuscript.Actions
 		        return;
 	        }
 
-            // Throws if the fade object or its component was not found on entry.
-            if (_fadeControl.IsDone())
+            // Finishes at once if the fade object or its component was not found on entry.
+            if (!_fadeControl || _fadeControl.IsDone())
             {
                 // After the fade reports done, the Wait output fires and the node finishes.
                 _returnValue = 1;
@@ -66,6 +66,7 @@ namespace Director.Manuscript.Actions
 	        // Reset on every entry so each fade fires Output before Wait.
 	        _firstProcess = true;
 	        _returnValue = 0;
+	        _fadeControl = null;
 
             if (go != null)
             {
