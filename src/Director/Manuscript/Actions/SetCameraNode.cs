@@ -66,9 +66,12 @@ namespace Director.Manuscript.Actions
 
         private static void SetActive(bool active, string objectToChange)
         {
-            // FindFirst's result is used without a null check, so an unknown name throws here.
+            // FindFirst finds nothing for an unknown name, and that case is skipped here.
             var results = ToggableGameObject.FindFirst(objectToChange);
-            results.gameObject.SetActive(active);
+            if (results)
+            {
+                results.gameObject.SetActive(active);
+            }
         }
     }
 }
