@@ -108,7 +108,7 @@ namespace Director.Manuscript.Actions
 
             _timeInNode += Time.deltaTime;
 
-            if( _playerTransform != null )
+            if( _playerTransform != null && _targetTransform != null )
             {
                 // Moving the Rigidbody position keeps physics in step with the move. The step is
                 // MovementSpeed units per second, so at speed 2 and 60 fps each frame moves about
@@ -119,10 +119,9 @@ namespace Director.Manuscript.Actions
                     shouldProcess = false;
                 }
 
-                // The check compares Euler vectors while the step works on quaternions. An angle
-                // that wraps, such as 359 against -1, never counts as close, and the 10 second
-                // timeout ends the wait in that case.
-                if( Vector3.Distance( _waistTransform.localEulerAngles, _targetWaistEuler ) > 0.1f )
+                // The check compares rotations, as the step does, so an angle that wraps, such as
+                // 359 against -1, counts as close.
+                if( Quaternion.Angle( _waistTransform.localRotation, Quaternion.Euler( _targetWaistEuler ) ) > 0.1f )
                 {
                     Quaternion targetWaistRotaiton = Quaternion.Euler( _targetWaistEuler );
                     _waistTransform.localRotation = Quaternion.RotateTowards( _waistTransform.localRotation, targetWaistRotaiton, Time.deltaTime * RotationSpeed );
@@ -131,7 +130,7 @@ namespace Director.Manuscript.Actions
 
                 // The camera handles pitch only (x) while the waist handles yaw only (y), so the
                 // two rotations are split between the two transforms.
-                if( Vector3.Distance( _cameraTransform.localEulerAngles, _targetCameraEuler ) > 0.1f )
+                if( Quaternion.Angle( _cameraTransform.localRotation, Quaternion.Euler( _targetCameraEuler ) ) > 0.1f )
                 {
                     Quaternion targetCameraRotaiton = Quaternion.Euler( _targetCameraEuler );
                     _cameraTransform.localRotation = Quaternion.RotateTowards( _cameraTransform.localRotation, targetCameraRotaiton, Time.deltaTime * RotationSpeed );
@@ -160,7 +159,10 @@ namespace Director.Manuscript.Actions
 
                 // The rotater is set to the full target rotation so later camera input starts from
                 // the final pose. This needs a target to have been found on enter.
-                _player.GetComponent<PlayerMovement>()._playerCamera.Rotater.SetRotation( _targetTransform.rotation );
+                if( _targetTransform != null )
+                {
+                    _player.GetComponent<PlayerMovement>()._playerCamera.Rotater.SetRotation( _targetTransform.rotation );
+                }
 
                 if( SetCutsceneState )
                 {
@@ -184,7 +186,7 @@ namespace Director.Manuscript.Actions
 
         /// <summary>
         /// The cached transforms and targets are fetched fresh on each entry. If a lookup fails,
-        /// the field keeps its value from the previous entry.
+        /// the field keeps its value from the previous entry, except the target, which is cleared.
         /// </summary>
         public override void EnterNode( ManuscriptHandler manuscriptHandler, ManuscriptData currentManuscript )
         {
@@ -247,6 +249,7 @@ namespace Director.Manuscript.Actions
             }
             else
             {
+                _targetTransform = null;
                 Debug.LogError( string.Format( "Target object not found in SetPlayerTransformNode '{0}'!", TargetName ) );
             }
         }
