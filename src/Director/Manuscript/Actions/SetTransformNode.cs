@@ -105,11 +105,11 @@ namespace Director.Manuscript.Actions
 					shouldProcess = false;
 				}
 
-				if( SetRotation && Vector3.Distance( _objectTransform.localEulerAngles, LocalEulerAngles ) > 0.1f )
+				if( SetRotation && Quaternion.Angle( _objectTransform.localRotation, Quaternion.Euler( LocalEulerAngles ) ) > 0.1f )
 				{
-					// Euler angles are stepped directly, with no wrap handling. Going from 350 to
-					// 10 therefore turns the long way, through 340 degrees.
-					_objectTransform.localRotation = Quaternion.Euler( Vector3.MoveTowards( _objectTransform.localEulerAngles, LocalEulerAngles, Time.deltaTime * Speed ) );
+					// The rotation is stepped as a quaternion, so it always turns the short way.
+					// Going from 350 to 10 therefore turns through 20 degrees.
+					_objectTransform.localRotation = Quaternion.RotateTowards( _objectTransform.localRotation, Quaternion.Euler( LocalEulerAngles ), Time.deltaTime * Speed );
 					shouldProcess = false;
 				}
 			}
