@@ -125,7 +125,7 @@ namespace Director
                 return;
             }
 
-            if (_loadedScenes.Contains(sceneName))
+            if (_loadedScenes.Contains(sceneName) && !_scenesLoadingNow.Contains(sceneName))
             {
                 // Scene objects are synced and toggables removed while the scene still exists,
                 // before the async unload begins.
