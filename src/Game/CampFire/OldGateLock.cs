@@ -60,7 +60,7 @@ namespace Game.CampFire
 			if (!PlayerCamera.Instance.HasPickupable && other.gameObject.tag.Equals("Pickupable"))
 			{
 				Rigidbody rigidbody = other.gameObject.GetComponent<Rigidbody>();
-				Vector3 velocity = rigidbody.velocity;
+				Vector3 velocity = other.relativeVelocity;
 				float mass = rigidbody.mass;
 
 				// Momentum magnitude: a 2 kg object at 0.75 m/s gives 1.5, enough for the default
