@@ -75,6 +75,7 @@ namespace Game.Dialog
         private void OnEnable()
         {
             _controllerChosenOption = -1;
+            _timeLastUpdate = Time.time;
             // Clearing the selection first keeps an old choice from an earlier dialogue from
             // carrying over.
             _framesBeforeControllerSelect = ControllerFramesBeforeSelect;
