@@ -357,6 +357,17 @@ namespace Game.House
 		{
 			InShootMode = saveData.GetBool("CannonShooter_InShootMode", InShootMode);
 			_canShoot = saveData.GetBool("CannonShooter_CanShoot", _canShoot);
+			if (!_canShoot)
+			{
+				if (isActiveAndEnabled)
+				{
+					StartCoroutine(WaitForShoot());
+				}
+				else
+				{
+					_canShoot = true;
+				}
+			}
 			_rotated = saveData.GetBool("CannonShooter_Rotated", _rotated);
 			_moved = saveData.GetBool("CannonShooter_Moved", _moved);
 			_isBroken = saveData.GetBool("CannonShooter_IsBroken", _isBroken);
