@@ -122,10 +122,9 @@ namespace Game.House
         {
             // Stops any fade still running, such as a turn-off, so two coroutines never drive the
             // same light.
-            StopAllCoroutines();
-
             if (!IsOn)
             {
+                StopAllCoroutines();
                 IsSwitching = true;
                 IsOn = true;
 
@@ -164,8 +163,16 @@ namespace Game.House
 
         public void TurnOffLight()
         {
+            StopAllCoroutines();
             IsSwitching = true;
             IsOn = false;
+            foreach (var picture in _pictures)
+            {
+                if (picture.enabled && picture != _currentLight)
+                {
+                    StartCoroutine(FadeOutLight(picture));
+                }
+            }
             StartCoroutine(FadeOutLight(_currentLight));
             StartCoroutine(FadeOutEmmisive());
             AudioManager.QueueEvent(RunningSound, Fabric.EventAction.StopSound, gameObject: gameObject);
