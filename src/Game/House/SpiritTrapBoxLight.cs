@@ -148,6 +148,8 @@ namespace Game.House
 
             if (skipAnimation)
             {
+                _currentEmissiveColor = _emissiveOriginalColor;
+                _emissiveFadeMaterial.SetColor("_EmissiveColor", _currentEmissiveColor);
             }
             else
             {
@@ -171,12 +173,16 @@ namespace Game.House
 
         /// <summary>
         /// The lights are restored at full intensity. The lens model, emissive material and box
-        /// grid are not set here.
+        /// grid are restored to match.
         /// </summary>
         public void Load(SaveData saveData)
         {
             _isOn = saveData.GetBool("SpiritTrapBoxLight_IsOn", _isOn);
             _hasLens = saveData.GetBool("SpiritTrapBoxLight_HasLens", _hasLens);
+            if (_hasLens)
+            {
+                GridProjectorModel.SetActive(true);
+            }
 
             if (_isOn)
             {
@@ -186,12 +192,14 @@ namespace Game.House
                     StartCoroutine(FadeInLight(LightWithGrid, _targetIntensityGrid, true));
                     LightWithGrid.gameObject.SetActive(true);
                     LightWithoutGrid.gameObject.SetActive(false);
+                    StartCoroutine(FadeEmissive(true));
                 }
                 else
                 {
                     StartCoroutine(FadeInLight(LightWithoutGrid, _targetIntensityNoGrid, true));
                 }
             }
+            SpiritTrapBox.SetGrid(_hasLens && _isOn);
         }
     }
 }
