@@ -50,7 +50,8 @@ namespace Game.Lake
         private bool _hasPlayedCompletionSound = false;
 
         /// <summary>
-        /// Index into CharmsInOrder of the next expected rotation; reset to 0 by a wrong rotation.
+        /// Index into CharmsInOrder of the next expected rotation; reset to 0 by a wrong rotation,
+        /// on completion and on activation.
         /// </summary>
         private int _currentRotatingIndex = 0;
         private float _rotatingTimer = 0;
@@ -151,6 +152,7 @@ namespace Game.Lake
             {
                 OnCharmsRotating();
                 _isRotating = false;
+                _currentRotatingIndex = 0;
             }
         }
 
@@ -248,6 +250,7 @@ namespace Game.Lake
             _correctStoneE = false;
 
             _hasPlayedCompletionSound = false;
+            _currentRotatingIndex = 0;
         }
 
         /// <summary>
