@@ -244,6 +244,8 @@ namespace Game.Lake
 				}
 			}
 
+			UpdateRayScale();
+
 			// The new target is lit only after the turn settles, so the beam never reaches a stone
 			// mid-rotation.
 			if (_hasLantern && IsOn)
