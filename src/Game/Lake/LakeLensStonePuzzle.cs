@@ -67,8 +67,8 @@ namespace Game.Lake
 
 		private bool IsCorrect(LakeLensStoneHole currentStoneHole, LakeLensStoneHole correctStoneHole)
 		{
-			// HasLens is read before comparing, so a null target throws.
-			return currentStoneHole.HasLens && currentStoneHole == correctStoneHole;
+			// A null target is not correct; HasLens is read only for a real target.
+			return currentStoneHole != null && currentStoneHole.HasLens && currentStoneHole == correctStoneHole;
 		}
 
 		public bool IsCorrectLens(LakeLensStoneHole lens, int inOrder)
