@@ -33,6 +33,7 @@ namespace Game.Lake
 
 		public void FadeOut()
 		{
+			StopAllCoroutines();
 			_light.intensity = _intensity;
 			StartCoroutine(FadeInLight(0));
 		}
