@@ -130,6 +130,11 @@ namespace Game.Lake
 			if (IsDone)
 			{
 				OnPuzzleExit();
+				OpenAnimation.Play();
+				foreach (RotatingBoxDisc rotatingDisc in RotatingDiscs)
+				{
+					rotatingDisc.GetComponent<Collider>().enabled = false;
+				}
 			}
 		}
 	}
