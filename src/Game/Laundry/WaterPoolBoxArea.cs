@@ -24,7 +24,12 @@ namespace Game.Laundry
 		{
 			// Nothing is decided while the water level is still changing, so a locked box is not
 			// released mid-change.
-			if (this._hasBox && !this.WaterPoolSwitch.IsChanging)
+			if (this.WaterPoolSwitch.IsChanging)
+			{
+				return;
+			}
+
+			if (this._hasBox)
 			{
 				if (this.WaterPoolSwitch.CurrentSetting == WaterPoolSwitch.WaterPoolSetting.MiddleOne ||
 				    this.WaterPoolSwitch.CurrentSetting == WaterPoolSwitch.WaterPoolSetting.MiddleTwo)
