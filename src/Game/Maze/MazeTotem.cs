@@ -81,6 +81,7 @@ namespace Game.Maze
         private bool _started;
         private bool _hasInvestigated;
         private bool _skipTrail;
+        private bool _pendingSealReport;
 
         private List<ParticleSystem> _currentSymbolParticles = new List<ParticleSystem>();
 
@@ -104,9 +105,9 @@ namespace Game.Maze
         {
             get
             {
-                // eulerAngles.y is in 0 to 360, so a North lock compares against 0; a yaw reported
-                // near 360 would fail this check.
-                if (_targetRotation == transform.localRotation && Mathf.Abs(_targetRotation.eulerAngles.y - GetUnlockAngle()) < 1f && _hasCorrectStone) return true;
+                // eulerAngles.y is in 0 to 360, so the difference is wrapped so a yaw reported
+                // near 360 still matches a North lock.
+                if (_targetRotation == transform.localRotation && Mathf.Abs(Mathf.DeltaAngle(_targetRotation.eulerAngles.y, GetUnlockAngle())) < 1f && _hasCorrectStone) return true;
                 return false;
             }
         }
@@ -184,11 +185,18 @@ namespace Game.Maze
                     transform.localRotation = Quaternion.RotateTowards(transform.localRotation, _targetRotation, (45 + bonusSpeed) * Time.deltaTime);
                 }
             }
-            else if (CanStartParticles())
+            else
             {
-                StartParticleSystems();
-                Director.Manuscriptor.RunEvent("MagicIsReal");
-                MazeSeal.TotemIsUnlocked(this, Unlocked);
+                if (CanStartParticles())
+                {
+                    StartParticleSystems();
+                    Director.Manuscriptor.RunEvent("MagicIsReal");
+                }
+                if (_pendingSealReport)
+                {
+                    _pendingSealReport = false;
+                    MazeSeal.TotemIsUnlocked(this, Unlocked);
+                }
             }
         }
 
@@ -329,6 +337,7 @@ namespace Game.Maze
             // rotation settles.
             StopParticleSystems();
             _started = true;
+            _pendingSealReport = true;
             var rotatingLeft = IsRotatingLeft(playerInteractData.rayStart, playerInteractData.hit.point);
             var rotation = _targetRotation.eulerAngles;
             rotation.y += rotatingLeft ? -45 : 45;
