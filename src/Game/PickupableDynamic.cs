@@ -203,7 +203,7 @@ namespace Game {
 
             // Mask keeps layers 0 to 27, drops interact, water and both pickupable layers, and
             // skips objects tagged OilLamp.
-            var hits = Physics.SphereCastAll(_cameraTransform.position, _safeExtends, _cameraTransform.rotation * Vector3.forward, distanceToPlayer, 0x0FFFFFFF ^ (1 << playerInteractLayer | 1 << waterLayer | 1 << pickupables | 1 << pickupablesDynamic), QueryTriggerInteraction.Ignore).Where(c => !c.collider.CompareTag("OilLamp")).ToArray();
+            var hits = Physics.SphereCastAll(_cameraTransform.position, _safeExtends, _cameraTransform.rotation * Vector3.forward, distanceToPlayer, 0x0FFFFFFF ^ (1 << playerInteractLayer | 1 << waterLayer | 1 << pickupables | 1 << pickupablesDynamic), QueryTriggerInteraction.Ignore).Where(c => !c.collider.CompareTag("OilLamp")).OrderBy(c => c.distance).ToArray();
             // The nearest hit is taken as the first element, and the object radius is subtracted
             // so it stops before the obstacle.
             var nextDistance = (hits.Length > 0 ? hits[0].distance - _safeExtends : distanceToPlayer);
