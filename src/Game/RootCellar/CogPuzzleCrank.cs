@@ -32,7 +32,7 @@ namespace Game.RootCellar
 
         public bool CanInteract(ItemData item)
         {
-            return item == null && !_doorIsOpen;
+            return item == null && !_doorIsOpen && !IsRotating;
         }
 
         public bool CanInvestigate(ItemData item)
