@@ -45,6 +45,8 @@ namespace Game.TheEnd
         private Transform _cameraTransform;
         private Transform _waitTransform;
         private bool _pickupStart;
+        private Coroutine _updateCandleRoutine;
+        private Coroutine _waitForPickupRoutine;
         private float _currentPositionSpeed;
         private float _flameIntensity;
 
@@ -106,7 +108,7 @@ namespace Game.TheEnd
         }
 
         /// <summary>
-        /// Runs until StopAllCoroutines, which PickUp calls before starting it again.
+        /// Runs until stopped, which PickUp does before starting it again.
         /// </summary>
         private IEnumerator UpdateCandle()
         {
@@ -188,12 +190,19 @@ namespace Game.TheEnd
         }
 
         /// <summary>
-        /// When instant, as on load, the pickup event, the drop of another held candle and the
-        /// settling delay are skipped. The lantern then stays in its levelling phase.
+        /// When instant, as on load, the pickup event and the drop of another held candle are
+        /// skipped.
         /// </summary>
         public void PickUp(bool instant = false)
         {
-            StopAllCoroutines();
+            if (_updateCandleRoutine != null)
+            {
+                StopCoroutine(_updateCandleRoutine);
+            }
+            if (_waitForPickupRoutine != null)
+            {
+                StopCoroutine(_waitForPickupRoutine);
+            }
             if (!instant)
             {
                 // OnPickupEvent must not be null, since Length is read.
@@ -212,11 +221,8 @@ namespace Game.TheEnd
             _waitTransform = PlayerCamera.Instance.PlayerFPSMovement.WaistTransform;
             _pickupStart = true;
             _currentPositionSpeed = PlayerCamera.Instance.PlayerPickupableCandleData.PositionSpeedStart;
-            if (!instant)
-            {
-                StartCoroutine(WatiForPickup());
-            }
-            StartCoroutine(UpdateCandle());
+            _waitForPickupRoutine = StartCoroutine(WatiForPickup());
+            _updateCandleRoutine = StartCoroutine(UpdateCandle());
         }
 
         public bool UseItem(PlayerCamera.PlayerInteractData playerInteractData, ItemData pickedUpItem, CrosshairType icon)
