@@ -50,8 +50,9 @@ namespace Game.Well
 
 		private void OnTriggerExit(Collider other)
 		{
-			if (IsConnected && OtherConnection == other.gameObject)
+			if (OtherConnection != null && OtherConnection == other.gameObject)
 			{
+				StopAllCoroutines();
 				IsConnected = false;
 				OtherConnection = null;
 			}
