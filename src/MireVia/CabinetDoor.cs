@@ -165,8 +165,9 @@ namespace MireVia
 
 		public void Open()
 		{
-			// Unlike UseItem this skips the _isChanging check, so a second call can start another
-			// coroutine at the same time.
+			// Unlike UseItem this skips the _isChanging check; any swing already running is stopped
+			// so the door turns toward open.
+			StopAllCoroutines();
 			_isChanging = true;
 			StartCoroutine(OpenDoor());
 		}
