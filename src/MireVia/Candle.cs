@@ -53,6 +53,7 @@ namespace MireVia
 		private string _flameAnimationClip;
 		private Material _emissiveFadeMaterial;
 		private Coroutine _flameAnimationRoutine;
+		private Vector3? _particleTargetScale;
 
 		private const float RandomnessFactor = 2f;
 		private const string EmissiveColorName = "_EmissiveColor";
@@ -268,7 +269,7 @@ namespace MireVia
 		public void ActiveWithoutFeedback()
 		{
 			// Emissive
-			if(Renderer)
+			if(Renderer && EmissiveMaterial != null)
 			{
 				SetEmissiveMaterial(EmissiveMaterial);
 				_emissiveFadeMaterial.SetColor(EmissiveColorName, _emissiveOriginalColor);
@@ -325,7 +326,11 @@ namespace MireVia
 
 		private IEnumerator FadeInParticles()
 		{
-			Vector3 targetSize = Particles.transform.localScale;
+			if(!_particleTargetScale.HasValue)
+			{
+				_particleTargetScale = Particles.transform.localScale;
+			}
+			Vector3 targetSize = _particleTargetScale.Value;
 			Particles.transform.localScale = Vector3.zero;
 			while (Vector3.Distance(Particles.transform.localScale, targetSize) > 0.01f)
 			{
