@@ -29,6 +29,7 @@ namespace MireVia
         private bool _canOpen = true;
 
         private bool _isOpen;
+        private bool _isLoaded;
         private bool _isChanging;
 
         private Vector3 _closedAngles;
@@ -40,8 +41,8 @@ namespace MireVia
         private void Start()
         {
             // Load can run before Start and may already have set _isOpen from a save;
-            // IsOpenAtStart only applies when no open state was restored.
-            if (!_isOpen)
+            // IsOpenAtStart only applies when no state was restored.
+            if (!_isLoaded)
             {
                 _isOpen = IsOpenAtStart;
             }
@@ -151,11 +152,15 @@ namespace MireVia
 
         public void OnPlayerCollision(bool hasEntered, Transform playerTransform = null)
         {
-            // Each enter starts a new routine and keeps only the latest handle, so two enters
-            // without an exit leave one routine that is never stopped.
+            // Each enter stops any running routine before starting a new one, so only one
+            // routine runs at a time.
             if (hasEntered)
             {
                 _playerTransform = playerTransform;
+                if (_checkCanOpenRoutine != null)
+                {
+                    StopCoroutine(_checkCanOpenRoutine);
+                }
                 _checkCanOpenRoutine = StartCoroutine(CheckCanOpen());
             }
             else
@@ -181,6 +186,7 @@ namespace MireVia
         public void Load(SaveData saveData)
         {
             _isOpen = saveData.GetBool("ChestOpener_IsOpen", _isOpen);
+            _isLoaded = true;
         }
     }
 }
