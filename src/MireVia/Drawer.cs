@@ -40,6 +40,7 @@ namespace MireVia
             // Runs on every enable, so a re-enabled object goes back to OpenOnStart rather than
             // its last state.
             _isOpen = OpenOnStart;
+            _isChanging = false;
             if (_isOpen)
             {
                 DrawerObject.transform.localPosition = OpenLocalPosition;
