@@ -114,7 +114,8 @@ namespace Rendering
                     foreach (LODFoundLevel lodReference in lodReferences)
                     {
 
-                        if (lodReference.LODLevel <= info.MaxLODLevel)
+                        if (lodReference.LODLevel <= info.MaxLODLevel
+                            && Math.Min(lodReference.LODLevel, info.LodLevels.Count - 1) == lodLevelIndex)
                         {
 
                             // Assumes every LOD level has a mesh and at least subMeshCount
@@ -125,7 +126,7 @@ namespace Rendering
                                 if (newMeshReferences.Find(
                                                            p => p.Material == lodLevel.Materials[subMeshIndex]
                                                            && p.SubMesh == lodLevel.Mesh
-                                                           && p.LODLevel == lodLevelIndex
+                                                           && p.LODLevel == lodReference.LODLevel
                                                            && p.LODRect == lodReference.LODRect
                                                            && p.SubMeshIndex == subMeshIndex) ==
                                     null)
