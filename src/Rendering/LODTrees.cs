@@ -46,9 +46,8 @@ namespace Rendering
 			BakedMesh = other.BakedMesh;
 			LODLevel = other.LODLevel;
 			LODRect = other.LODRect;
-			// Shares the other instance's list rather than copying it, so additions through either
-			// object show up in both.
-			Transforms = other.Transforms;
+			// Copies the other instance's list so that each object keeps its own transforms.
+			Transforms = new List<Matrix4x4>(other.Transforms);
 			SubMeshIndex = other.SubMeshIndex;
 		}
 	}
