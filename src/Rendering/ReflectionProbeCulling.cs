@@ -19,6 +19,7 @@ namespace Rendering
         /// </summary>
         private static List<ReflectionProbeCulling> _cullers;
         private ReflectionProbe _reflectionProbe;
+        private bool _started;
         public float ReflectionProbeRange = 100.0f;
 
         private static List<ReflectionProbeCulling> Cullers
@@ -45,17 +46,22 @@ namespace Rendering
         {
             Cullers.Add(this);
             _reflectionProbe = GetComponent<ReflectionProbe>();
+            if (_started)
+            {
+                StartCoroutine(UpdateReflectionProbes());
+            }
         }
 
         public void Start()
         {
+            _started = true;
             StartCoroutine(UpdateReflectionProbes());
         }
 
         public void OnDisable()
         {
-            // Stops the polling loop; since Start runs only once, re-enabling adds the component
-            // back to the list but does not restart polling.
+            // Stops the polling loop; re-enabling adds the component back to the list and
+            // restarts polling from OnEnable.
             StopAllCoroutines();
             Cullers.Remove(this);
         }
