@@ -162,6 +162,11 @@ namespace SaveGame.HelperComponents
 
         public void Load(SaveData saveData)
         {
+            if (_animation == null)
+            {
+                _animation = GetComponent<Animation>();
+            }
+
             // Keeps the restore from replaying sounds; it is reset after syncing.
             PlaySoundOnGameObject.OverrideSounds = true;
             SetLastClip(saveData.GetString("SaveableAnimation_ClipName", (_animation.clip ? _animation.clip.name : string.Empty)));
