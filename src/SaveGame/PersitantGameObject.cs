@@ -91,6 +91,7 @@ namespace SaveGame
 
             PersitantGameObject instanceComponent = prefabObject.GetComponent<PersitantGameObject>();
             instanceComponent._prefabId = component.name;
+            UnityEditor.EditorUtility.SetDirty(instanceComponent);
 
             Debug.Log("Prefab ID Reset");
         }
