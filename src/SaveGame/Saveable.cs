@@ -133,7 +133,8 @@ namespace SaveGame
         public void OnDestroy()
         {
             OnDisable();
-            _FoundGameInstances.Remove(_guid);
+            if (_guid != null)
+                _FoundGameInstances.Remove(_guid);
         }
 
         public void RegisterGameObject(GameObject gameObject)
