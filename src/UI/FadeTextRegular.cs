@@ -149,8 +149,9 @@ namespace UI
 			_guiText.text = text;
 			_guiText.alignment = anchor;
 			_guiText.enabled = true;
-			// Unlike FadeText, the position is not reset here; it is only moved when typing letter
-			// by letter.
+			// The position is reset to the original plus the given offset; typing letter by letter
+			// shifts it further once measured.
+			_guiText.transform.position = _originalPosition + _offset;
 			_fadeTime = 0f;
 			_visibleFor = visibleFor;
 		}
