@@ -13,15 +13,19 @@ namespace UI
         public GameObject OtherScreen;
         public Dropdown[] CheckDropDownsBeforeBack;
 
+        private int _closedFrame = -1;
+
         public void Update()
         {
             if (Game.LRInput.GetButtonDown("Cancel") || Game.LRInput.GetButtonDown("ControllerBack"))
             {
                 // Only the innermost screen reacts, since any active nested stack below this one
-                // makes the count greater than 1; Back is also ignored while a dropdown list is
-                // open.
-                if (GetComponentsInChildren<SwitchScreenStack>().Length == 1 && HasDropdownOpen() == false)
+                // makes the count greater than 1, and one that closed this frame keeps the others
+                // open; Back is also ignored while a dropdown list is open.
+                if (GetComponentsInChildren<SwitchScreenStack>().Length == 1 && HasDropdownOpen() == false
+                    && GetComponentsInChildren<SwitchScreenStack>(true).All(p => p._closedFrame != Time.frameCount))
                 {
+                    _closedFrame = Time.frameCount;
                     CloseScreen();
                 }
             }

@@ -87,12 +87,18 @@ namespace Game.Tests.FrontEnd
             Assert.True(Active("/MainMenu/Options"));
             At<Dropdown>(OptionsPage + "Quality").Hide();
 
-            GameObject controls = null;
+            GameObject controls = null, keys = null;
             Engine.Build(() =>
             {
+                // A page built before the page that holds it runs its Update first.
+                keys = Scenes.Make("Keys", null, typeof(SwitchScreenStack));
                 controls = Scenes.Make("Controls", GameObject.Find("/MainMenu/Options").transform);
                 controls.AddComponent<SwitchScreenStack>().OtherScreen = GameObject.Find("/MainMenu/Options/Quality");
+                keys.transform.SetParent(controls.transform, false);
             });
+            Do("press", "Cancel");
+            Assert.False(keys.activeSelf);
+            Assert.True(controls.activeSelf);
             Do("press", "Cancel");
             Assert.False(controls.activeSelf);
             Assert.True(Active("/MainMenu/Options"));
