@@ -35,7 +35,7 @@ namespace World
             for (int i = 0; i < weathers.Length; i++)
             {
                 var weather = weathers[i];
-                if(weather != null)
+                if(weather != null && weather.childrens != null)
                     weather.UpdateForWeather(weatherTime);
             }
         }
