@@ -152,14 +152,16 @@ namespace Game.Tests.Director
         [Fact]
         public void WorldNodesMoveAnimateMessageFadeAndShowCredits()
         {
-            var move = Node<SetTransformNode>(n => { n.ObjectName = "/Crate"; n.SetPosition = true; n.WorldPosition = new Vector3(0, 0, 1); n.Speed = 2; });
+            var move = Node<SetTransformNode>(n => { n.ObjectName = "/Crate"; n.SetPosition = true; n.WorldPosition = new Vector3(0, 0, 1); n.SetRotation = true; n.LocalEulerAngles = new Vector3(0, -1, 0); n.Speed = 2; });
             var play = Node<PlayAnimationNode>(n => { n.ObjectPath = "/Gate"; n.AnimationName = "open"; });
             var fade = Node<ScreenFadeNode>(n => { n.FadeGoal = ScreenFader.FadeGoal.FadeOut; n.FadeTime = 0.5f; });
+            var clear = Node<ScreenFadeNode>(n => n.FadeGoal = ScreenFader.FadeGoal.FadeIn);
             var time = Node<SetTimeNode>(n => n.TimeOfDay = 18);
             var chapter = Scenes.Chapter("One")
                 .Connect(On("Go"), move).Connect(move, SetFlag("Moving")).Connect(move, SetFlag("Moved"), 1)
                 .Connect(On("Go"), play).Connect(play, SetFlag("Opening")).Connect(play, SetFlag("Opened"), 1)
                 .Connect(On("Go"), fade).Connect(fade, SetFlag("Fading")).Connect(fade, SetFlag("Faded"), 1)
+                .Connect(On("Clear"), clear).Connect(clear, SetFlag("Cleared"), 1)
                 .Connect(On("Go"), Node<SetAnimatorParameter>(n => { n.TargetName = "/Door"; n.ParameterName = "Open"; n.BoolValue = true; }))
                 .Connect(On("Go"), Node<SetAnimatorParameter>(n => { n.TargetName = "/Door"; n.ParamterType = SetAnimatorParameter.AnimationParamaterType.Float; n.ParameterName = "Speed"; n.FloatValue = 2; }))
                 .Connect(On("Go"), Node<SendMessageNode>(n => n.SendMessageNodes.AddRange(new[]
@@ -201,7 +203,15 @@ namespace Game.Tests.Director
             Run(0.6f);
             Assert.True(new[] { "Moved", "Opened", "Faded" }.All(Manuscriptor.GetFlag));
             Assert.True(Vector3.Distance(new Vector3(0, 0, 1), crate.transform.position) <= 0.1f);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(0, -1, 0), crate.transform.localRotation) <= 0.1f);
             Assert.Equal(1, screenFade.color.a, 3);
+
+            // With the fade object gone, a fade finishes at once.
+            Object.Destroy(screenFade.gameObject);
+            Engine.Frame();
+            Manuscriptor.RunEvent("Clear");
+            Run(0.1f);
+            Assert.True(Manuscriptor.GetFlag("Cleared"));
             Assert.Empty(Engine.Exceptions);
         }
 

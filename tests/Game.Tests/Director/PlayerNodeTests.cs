@@ -30,9 +30,11 @@ namespace Game.Tests.Director
         {
             var teleport = Node<TeleportPlayerNode>(n => n.DesitnationName = "/Spot");
             var place = Node<SetPlayerTransformNode>(n => { n.TargetName = "/Mark"; n.MovementSpeed = 10; n.RotationSpeed = 720; n.SetCutsceneState = true; });
+            var stray = Node<SetPlayerTransformNode>(n => { n.TargetName = "/Nowhere"; n.MovementSpeed = 10; });
             var chapter = Scenes.Chapter("Chapter1")
                 .Connect(On("Jump"), teleport).Connect(teleport, SetFlag("Teleported"))
                 .Connect(On("Walk"), place).Connect(place, SetFlag("Placed"), 1)
+                .Connect(On("Stray"), stray).Connect(stray, SetFlag("Strayed"), 1)
                 .Connect(On("Control"), Node<PauseInputNode>(n => n.Seconds = 0.5f))
                 .Connect(On("Control"), Node<ShowCrosshairNode>(n => n.Hide = true))
                 .Connect(On("Control"), Node<EnableFlashlight>(n => n.Enabled = true))
@@ -74,6 +76,12 @@ namespace Game.Tests.Director
             Assert.True(Vector2.Distance(new Vector2(1, 0), new Vector2(player.transform.position.x, player.transform.position.z)) <= 0.1f);
             Assert.Equal(90, GameObject.Find("Waist").transform.eulerAngles.y, 0);
             Assert.Equal(PlayerMovementState.MovementState.FPS, camera.CurrentMovementState);
+
+            // A target missing from the scene leaves the player in place and the node finishes.
+            Manuscriptor.RunEvent("Stray");
+            Run(0.2f);
+            Assert.True(Manuscriptor.GetFlag("Strayed"));
+            Assert.True(Vector2.Distance(new Vector2(1, 0), new Vector2(player.transform.position.x, player.transform.position.z)) <= 0.1f);
 
             camera.DisableNotebook = camera.HasPickupable = true;
             camera.Pickupable = box.GetComponent<Pickupable>();

@@ -107,7 +107,8 @@ namespace Game.Tests.Director
                 {
                     new SetEnableInfo { ObjectName = "/House/Lamp", Enable = true }, new SetEnableInfo { ObjectName = "" },
                 })))
-                .Connect(On("Look"), Node<SetCameraNode>(n => { n.ObjectFrom = "FirstCam"; n.ObjectTo = "/House/CutCam"; n.ShowAim = true; }));
+                .Connect(On("Look"), Node<SetCameraNode>(n => { n.ObjectFrom = "FirstCam"; n.ObjectTo = "/House/CutCam"; n.ShowAim = true; }))
+                .Connect(On("Back"), Node<SetCameraNode>(n => n.ObjectTo = "FirstCam"));
             Story(chapter);
             GameObject lamp = null, shed = null, aim = null, first = null, cut = null, ui = null;
             Engine.Build(() =>
@@ -141,6 +142,12 @@ namespace Game.Tests.Director
             Assert.False(first.activeSelf);
             Assert.True(cut.activeSelf);
             Assert.True(aim.activeSelf);
+
+            // With no object to hide, the target is still shown and the aim hidden.
+            Manuscriptor.RunEvent("Back");
+            Engine.Frame();
+            Assert.True(first.activeSelf);
+            Assert.False(aim.activeSelf);
             Assert.Empty(Engine.Exceptions);
         }
 
