@@ -87,12 +87,12 @@ namespace Game.Tests.Puzzles2
             Use(_tops[totem]);
         }
 
-        // Clicks the right half of the totem (as the player sees it): a turn of 45 degrees (yaw +45, north-west).
-        void Turn(int totem)
+        // Clicks the right half of the totem (as the player sees it): a turn of 45 degrees (yaw +45, north-west); the left half turns back.
+        void Turn(int totem, bool left = false)
         {
             var centre = _totems[totem].transform.position;
             var look = centre - PlayerRig.Eye.position;
-            PlayerRig.AimAndInteract(centre + Vector3.Cross(Vector3.up, new Vector3(look.x, 0f, look.z)).normalized * 0.1f);
+            PlayerRig.AimAndInteract(centre + Vector3.Cross(Vector3.up, new Vector3(look.x, 0f, look.z)).normalized * (left ? -0.1f : 0.1f));
             Engine.Run(1.5f);
         }
 
@@ -132,6 +132,27 @@ namespace Game.Tests.Puzzles2
             Turn(1);
             Assert.Equal(45f, _totems[1].transform.localEulerAngles.y, 1);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ATotemFacingSouthCountsForTheSealOnlyWhenSouthIsItsDirection()
+        {
+            Events("SealBroken");
+            Seal();
+            _totems[2].LockDegrees = MazeTotem.MazeTotemLockDirection.South;
+            _totems[3].LockDegrees = MazeTotem.MazeTotemLockDirection.SouthWest;
+            var purpleField = _seal.PurpleParticleFields.GetComponent<ParticleSystem>();
+            for (int i = 0; i < 4; i++) Insert(i, i);
+            for (int n = 0; n < 3; n++) Turn(3);
+            Assert.True(purpleField.isPlaying);
+            Turn(3); // past its direction, into South
+            Assert.False(purpleField.isPlaying);
+            Turn(0);
+            Turn(1);
+            for (int n = 0; n < 4; n++) Turn(2);
+            Assert.True(_totems[2].Unlocked && !Ran("SealBroken"));
+            Turn(3, left: true);
+            Assert.True(Ran("SealBroken"));
         }
 
         [Fact]
