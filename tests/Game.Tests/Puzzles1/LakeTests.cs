@@ -68,6 +68,7 @@ public class LakeTests : PuzzleTest
         Run(2f);
         Assert.True(lantern.IsOn && lantern.LensLight.intensity == 2f);
         Assert.Same(holes[2], lantern.TargetLens);
+        Assert.Equal(Vector3.Distance(lantern.transform.position, holes[2].transform.position), lantern.LensLight.transform.GetChild(0).localScale.z, 3);
         Use(lantern.gameObject);
         Run(2f);
         Assert.Same(holes[0], lantern.TargetLens);
@@ -83,6 +84,23 @@ public class LakeTests : PuzzleTest
         Assert.Equal(0f, Vector3.Angle(toBox, holes[4].HangingLens.transform.parent.forward), 0);
         Use(holes[3].gameObject);
         Assert.True(holes[3].HangingLens.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheBeamOnTheFirstStoneOfALiveLakeWithNoMirrorsDoesNotSolveIt()
+    {
+        Story("LakeSolved");
+        var lanternItem = Item("MoonLantern");
+        var (lantern, holes) = Lake(lanternItem, Item("Mirror"));
+        Hold(lanternItem);
+        Use(lantern.gameObject);
+        Use(lantern.gameObject);
+        Run(2f);
+        Use(lantern.gameObject);
+        Run(2f);
+        Assert.Same(holes[0], lantern.TargetLens);
+        Assert.False(Ran("LakeSolved"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -166,6 +184,10 @@ public class LakeTests : PuzzleTest
         Spin(holes, 2, 1, 0, 4, 3);
         Run(9f);
         Assert.False(Ran("CharmsBurned"));
+        Spin(holes, 2, 0);
+        Send("/CharmPuzzle", "ActivateCharmPuzzle");
+        Send("/CharmPuzzle", "EnterRotatingState");
+        Run(3.5f);
         Spin(holes, 2, 0, 4, 1, 3);
         Run(6f);
         Assert.True(Ran("CharmsBurned"));
@@ -189,7 +211,7 @@ public class LakeTests : PuzzleTest
     }
 
     // The box with two discs on its face, right at 40 and -30 degrees about their z axes.
-    static (RotatingBox box, GameObject[] discs) Box() => Build(() =>
+    static (RotatingBox box, GameObject[] discs) Box(bool saved = false) => Build(() =>
     {
         var box = Solid("RotatingBox", new Vector3(0f, 1.5f, 1.2f), 0.4f).AddComponent<RotatingBox>();
         (box.PlayerTarget, box.OpenAnimation, box.LeaveWhenDone) = (View(new Vector3(0f, 1.75f, 0.3f)), Clip("lid"), true);
@@ -201,6 +223,7 @@ public class LakeTests : PuzzleTest
             return disc;
         }).ToList();
         box.RotatingDiscs = discs;
+        if (saved) Saved(box.gameObject, "RotatingBox");
         return (box, discs.Select(d => d.gameObject).ToArray());
     });
 
@@ -225,7 +248,7 @@ public class LakeTests : PuzzleTest
     [Fact]
     public void DiscsTurnedToTheirAnglesOpenTheRotatingBox()
     {
-        var (box, discs) = Box();
+        var (box, discs) = Box(saved: true);
         Enter(box.gameObject);
         Assert.Equal(State.RotatingBox, Mode);
         Turn(discs[1], -30f);
@@ -242,6 +265,10 @@ public class LakeTests : PuzzleTest
         Assert.Equal(1, Posted("Box/Open"));
         Run(1.5f);
         Assert.Equal(State.FPS, Mode);
+
+        (box, discs) = Reload(box.gameObject, () => Box(saved: true));
+        Assert.True(box.IsDone && box.OpenAnimation.isPlaying);
+        Assert.False(discs[0].GetComponent<Collider>().enabled);
         Assert.Empty(Engine.Exceptions);
     }
 }
