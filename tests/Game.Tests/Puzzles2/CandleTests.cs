@@ -15,7 +15,7 @@ namespace Game.Tests.Puzzles2
         static readonly Vector3 Front = new Vector3(0f, 1.3f, 1f);
         static readonly Material Glow = new Material(Shader.Find("Standard")) { name = "Glow" }, Dull = new Material(Shader.Find("Standard")) { name = "Dull" };
 
-        static Candle Candle(Vector3 at, bool lit = false, string guid = null) => Make<Candle>(at, c =>
+        static Candle Candle(Vector3 at, bool lit = false, string guid = null, bool glow = true) => Make<Candle>(at, c =>
         {
             c.FlameActiveFromStart = lit;
             c.FlameOld = Child(c, "Flame", Vector3.up * 0.1f, typeof(Light)).GetComponent<Light>();
@@ -23,7 +23,7 @@ namespace Game.Tests.Puzzles2
             c.Renderer = Child(c, "Mesh", default, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
             c.Renderer.materials = new[] { Dull };
             Glow.SetColor("_EmissiveColor", Color.white);
-            c.EmissiveMaterial = Glow;
+            c.EmissiveMaterial = glow ? Glow : null;
             c.NoEmissiveMaterial = Dull;
             c.TurnOnSound = Sfx("Sfx/CandleOn");
             c.TurnOffSound = Sfx("Sfx/CandleOff");
@@ -60,6 +60,9 @@ namespace Game.Tests.Puzzles2
             Engine.Run(2.5f);
             Assert.True(candle.IsOn && Burning(candle));
             Assert.Equal(2, Posted("Sfx/CandleOn"));
+            candle = Reload(candle, () => Candle(Front, guid: "candle", glow: false));
+            Engine.Run(2.5f);
+            Assert.True(candle.IsOn && Burning(candle));
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -124,8 +124,11 @@ namespace Game.Tests.Puzzles2
             Assert.Equal(PlayerMovementState.MovementState.FPS, Cam.CurrentMovementState);
             Use(_crank);
             Assert.True(_last.IsRotating && _loose[0].IsRotating);
+            Engine.Run(0.2f);
+            Use(_crank);
             Engine.Run(0.6f);
             Assert.True(Ran("CogsDone") && !Ran("CogsStuck"));
+            Assert.Equal(1, Posted("Sfx/Cogs"));
             Use(_crank);
             Engine.Run(5f);
             Assert.False(_last.IsRotating);

@@ -170,6 +170,12 @@ namespace Game.Tests.Puzzles2
             Assert.Equal(15, panel.layer);
             Engine.Run(2f);
             Near(Quaternion.Euler(0f, 80f, 0f), cabinet.transform.localRotation);
+            Use(cabinet);
+            Engine.Run(0.3f);
+            Say("/CabinetDoor", "Open");
+            Engine.Run(2f);
+            Near(Quaternion.Euler(0f, 80f, 0f), cabinet.transform.localRotation);
+            Assert.True(cabinet.CanInteract(null));
             Walk(new Vector3(5f, 0f, 0f));
             Assert.Equal(0, panel.layer);
             Assert.False(cabinet.DoorTrigger.gameObject.activeSelf);
@@ -245,6 +251,14 @@ namespace Game.Tests.Puzzles2
             Engine.Run(2.5f);
             Near(Front + new Vector3(0.1f, 0.6f, -0.4f), ring.transform.position);
             Near(Front + new Vector3(-0.1f, 0.6f, -0.4f), coin.transform.position);
+
+            Use(drawer);
+            Engine.Run(0.5f);
+            drawer.gameObject.SetActive(false);
+            drawer.gameObject.SetActive(true);
+            Use(drawer);
+            Engine.Run(2.5f);
+            Near(new Vector3(0f, -0.4f, -0.4f), slide.transform.localPosition);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -252,9 +266,10 @@ namespace Game.Tests.Puzzles2
         public void AChestLidOpensAndShutsButNotForAPlayerStandingAboveIt()
         {
             Events("Chest");
-            ChestOpener Chest() => Make<ChestOpener>(new Vector3(0f, 0.8f, 1f), c =>
+            ChestOpener Chest(bool open = false) => Make<ChestOpener>(new Vector3(0f, 0.8f, 1f), c =>
             {
                 c.ChestLid = Child(c, "Lid");
+                c.IsOpenAtStart = open;
                 c.OpenRotation = 100f; c.RotationSpeed = 200f; c.EventOnInteract = "Chest";
                 c.OpeningSound = Sfx("Sfx/ChestOpen");
                 var side = Child(c, "Side", new Vector3(0f, -0.3f, -0.4f), typeof(BoxCollider), typeof(ChestCollisionChecker));
@@ -267,7 +282,7 @@ namespace Game.Tests.Puzzles2
             Assert.True(Ran("Chest"));
             Assert.Equal(100f, chest.ChestLid.transform.localEulerAngles.z, 1);
             Assert.Equal(1, Posted("Sfx/ChestOpen"));
-            chest = Reload(chest, Chest);
+            chest = Reload(chest, () => Chest());
             Engine.Frame();
             Assert.Equal(100f, chest.ChestLid.transform.localEulerAngles.z, 1);
 
@@ -278,6 +293,9 @@ namespace Game.Tests.Puzzles2
             Engine.Run(0.1f);
             Use(chest);
             Engine.Run(1f);
+            Assert.Equal(0f, chest.ChestLid.transform.localEulerAngles.z, 1);
+            chest = Reload(chest, () => Chest(open: true));
+            Engine.Frame();
             Assert.Equal(0f, chest.ChestLid.transform.localEulerAngles.z, 1);
         }
     }
