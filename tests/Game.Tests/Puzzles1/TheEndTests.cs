@@ -31,8 +31,9 @@ public class TheEndTests : PuzzleTest
             (stone.CorrectOrder, stone.OnCompletionEvent, stone.CompleteSound) = (new[] { 2, 0, 1 }.ToList(), "Stone" + i, Sound("End/Stone"));
             return stone;
         }).ToArray();
-        var spirit = Make("Spirit", new Vector3(0f, 1f, 3f), Make("SpiritParent", new Vector3(0f, 1f, 3f)).transform, typeof(Animator), typeof(SphereCollider)).AddComponent<SolvingSpirit>();
+        var spirit = Make("Spirit", new Vector3(0f, 1f, 3f), Make("SpiritParent", new Vector3(0f, 1f, 3f)).transform, typeof(Animator), typeof(SphereCollider), typeof(Light), typeof(LightFader)).AddComponent<SolvingSpirit>();
         (spirit.gameObject.layer, spirit.GetComponent<SphereCollider>().isTrigger) = (2, true);
+        spirit.SwarmParticle = Make("Swarm", spirit.transform.position, spirit.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         (spirit.SolutionAnimator, spirit.SolutionAnimationTriggers, spirit.CancelTrigger) = (spirit.GetComponent<Animator>(), new[] { "Show0", "Show1", "Show2" }.ToList(), "Cancel");
         (puzzle.EndStones, puzzle.RequiredStones, puzzle.CompletionEvent, puzzle.SolvingSpirit) = (stones.ToList(), 2, "EndDone", spirit);
 
@@ -160,6 +161,15 @@ public class TheEndTests : PuzzleTest
     }
 
     [Fact]
+    public void TheSwarmRemovedWhileTheSpiritLightStillFadesInFadesOutAndGoesAway()
+    {
+        var (puzzle, _, _, _, _) = End();
+        Send("/SpiritParent/Spirit", "RemoveSwarm");
+        Run(1f);
+        Assert.False(puzzle.SolvingSpirit.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheGuidingSpiritSentToTheCloudDrivesItOffAndTheTimerStartsAgain()
     {
         var (_, _, _, _, cloud) = End(cloudSpeed: 0.2f);
@@ -254,13 +264,21 @@ public class TheEndTests : PuzzleTest
             return lantern.gameObject;
         });
         var held = Lantern();
+        Send("/SpiritLantern", "TurnOnLantern");
         Use(held);
-        Run(1f);
+        Run(2.5f);
+        var lit = held.GetComponent<SpiritLantern>();
+        Assert.Equal(2f, lit.Light.intensity);
+        Assert.Equal(1f, lit.Renderer.materials[0].GetColor("_EmissiveColor").r, 2);
         var lantern = Reload(held, Lantern).GetComponent<SpiritLantern>();
         PlayerRig.AimAt(new Vector3(-3f, 1f, 0f));
         Run(1f);
         Assert.True(lantern.IsPickuped && lantern.IsLit && lantern.EffectArea.activeSelf);
         Assert.True(Vector3.Distance(lantern.transform.position, PlayerRig.Eye.position) < 1f);
+        var (yaw, eye) = (lantern.transform.eulerAngles.y, PlayerRig.Eye.eulerAngles.y);
+        PlayerRig.AimAt(new Vector3(0f, 1f, 3f));
+        Run(0.1f);
+        Assert.Equal(Mathf.DeltaAngle(eye, PlayerRig.Eye.eulerAngles.y), Mathf.DeltaAngle(yaw, lantern.transform.eulerAngles.y), 0);
     }
 
     [Fact]

@@ -260,7 +260,9 @@ namespace Game.Tests.Puzzles2
             Assert.True(crate.Disabled && crate.GetComponent<Rigidbody>().isKinematic && !crate.GetComponent<Collider>().enabled);
             Assert.True(pump.BlockerPoolLeftWithBox.activeSelf && !pump.BlockerPoolLeft.activeSelf && !pump.BlockerLedge.activeSelf);
             Use(pump);
-            Engine.Run(2f);
+            Engine.Run(0.2f);
+            Assert.True(pump.IsChanging && crate.Disabled && crate.GetComponent<Rigidbody>().isKinematic);
+            Engine.Run(1.8f);
             Assert.False(crate.Disabled || crate.GetComponent<Rigidbody>().isKinematic);
         }
     }
