@@ -84,6 +84,13 @@ namespace Game.Tests.Characters
             Assert.True(Cam.IsGrounded);
             Assert.Equal(Fps.Running, Cam.CurrentState);
             Assert.InRange(Player.transform.position.y, 0f, 0.1f);
+
+            PlayerRig.AimAndInteract(Mug().transform.position); // holding something, no jump
+            Assert.True(Cam.HasPickupable);
+            PlayerRig.Press("Jump");
+            PlayerRig.Press("Jump", false);
+            Run(0.2f);
+            Assert.InRange(Player.transform.position.y, 0f, 0.1f);
         }
 
         [Fact]
@@ -218,13 +225,19 @@ namespace Game.Tests.Characters
             Assert.Equal(new Vector3(3f, 0f, -2f), player.transform.position);
         }
 
-        [Fact]
-        public void ACarriedObjectTurnsWithTheMouseWhileBackIsHeldAndTheDropNodeDropsIt()
+        static GameObject Mug()
         {
             var mug = Build("Mug", new Vector3(0f, 1.2f, 1f), Vector3.one * 0.2f, false, 0, typeof(Rigidbody), typeof(Saveable));
             var pickupable = mug.AddComponent<Pickupable>();
             pickupable.OnPickupEvent = "";
             pickupable.PickupSoundEvent = pickupable.CollisionSoundEvent = new Sound.SoundEvent();
+            return mug;
+        }
+
+        [Fact]
+        public void ACarriedObjectTurnsWithTheMouseWhileBackIsHeldAndTheDropNodeDropsIt()
+        {
+            var mug = Mug();
             PlayerRig.AimAndInteract(mug.transform.position);
             Assert.True(Cam.HasPickupable);
             Run(0.5f);

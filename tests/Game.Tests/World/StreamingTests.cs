@@ -107,6 +107,7 @@ namespace Game.Tests.World
             });
             Engine.Frame();
             SceneLoader.Instance.LoadScene("Meadow");
+            SceneLoader.Instance.UnloadScene("Meadow"); // still loading: ignored, and it stays tracked
             Engine.Run(0.5f);
             Assert.True(SceneLoader.Instance != null && !SceneLoader.Instance.IsLoadingScenes());
 

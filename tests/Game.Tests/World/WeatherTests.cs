@@ -58,6 +58,7 @@ namespace Game.Tests.World
                 probe = mapper.gameObject.GetComponent<ReflectionProbe>() ?? mapper.gameObject.AddComponent<ReflectionProbe>();
                 puddles = ShownFor("Puddles", InsideCheck.Ignore, _storm);
                 sunbeams = ShownFor("Sunbeams", InsideCheck.Ignore, _sunny);
+                ShownFor("Birds", InsideCheck.Ignore, _sunny).transform.parent.parent = sunbeams.transform; // nested in another
             });
             Assert.Equal((int)WeatherTime.UnistormWeather.Sunny, UniStorm.currentWeather);
             Assert.Equal(0.5f, UniStorm.startTime);
