@@ -5,6 +5,7 @@ using Fabric;
 using Game.House;
 using Game.Tests.Characters;
 using MireVia;
+using SaveGame;
 using UnityEngine;
 using Xunit;
 using State = Characters.Player.MovementState.PlayerMovementState.MovementState;
@@ -136,7 +137,7 @@ public class HouseTests : PuzzleTest
     }
 
     // The spirit-trap box with its 3 x 2 grid of tiles (the piece starts on the first), and its lamp.
-    static (SpiritTrapBox box, SpiritTrapBoxLight lamp, GameObject[,] tiles) TrapBox(ItemData piece, ItemData lens) => Build(() =>
+    static (SpiritTrapBox box, SpiritTrapBoxLight lamp, GameObject[,] tiles) TrapBox(ItemData piece, ItemData lens, bool saved = false) => Build(() =>
     {
         var box = Solid("TrapBox", new Vector3(0f, 1.75f, 1.2f), 0.3f).AddComponent<SpiritTrapBox>();
         box.PlayerTarget = View(Eye);
@@ -166,6 +167,11 @@ public class HouseTests : PuzzleTest
         lamp.LensEmissiveMaterial = Glow();
         lamp.Lamp = Make("Wick", lamp.transform.position, lamp.transform).AddComponent<Candle>();
         lamp.Lamp.FlameOld = Lamp("Flame", lamp.Lamp.transform);
+        if (saved)
+        {
+            Saved(lamp.gameObject, "TrapLamp");
+            lamp.GetComponent<Saveable>().RegisterOn = Saveable.RegisterEvent.Start;
+        }
         return (box, lamp, tiles);
     });
 
@@ -235,6 +241,22 @@ public class HouseTests : PuzzleTest
         Assert.True(box.IsDone);
     }
 
+    [Fact]
+    public void TheLampComesBackFromTheSaveLitThroughItsLens()
+    {
+        var (piece, lens) = (Item("Piece"), Item("GridLens"));
+        var (_, lamp, _) = TrapBox(piece, lens, saved: true);
+        Use(lamp.gameObject);
+        Hold(lens);
+        Use(lamp.gameObject);
+        Run(0.5f);
+
+        (_, lamp, var tiles) = Reload(lamp.gameObject, () => TrapBox(piece, lens, saved: true));
+        Assert.True(lamp.LightWithGrid.gameObject.activeSelf && lamp.GridProjectorModel.activeSelf);
+        Assert.True(tiles[2, 1].activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // The cellar crane over the cannon: its crate starts down in the middle.
     static (CellarCrane crane, GameObject upDown, GameObject sideways, CannonShooter cannon) Crane(bool saved = false) => Build(() =>
     {
@@ -301,7 +323,7 @@ public class HouseTests : PuzzleTest
 
     // The cannon (its loader reaching to the player) with its bottle stand at the player's right, and a target and
     // a wall down its barrel (+x). A carried bottle floats 0.2 in front of the eye.
-    static (CannonShooter cannon, GameObject bottle, GameObject target) Range(ItemData spring) => Build(() =>
+    static (CannonShooter cannon, GameObject bottle, GameObject target) Range(ItemData spring, bool saved = false) => Build(() =>
     {
         var mount = Make("Cannon", new Vector3(0f, 1.5f, 0.55f));
         var loader = Make("CannonLoader", mount.transform.position, mount.transform, typeof(BoxCollider));
@@ -333,6 +355,7 @@ public class HouseTests : PuzzleTest
         var hit = target.AddComponent<ShootTrigger>();
         (hit.Animation, hit.Rigidbody, hit.FirstAnimation, hit.SecondAnimation) = (Clips(target, 0.3f, false, "Wobble", "Topple"), target.GetComponent<Rigidbody>(), "Wobble", "Topple");
         Make("Wall", new Vector3(2.4f, 1.5f, 0.55f), null, typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(0.4f, 3f, 3f);
+        if (saved) Saved(loader, "Cannon");
         return (cannon, bottle, target);
     });
 
@@ -408,6 +431,24 @@ public class HouseTests : PuzzleTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void TheCannonSavedJustAfterAShotFiresAgainAfterLoading()
+    {
+        Story("CannonBroken");
+        var spring = Item("Spring");
+        var (cannon, bottle, _) = Range(spring, saved: true);
+        LoadBottle(cannon, bottle);
+        Fire(cannon);
+        PlayerRig.Press("Back");
+        PlayerRig.Press("Back", false);
+        Run(0.3f);
+
+        (cannon, bottle, _) = Reload(cannon.transform.parent.gameObject, () => Range(spring, saved: true));
+        LoadBottle(cannon, bottle);
+        Fire(cannon);
+        Assert.True(Ran("CannonBroken"));
+    }
+
     // The light projector with three slides, its crank, the lens holder and the picture disc holder.
     static (LightProjector projector, GameObject crank, GameObject lens, GameObject disc, Light[] slides) Projector(ItemData lensItem, ItemData discItem) => Build(() =>
     {
@@ -466,6 +507,15 @@ public class HouseTests : PuzzleTest
         Assert.Equal(1, Posted("Projector/Running", EventAction.StopSound));
         Run(1f);
         Assert.False(projector.BlurredPicture.enabled || slides.Any(s => s.enabled));
+
+        Hold(lensItem);
+        Use(lens);
+        Use(crank);
+        Run(1.2f);
+        Use(disc);
+        Use(lens); // taken out while the slides still switch
+        Run(1f);
+        Assert.False(projector.IsSwitching || slides.Any(s => s.enabled));
         Assert.Empty(Engine.Exceptions);
     }
 
