@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 3: candles, the groups and story messages that light them, and the carried lantern.
+    // Candles, the groups and story messages that light them, and the carried lantern.
     public class CandleTests : PuzzleTest
     {
         static readonly Vector3 Front = new Vector3(0f, 1.3f, 1f);

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 2: carry and throw (Pickupable, PickupableDynamic), drag a crate (Movable) or roll a barrel (MovableBarrel).
+    // Carry and throw (Pickupable, PickupableDynamic), drag a crate (Movable) or roll a barrel (MovableBarrel).
     public class CarryTests : PuzzleTest
     {
         static Pickupable Vase(System.Action<Pickupable> set = null) => Make<Pickupable>(new Vector3(0f, 1.2f, 1f), p =>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 6, the cog puzzle: the board is looked at, loose cogs are set on its sockets, the crank turns the train.
+    // The cog puzzle: the board is looked at, loose cogs are set on its sockets, the crank turns the train.
     public class CogTests : PuzzleTest
     {
         static readonly float Board = 1f, Eye = 1.75f;

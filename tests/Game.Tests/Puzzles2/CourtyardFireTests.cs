@@ -9,7 +9,7 @@ using Lever = Game.Courtyard.ElevatorSwitch.LeverSetting;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 10: the courtyard's lever elevator and the typewriter talk; job 11: the mystic fire, the speaking fire's
+    // The courtyard's lever elevator and the typewriter talk; the mystic fire, the speaking fire's
     // start and the triangle totem.
     public class CourtyardFireTests : PuzzleTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 4: doors, cabinets, drawers and the chest.
+    // Doors, cabinets, drawers and the chest.
     public class DoorTests : PuzzleTest
     {
         static readonly Vector3 Front = new Vector3(0f, 1.3f, 1.2f);

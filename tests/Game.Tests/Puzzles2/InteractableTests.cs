@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 1: the generic interactables and the zones.
+    // The generic interactables and the zones.
     public class InteractableTests : PuzzleTest
     {
         static readonly Vector3 Front = new Vector3(0f, 1.3f, 1f);

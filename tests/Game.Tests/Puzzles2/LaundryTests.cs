@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 7: the laundry's coal furnace (coal in, ignite, the right heat, overheat) and the water pools it powers.
+    // The laundry's coal furnace (coal in, ignite, the right heat, overheat) and the water pools it powers.
     public class LaundryTests : PuzzleTest
     {
         static readonly Vector3 CoalAt = new Vector3(0.5f, 1.2f, 0.6f);

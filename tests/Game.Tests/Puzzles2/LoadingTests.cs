@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 12: loading the game from disk (the story's LoadGameStateFromDiskNode and its GameLoaderComponent), the
+    // Loading the game from disk (the story's LoadGameStateFromDiskNode and its GameLoaderComponent), the
     // chapter scene lists, fast scenes, toggles, and the small helpers (WaitForMovement, GameObjectFollower, KillAfterTime).
     public class LoadingTests : EngineTest
     {

@@ -10,7 +10,7 @@ using Pebble = Game.Maze.MazeTotem.MazeTotemPebble;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 8: four totems turned to their directions with their pebbles break the maze seal; the exit waits for the
+    // Four totems turned to their directions with their pebbles break the maze seal; the exit waits for the
     // player and the trail; the lore totems hand out their notes.
     public class MazeTests : PuzzleTest
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 5: the plank puzzle. The pile is tied with a rope; its planks are carried to the gap and laid slot by slot.
+    // The plank puzzle. The pile is tied with a rope; its planks are carried to the gap and laid slot by slot.
     public class PlankTests : PuzzleTest
     {
         static readonly Vector3 PileAt = new Vector3(0f, 1.2f, 1f), GapAt = new Vector3(10f, 0.5f, 0f);

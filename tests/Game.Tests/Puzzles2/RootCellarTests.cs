@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 6: the root cellar's box with three keyholes, the mortar, the key jar and lock, the trapdoor, the loose
+    // The root cellar's box with three keyholes, the mortar, the key jar and lock, the trapdoor, the loose
     // floor tile and the crate to search.
     public class RootCellarTests : PuzzleTest
     {

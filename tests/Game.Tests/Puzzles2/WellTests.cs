@@ -9,7 +9,7 @@ using State = Characters.Player.MovementState.PlayerMovementState.MovementState;
 
 namespace Game.Tests.Puzzles2
 {
-    // Job 9: the well's ladder with its top and bottom, and the pipe puzzle checked by its wheel.
+    // The well's ladder with its top and bottom, and the pipe puzzle checked by its wheel.
     public class WellTests : PuzzleTest
     {
         Ladder Ladder()
