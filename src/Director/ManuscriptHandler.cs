@@ -171,9 +171,9 @@ namespace Director
 
 		public void StartManuscript(string startSceneName, bool runStartNode, bool force=false)
 		{
-			// A name starting with the current chapter's name counts as the same chapter and is
+			// A name in the current chapter ("Chapter/Node") counts as the same chapter and is
 			// skipped unless forced.
-			if (CurrentManuscript != null && startSceneName.StartsWith(CurrentManuscript.name) && !force)
+			if (CurrentManuscript != null && startSceneName.StartsWith(CurrentManuscript.name + "/") && !force)
 			{
 				return;
 			}

@@ -53,6 +53,7 @@ namespace MireVia
 		private string _flameAnimationClip;
 		private Material _emissiveFadeMaterial;
 		private Coroutine _flameAnimationRoutine;
+		private Coroutine _emissiveFadeRoutine;
 		private Vector3? _particleTargetScale;
 
 		private const float RandomnessFactor = 2f;
@@ -252,7 +253,7 @@ namespace MireVia
 					_currentEmissiveColor = _emissiveLowestColor;
 					SetEmissiveMaterial(_emissiveFadeMaterial);
 
-					StartCoroutine(FadeEmissiveColor(_emissiveOriginalColor, EmissiveMaterial, EmissiveStartSpeed));
+					StartEmissiveFade(_emissiveOriginalColor, EmissiveMaterial, EmissiveStartSpeed);
 				}
 
 				AudioManager.QueueEvent(TurnOnSound, gameObject: gameObject);
@@ -313,7 +314,7 @@ namespace MireVia
 					_currentEmissiveColor = _emissiveOriginalColor;
 					SetEmissiveMaterial(_emissiveFadeMaterial);
 
-					StartCoroutine(FadeEmissiveColor(_emissiveLowestColor, NoEmissiveMaterial, EmissiveStopSpeed));
+					StartEmissiveFade(_emissiveLowestColor, NoEmissiveMaterial, EmissiveStopSpeed);
 				}
 
 				AudioManager.QueueEvent(BurningSound, EventAction.StopSound, gameObject);
@@ -431,6 +432,16 @@ namespace MireVia
 			Flame.intensity = 0;
 			Flame.gameObject.SetActive(true);  // To fade in light
 			StartCoroutine(FadeLight(Flame, _flameIntensity, LightStartSpeed, true));
+		}
+
+		// A fade still running is stopped, so a quick toggle never leaves two fades pulling the colour apart.
+		private void StartEmissiveFade(Color target, Material finalMaterial, float speed)
+		{
+			if(_emissiveFadeRoutine != null)
+			{
+				StopCoroutine(_emissiveFadeRoutine);
+			}
+			_emissiveFadeRoutine = StartCoroutine(FadeEmissiveColor(target, finalMaterial, speed));
 		}
 
 		private IEnumerator FadeEmissiveColor(Color target, Material finalMaterial, float speed)

@@ -38,6 +38,16 @@ namespace Rendering
 			_previousPlayerPosition = Player.transform.position;
 		}
 
+		private void OnEnable()
+		{
+			// Builds again the pools that OnDisable destroyed; the first time, Start builds them.
+			if (_detailInfos != null && _detailPools == null)
+			{
+				_detailPools = Prefabs.Select(p => new List<GameObject>()).ToList();
+				CreateDetailPools();
+			}
+		}
+
 		private void OnDisable()
 		{
 			for (int i = 0; i < Prefabs.Count; i++)

@@ -33,6 +33,8 @@ namespace UI
         /// </summary>
         public static void StartFade(float target, int sortOrder)
         {
+            // A newer fade replaces one still running, as both would move the same alpha.
+            _instance.StopAllCoroutines();
             _instance.StartCoroutine(_instance.Fade(target, sortOrder));
         }
 

@@ -118,8 +118,8 @@ namespace Game.Courtyard
 
         public void Save(SaveData saveData)
         {
-            // Keys carry no per-switch id, so every switch writes to and reads from the same
-            // entries.
+            // Keys carry no per-switch id: each switch's own Saveable gives it save data of its
+            // own.
             saveData.Put("ElevatorSwitch_IsGoingUp", _isGoingUp);
             saveData.Put("ElevatorSwitch_IsDone", IsDone);
             saveData.Put("ElevatorSwitch_CurrentSetting", (int)CurrentSetting);

@@ -136,8 +136,9 @@ namespace Game.Laundry
 
                     RightLadder.Disabled = true;
                     LeftLadder.Disabled = false;
-                    foreach (var system in RightWaterParticles)
-                        system.Play();
+                    if (!instant)
+                        foreach (var system in RightWaterParticles)
+                            system.Play();
                     PlayPoolChangeSound(instant, WaterPoolRight, WaterPoolLeft);
                     break;
                 case WaterPoolSetting.Left:
@@ -150,8 +151,9 @@ namespace Game.Laundry
 
                     RightLadder.Disabled = false;
                     LeftLadder.Disabled = true;
-                    foreach (var system in LeftWaterParticles)
-                        system.Play();
+                    if (!instant)
+                        foreach (var system in LeftWaterParticles)
+                            system.Play();
                     PlayPoolChangeSound(instant, WaterPoolLeft, WaterPoolRight);
                     break;
                 case WaterPoolSetting.MiddleOne:
@@ -171,14 +173,16 @@ namespace Game.Laundry
                     // Left and fills the right pool next.
                     if (setting == WaterPoolSetting.MiddleOne)
                     {
-                        foreach (var system in RightWaterParticles)
-                            system.Play();
+                        if (!instant)
+                            foreach (var system in RightWaterParticles)
+                                system.Play();
                         PlayPoolChangeSound(instant, WaterPoolRight, WaterPoolLeft);
                     }
                     else
                     {
-                        foreach (var system in LeftWaterParticles)
-                            system.Play();
+                        if (!instant)
+                            foreach (var system in LeftWaterParticles)
+                                system.Play();
                         PlayPoolChangeSound(instant, WaterPoolLeft, WaterPoolRight);
                     }
                     break;

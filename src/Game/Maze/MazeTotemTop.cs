@@ -37,13 +37,15 @@ namespace Game.Maze
                 return false;
 
             // An empty hand means removal, which needs a pebble present; holding an item means
-            // adding, which needs the socket empty.
-            return TriesToRemove(item) ? CanRemove() : CanAdd();
+            // adding, which needs one of the totem's pebbles and the socket empty.
+            return TriesToRemove(item) ? CanRemove() : CanAdd(item);
         }
 
-        private bool CanAdd()
+        private bool CanAdd(ItemData item)
         {
-            return MazeTotem.CurrentPebble == MazeTotem.MazeTotemPebble.None;
+            return MazeTotem.CurrentPebble == MazeTotem.MazeTotemPebble.None &&
+                (item == MazeTotem.PebbleItemMiddle || item == MazeTotem.PebbleItemWater || item == MazeTotem.PebbleItemMountain ||
+                 item == MazeTotem.PebbleItemVines || item == MazeTotem.PebbleItemExtra1 || item == MazeTotem.PebbleItemExtra2);
         }
 
         private bool CanRemove()
@@ -68,7 +70,7 @@ namespace Game.Maze
         {
             if (CanInteract(pickedUpItem))
             {
-                // Any held item is passed to AddPebble; non-pebble items make the totem throw.
+                // CanInteract lets only a pebble through to AddPebble.
                 if (pickedUpItem == null && MazeTotem.CurrentPebble != MazeTotem.MazeTotemPebble.None)
                 {
                     MazeTotem.RemovePebble();

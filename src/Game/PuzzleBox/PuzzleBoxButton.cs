@@ -94,6 +94,9 @@ namespace Game.PuzzleBox
 
         private System.Collections.IEnumerator RotateTowards(Vector3 targetAngles)
         {
+            // The box presses start-pressed and loaded buttons in its OnEnable, before their Start.
+            if (_cylinder == null)
+                _cylinder = transform.GetChild(0).gameObject;
             if (_cylinder != null)
             {
                 // The target is relative to the current rotation, so an interrupted rotation

@@ -34,8 +34,8 @@ namespace Game.TheEnd
 
     private List<ParticleSystem> _particles;
 
-    // Use this for initialization
-    private void Start()
+    // Awake, as the final cloud's Start deactivates this object before its own Start could run.
+    private void Awake()
     {
       this._originalPosition = this.transform.position;
       this._isActive = true;

@@ -96,10 +96,10 @@ namespace Game.Tests.Director
         {
             var one = Scenes.Chapter("One")
                 .Connect(Node<StartManuscriptNode>(), Node<DelayNode>(n => n.Delay = 10))
-                .Connect(On("Leave"), Node<SetManuscriptNode>(n => { n.ManuscriptName = "Three"; n.TriggerEventAfterSet = "Arrive"; }));
+                .Connect(On("Leave"), Node<SetManuscriptNode>(n => { n.ManuscriptName = "OneMore"; n.TriggerEventAfterSet = "Arrive"; }));
             var two = Scenes.Chapter("Two").Connect(Node<StartManuscriptNode>(), SetFlag("TwoStart"))
                 .Connect(On("Leave"), SetFlag("LeftTwo"));
-            var three = Scenes.Chapter("Three").Connect(On("Arrive"), SetFlag("Arrived"));
+            var three = Scenes.Chapter("OneMore").Connect(On("Arrive"), SetFlag("Arrived"));
             Story(one, two, three);
             Engine.Build(() =>
             {
@@ -117,7 +117,7 @@ namespace Game.Tests.Director
             Manuscriptor.Instance.OnSetChapter("One", false);
             Manuscriptor.RunEvent("Leave");
             Run(0.1f);
-            Assert.Equal("Three", Manuscriptor.CurrentChapterName);
+            Assert.Equal("OneMore", Manuscriptor.CurrentChapterName);
             Assert.True(Manuscriptor.GetFlag("Arrived"));
         }
 

@@ -33,6 +33,13 @@ namespace Game.Tests.FrontEnd
             Run(2.6f);
             Assert.Equal(1f, black.color.a);
             Assert.True(black.enabled);
+
+            // A fade asked for while another still runs takes over from it.
+            Engine.Build(() => Scenes.Make("Dawn", null, typeof(BlackScreenFadeCaller)));
+            Run(1f);
+            Engine.Build(() => Scenes.Make("Dusk", null, typeof(BlackScreenFadeCaller)).GetComponent<BlackScreenFadeCaller>().Target = 1f);
+            Run(5.1f);
+            Assert.Equal(1f, black.color.a);
         }
 
         [Fact]

@@ -41,6 +41,10 @@ public class PuzzleBoxTests : PuzzleTest
 
     bool[] Pattern => _buttons.Cast<PuzzleBoxButton>().Select(b => b.IsPressedDown).ToArray();
 
+    // Each button's cylinder is turned down exactly when the button counts as down.
+    void CylindersShowThePattern() => Assert.All(_buttons.Cast<PuzzleBoxButton>(), b =>
+        Assert.Equal(b.IsPressedDown, Quaternion.Angle(Quaternion.Euler(-90f, 0f, 0f), b.transform.GetChild(0).localRotation) < 1f));
+
     [Fact]
     public void APressFlipsItsNeighboursAndAllDownOpensTheBoxWhichIsSavedOnLeaving()
     {
@@ -64,6 +68,7 @@ public class PuzzleBoxTests : PuzzleTest
     public void TheResetButtonRestoresTheStartAtMostOncePerSecond()
     {
         var start = Pattern;
+        CylindersShowThePattern();
         Enter(_box.gameObject);
         Click(_buttons[2, 1].gameObject);
         Assert.True(_buttons[2, 1].IsPressedDown);
@@ -77,6 +82,8 @@ public class PuzzleBoxTests : PuzzleTest
         Run(1f);
         Click(_reset);
         Assert.Equal(start, Pattern);
+        Run(0.5f);
+        CylindersShowThePattern();
         Assert.False(_box.IsDone);
     }
 }

@@ -47,12 +47,12 @@ public class TheEndTests : PuzzleTest
         var reveal = Solid("RevealSpirit", new Vector3(-0.4f, 1.4f, 0.5f), 0.15f);
         reveal.AddComponent<RevealSpirit>().SpiritLantern = lantern;
 
-        var follower = Follower(new Vector3(0f, 1f, 9f), cloudSpeed);
         var centre = Make("CloudCentre", new Vector3(0f, 1f, 5f), null, typeof(SphereCollider));
         (centre.layer, centre.GetComponent<SphereCollider>().isTrigger, centre.GetComponent<SphereCollider>().radius) = (2, true, 0.3f);
         var cloud = centre.AddComponent<RolfCloudFinal>();
         (cloud.MinInterval, cloud.MaxInterval, cloud.SpawnDistance, cloud.EndPuzzle) = (1f, 1f, 2f, puzzle);
-        cloud.RolfCloud = follower;
+        // Made after the centre, whose Start hides the cloud before the cloud's own Start.
+        cloud.RolfCloud = Follower(new Vector3(0f, 1f, 9f), cloudSpeed);
         return (puzzle, stones, lantern, reveal, cloud);
     });
 

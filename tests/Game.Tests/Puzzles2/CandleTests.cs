@@ -54,12 +54,19 @@ namespace Game.Tests.Puzzles2
             Assert.Same(Dull, candle.Renderer.materials[0]);
             Assert.Equal(1, Posted("Sfx/Burning", Fabric.EventAction.StopSound));
 
+            // Lit again while its glow still fades out: the glow comes back.
+            candle.EmissiveStopSpeed = 0.5f;
             Use(candle);
             Engine.Run(2.5f);
+            Use(candle);
+            Engine.Run(1f);
+            Use(candle);
+            Engine.Run(2.5f);
+            Assert.Same(Glow, candle.Renderer.materials[0]);
             candle = Reload(candle, () => Candle(Front, guid: "candle"));
             Engine.Run(2.5f);
             Assert.True(candle.IsOn && Burning(candle));
-            Assert.Equal(2, Posted("Sfx/CandleOn"));
+            Assert.Equal(3, Posted("Sfx/CandleOn"));
             candle = Reload(candle, () => Candle(Front, guid: "candle", glow: false));
             Engine.Run(2.5f);
             Assert.True(candle.IsOn && Burning(candle));

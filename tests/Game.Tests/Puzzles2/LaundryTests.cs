@@ -186,6 +186,7 @@ namespace Game.Tests.Puzzles2
                 w.RightLadder = Part<Ladder>(w, "LadderRight");
                 w.RotatingWheel = Child(w, "BigWheel");
                 w.BigWheelSound = Sfx("Sfx/BigWheel");
+                w.LeftWaterParticles = new List<ParticleSystem> { Part<ParticleSystem>(w, "LeftWater") };
                 w.WaterFillSpeed = 2f;
                 w.RightWheelRotationAngles = new Vector3(0f, 0f, 90f);
                 w.LeftWheelRotationAngles = new Vector3(0f, 0f, -90f);
@@ -241,6 +242,12 @@ namespace Game.Tests.Puzzles2
             Use(pump);
             Engine.Run(2f);
             Assert.Equal(WaterPoolSwitch.WaterPoolSetting.Left, pump.CurrentSetting);
+            Assert.False(pump.LeftWaterParticles[0].isPlaying);
+
+            // Loaded again after its Start: the pools are set at once, with no water left running.
+            pump.gameObject.SetActive(false);
+            pump.gameObject.SetActive(true);
+            Assert.False(pump.LeftWaterParticles[0].isPlaying);
         }
 
         [Fact]

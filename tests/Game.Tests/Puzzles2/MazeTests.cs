@@ -103,6 +103,9 @@ namespace Game.Tests.Puzzles2
             Seal();
             Use(_totems[0]);
             Assert.Equal(0f, _totems[0].transform.localEulerAngles.y);
+            Hold(Item("Key"));
+            Use(_tops[0]);
+            Assert.Equal(Pebble.None, _totems[0].CurrentPebble);
 
             Insert(0, 1);
             Assert.True(_totems[0].PebbleWater.activeSelf);

@@ -96,12 +96,13 @@ namespace Game.Tests.World
                 }
             });
             GameObject player = null;
+            DetailObjectManager manager = null;
             Engine.Build(() =>
             {
                 player = PlayerCamera(Vector3.zero).Camera.transform.root.gameObject;
                 Host.Scenes.Make("SaveGameManager", null, typeof(SaveGameManager));
                 Host.Scenes.Make("SceneLoader", null, typeof(SceneLoader), typeof(Saveable));
-                var manager = Host.Scenes.Make("DetailObjectManager").AddComponent<DetailObjectManager>();
+                manager = Host.Scenes.Make("DetailObjectManager").AddComponent<DetailObjectManager>();
                 manager.Player = player;
                 manager.Prefabs = new System.Collections.Generic.List<GameObject> { grass };
             });
@@ -116,6 +117,11 @@ namespace Game.Tests.World
             Engine.Frame();
             Assert.Equal(new[] { 1f, 2f, 3f, 4f }, Shown().Select(p => p.x)); // in range, up to the pool's size
             player.transform.position = new Vector3(40, 0, 0);
+            Engine.Frame();
+            Assert.Equal(new[] { 40f }, Shown().Select(p => p.x));
+            manager.enabled = false; // its copies go, and come back when it is on again
+            manager.enabled = true;
+            player.transform.position = new Vector3(39, 0, 0);
             Engine.Frame();
             Assert.Equal(new[] { 40f }, Shown().Select(p => p.x));
 
